@@ -1,0 +1,10 @@
+using UnityEngine;
+
+class BulletMeteor : BulletAoe {
+	protected override void DamageTarget() {
+		AoEDamage();
+		OnHitTarget(targetPosition);
+		
+		RecycleBullet();
+	}
+}

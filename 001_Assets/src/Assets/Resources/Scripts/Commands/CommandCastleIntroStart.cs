@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CommandCastleIntroStart : UserCommand 
+{
+	public float delayStart;
+
+	public CommandCastleIntroStart(float timeToDelay) : base(CommandId.IntroStart) {
+		delayStart = timeToDelay;
+	}
+}

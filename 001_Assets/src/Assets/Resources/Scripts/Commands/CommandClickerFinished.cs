@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CommandResourceClickerFinished : UserCommand
+{
+	public int clickerId;
+
+	public CommandResourceClickerFinished(int id) : base(CommandId.ClickerFinished){
+		clickerId = id;
+	}
+}

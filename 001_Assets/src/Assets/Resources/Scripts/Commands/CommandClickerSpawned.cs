@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CommandResourceClickerSpawned : UserCommand 
+{
+	public int clickerId;
+
+	public CommandResourceClickerSpawned(int id) : base(CommandId.ResourceClickerSpawned){
+		clickerId = id;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandHideResourceClicker : UserCommand
+{
+    public CommandHideResourceClicker(int playerId) : base(playerId, CommandId.HideResourceClicker) { }
+}

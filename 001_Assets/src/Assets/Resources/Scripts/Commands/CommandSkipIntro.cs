@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandCastleIntroSkip : UserCommand 
+{
+	public CommandCastleIntroSkip() : base(CommandId.IntroSkip) {}
+}

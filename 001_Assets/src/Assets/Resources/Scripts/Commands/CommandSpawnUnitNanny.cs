@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandSpawnUnitNanny : UserCommand 
+{
+	public CommandSpawnUnitNanny() : base(CommandId.SpawnUnitNanny) {}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandTitleScreenStart : UserCommand 
+{
+	public CommandTitleScreenStart() : base(CommandId.TitleScreenStart) {}
+}

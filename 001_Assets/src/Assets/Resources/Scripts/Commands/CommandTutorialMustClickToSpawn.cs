@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandTutorialMustClickToSpawn : UserCommand
+{
+	public CommandTutorialMustClickToSpawn() : base(CommandId.TutorialMustClickToSpawn) { }
+}

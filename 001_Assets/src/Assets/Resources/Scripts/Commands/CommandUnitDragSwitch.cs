@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandUnitDragSwitch : UserCommand
+{
+	public CommandUnitDragSwitch() : base(CommandId.UnitDragSwitch) { }
+}

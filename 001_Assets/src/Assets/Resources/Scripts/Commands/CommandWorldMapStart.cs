@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CommandWorldMapScreenStart : UserCommand
+{
+	public CommandWorldMapScreenStart() : base(CommandId.WorldMapStart) {}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UpgradeStatItem : MonoBehaviour
+{
+	public UISprite UpgradeItemSprite;
+	public UILabel UpgradePercentChange;
+}

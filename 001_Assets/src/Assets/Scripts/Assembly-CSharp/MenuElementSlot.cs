@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class MenuElementSlot : MenuElement
+{
+	public bool isEmpty = true;
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class FindNguiCamera : InitializationBehavior
+{
+	public override void Initialize()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public class LevelResultsData
+{
+	public bool playerWon;
+
+	public float timeplayed;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Pool : MonoBehaviour
+{
+	[SerializeField]
+	public GameObject[] prewarmedPrefabs;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PrewarmShaders : MonoBehaviour
+{
+	void Start ()
+	{
+		Shader.WarmupAllShaders();
+		Resources.UnloadUnusedAssets();
+	}
+}

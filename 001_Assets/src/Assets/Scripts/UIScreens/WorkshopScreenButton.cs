@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class WorkshopScreenButton : MonoBehaviour
+{
+	private void OnClick()
+	{
+		SingletonMonobehavior<StateMachineManager>.Instance.EnterState("Workshop", null);
+	}
+}

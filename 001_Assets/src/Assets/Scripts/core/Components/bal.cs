@@ -1,0 +1,7 @@
+using UnityEngine;
+
+internal sealed class HuffmanTrees
+{
+    internal HuffmanNode literals;
+    internal HuffmanNode distances;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TimedUpgradeAbilityView : MonoBehaviour 
+{
+    public UILabel Level;
+    public UISprite abilitySprite;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EntityBuffData {
+    
+	public BuffType buffType;
+	public float buffPower;
+	public Buff linkedBuff;
+}

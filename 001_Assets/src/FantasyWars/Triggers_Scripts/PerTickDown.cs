@@ -1,0 +1,21 @@
+using Triggers;
+using UnityEngine;
+
+/// <summary>
+/// Used to change player gpt down.
+/// </summary>
+public class PerTickDown : MonoBehaviour {
+
+
+    protected void OnClick()
+    {
+        CommandChangePlayerGold command = new CommandChangePlayerGold(0, 0, -25);
+        SingletonMonobehavior<CommandController>.Instance.BroadcastCommand(command);
+    }
+
+
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,6 @@
+using Soomla.Store;
+
+public class SoomlaStoreMock : SoomlaStore {
+    public SoomlaStoreMock() {
+    }
+}

@@ -1,0 +1,9 @@
+public class TowerSelectContextData
+{
+    public int towerFoundationId;
+
+    public TowerSelectContextData(int towerFoundationId)
+    {
+        this.towerFoundationId = towerFoundationId;
+    }
+}

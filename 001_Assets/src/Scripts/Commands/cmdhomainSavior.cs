@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+public enum SaviorType
+{
+	Flamebane = 0,
+	Oaf,
+	Mistweaver,
+
+	Count
+}
+
+public class CommandSaviorCostDeducted : UserCommand
+{
+	public SaviorType savior;
+
+    public CommandSaviorCostDeducted(int playerId, SaviorType saviorType) : base(playerId, CommandId.SaviorCostDeducted)
+    {
+		savior = saviorType;
+    }
+}

@@ -1,0 +1,5 @@
+public class CommandResetSaviorTimers : UserCommand
+{
+    public CommandResetSaviorTimers() : base(CommandId.ResetSaviorTimers)
+    {}
+}

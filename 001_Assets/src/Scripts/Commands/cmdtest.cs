@@ -1,0 +1,9 @@
+public class CommandDebugTest : UserCommand
+{
+    public string DebugPrint;
+    
+    public CommandDebugTest(string debugPrint) : base(CommandId.DebugTest)
+    {
+        DebugPrint = debugPrint;
+    }
+}

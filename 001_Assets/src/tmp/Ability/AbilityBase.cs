@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class AbilityBase : MonoBehaviour {
+
+	public abstract void SetAbilityData(AbilityData data);
+
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Triggers
+{
+    [Serializable]
+    public class ObservableEventList : ObservableList<Event>
+    {
+        public ObservableEventList()
+        {
+
+        }
+    }
+}

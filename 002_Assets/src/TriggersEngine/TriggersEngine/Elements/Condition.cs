@@ -1,0 +1,10 @@
+using System;
+
+namespace Triggers
+{
+    [Serializable]
+    public abstract class Condition : Element
+    {
+        public abstract bool Evaluate();
+    }
+}
