@@ -6,6 +6,13 @@ using System;
 /// </summary>
 public class ResourcePathAttribute : PropertyAttribute
 {
+    public ResourcePathAttribute()
+    {
+    }
+
+    public ResourcePathAttribute(Paths path, Layers layer)
+    {
+    }
 }
 
 /// <summary>

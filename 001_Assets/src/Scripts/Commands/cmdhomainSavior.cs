@@ -6,8 +6,10 @@ public enum SaviorType
 	Flamebane = 0,
 	Oaf,
 	Mistweaver,
+	TrollTruck,
 
-	Count
+	Count,
+	None
 }
 
 public class CommandSaviorCostDeducted : UserCommand

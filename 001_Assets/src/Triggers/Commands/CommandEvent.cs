@@ -30,7 +30,7 @@ public class CommandEvent : Triggers.Event, UnityEngine.ISerializationCallbackRe
 			if (System.Attribute.IsDefined(field, typeof(HideInTriggerEditor))) continue;
 
 			var defaultValue = TriggerUtils.Default(field.FieldType);
-			trigger.DefineVariable(defaultValue, field.Name, VariableType.FROM_TRIGGER, false, true);
+			trigger.DefineVariable(defaultValue, field.Name, VariableType.EventContext, false, true);
 		}
 	}
 

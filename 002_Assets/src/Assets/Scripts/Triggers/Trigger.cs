@@ -73,9 +73,9 @@ namespace Triggers
             this.DefineVariable(0, "Index A", VariableType.Value, true, false);
             this.DefineVariable(0, "Index B", VariableType.Value, true, false);
 
-            this.DefineVariable(new global::Callable<Trigger>((Trigger t) => t), "This");
-            this.DefineVariable(new global::Callable<GameObject>((Trigger t) => t.controller.gameObject), "OwnerObject");
-            this.DefineVariable(new global::Callable<TriggerController>((Trigger t) => t.controller), "Controller");
+            this.DefineVariable(new Callable<Trigger>((Trigger t) => t), "This");
+            this.DefineVariable(new Callable<GameObject>((Trigger t) => t.controller.gameObject), "OwnerObject");
+            this.DefineVariable(new Callable<TriggerController>((Trigger t) => t.controller), "Controller");
         }
 
         public Variable DefineVariable(object initialValue, string name, VariableType type, bool hidden, bool readOnly)
@@ -104,7 +104,7 @@ namespace Triggers
             return this.DefineVariable(initialValue, name, VariableType.Value, false, readOnly);
         }
 
-        public Variable DefineVariable<T>(global::Callable<T> callable, string name)
+        public Variable DefineVariable<T>(Callable<T> callable, string name)
         {
             if (this.variables.ContainsKey(name))
             {
@@ -113,7 +113,7 @@ namespace Triggers
             }
 
             Variable variable = new Variable(this);
-            variable.callable = new global::_Callable((Trigger t) => callable(t));
+            variable.callable = new _Callable((Trigger t) => callable(t));
             variable.dataType = typeof(T);
             variable.name = name;
             variable.type = VariableType.Callable;

@@ -193,7 +193,7 @@ namespace Triggers
             copy.value = this.value;
             copy.variableName = this.variableName;
             copy.descriptor = this.descriptor.DeepCopy(trigger);
-            copy.invoker = new Invoker(this.invoker, copy.descriptor);
+            copy.invoker = this.invoker == null ? null : new Invoker(this.invoker, copy.descriptor);
             copy.isContext = this.isContext;
             copy.trigger = trigger;
             return copy;

@@ -1,0 +1,205 @@
+// Stand-in for UnityEngine.Camera, Screen and Input: a perspective or orthographic projection onto a screen of a
+// set size; the mouse, keys and touches are set by a host or a test through EngineHost.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public static Camera main
+		{
+			get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
+		}
+
+		public float fieldOfView { get; set; } = 60f;
+
+		public float nearClipPlane { get; set; } = 0.3f;
+
+		public float farClipPlane { get; set; } = 1000f;
+
+		public bool orthographic { get; set; }
+
+		public float orthographicSize { get; set; } = 5f;
+
+		public int cullingMask { get; set; } = -1;
+
+		public float depth { get; set; }
+
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+
+		public int pixelWidth { get { return Screen.width; } }
+
+		public int pixelHeight { get { return Screen.height; } }
+
+		Matrix4x4 Projection
+		{
+			get
+			{
+				float n = nearClipPlane, f = farClipPlane;
+				var m = new Matrix4x4();
+				if (orthographic)
+				{
+					m.m00 = 1f / (orthographicSize * aspect);
+					m.m11 = 1f / orthographicSize;
+					m.m22 = -2f / (f - n);
+					m.m23 = -(f + n) / (f - n);
+					m.m33 = 1f;
+				}
+				else
+				{
+					float t = 1f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
+					m.m00 = t / aspect;
+					m.m11 = t;
+					m.m22 = -(f + n) / (f - n);
+					m.m23 = -2f * f * n / (f - n);
+					m.m32 = -1f;
+				}
+				return m;
+			}
+		}
+
+		// Unity's camera looks down its local +z; view space looks down -z.
+		Matrix4x4 View
+		{
+			get
+			{
+				Matrix4x4 flip = Matrix4x4.identity;
+				flip.m22 = -1f;
+				return flip * transform.worldToLocalMatrix;
+			}
+		}
+
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 view = View.MultiplyPoint3x4(position);
+			Vector3 clip = Projection.MultiplyPoint(view);
+			return new Vector3((clip.x + 1f) / 2f, (clip.y + 1f) / 2f, -view.z);
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 v = WorldToViewportPoint(position);
+			return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			Matrix4x4 inverse = (Projection * View).inverse;
+			Vector3 near = inverse.MultiplyPoint(new Vector3(position.x * 2f - 1f, position.y * 2f - 1f, -1f));
+			Vector3 far = inverse.MultiplyPoint(new Vector3(position.x * 2f - 1f, position.y * 2f - 1f, 1f));
+			Vector3 dir = (far - near).normalized;
+			float along = orthographic ? position.z - nearClipPlane : position.z / Vector3.Dot(dir, transform.forward);
+			return (orthographic ? near : transform.position) + dir * along;
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
+		}
+
+		public Ray ViewportPointToRay(Vector3 position)
+		{
+			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+			Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
+			return new Ray(near, far - near);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			return ViewportPointToRay(new Vector3(position.x / pixelWidth, position.y / pixelHeight, 0f));
+		}
+	}
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+
+		public int height { get; set; }
+
+		public int refreshRate { get; set; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return EngineHost.ScreenWidth; } }
+
+		public static int height { get { return EngineHost.ScreenHeight; } }
+
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+
+		public static int sleepTimeout { get; set; }
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+
+		public Vector2 position { get; set; }
+
+		public Vector2 deltaPosition { get; set; }
+
+		public TouchPhase phase { get; set; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32,
+		Delete = 127,
+		UpArrow = 273,
+		DownArrow = 274,
+		RightArrow = 275,
+		LeftArrow = 276
+	}
+
+	public static class Input
+	{
+		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+		internal static readonly bool[] buttonsHeld = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
+		internal static List<Touch> touchList = new List<Touch>();
+
+		public static Vector3 mousePosition { get; internal set; }
+
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+
+		public static bool GetMouseButton(int button) { return buttonsHeld[button]; }
+
+		public static bool GetMouseButtonDown(int button) { return buttonsDown[button]; }
+
+		public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
+
+		public static int touchCount { get { return touchList.Count; } }
+
+		public static Touch GetTouch(int index) { return touchList[index]; }
+
+		internal static void EndFrame()
+		{
+			keysDown.Clear();
+			Array.Clear(buttonsDown, 0, 3);
+			Array.Clear(buttonsUp, 0, 3);
+			touchList = touchList.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
+				.Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; return t; }).ToList();
+		}
+	}
+}

@@ -1,0 +1,211 @@
+// Stand-in for UnityEngine.GameObject: active state, tag, layer, components, Find and messages sent by name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool activeSelfValue = true;
+		internal string sceneName;
+		internal bool isAsset;
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name) : this(name, new Type[0]) { }
+
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			tag = "Untagged";
+			var t = new Transform();
+			t.gameObjectValue = this;
+			this.components.Add(t);
+			Engine.Register(this);
+			foreach (Type c in components)
+				AddComponent(c);
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+
+		public GameObject gameObject { get { return this; } }
+
+		public string tag { get; set; }
+
+		public int layer { get; set; }
+
+		public bool activeSelf { get { return activeSelfValue; } }
+
+		public bool activeInHierarchy
+		{
+			get { return !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+		}
+
+		[Obsolete("use activeSelf or SetActive")]
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		public void SetActive(bool value)
+		{
+			if (value == activeSelfValue || destroyed)
+				return;
+			bool wasActive = activeInHierarchy;
+			activeSelfValue = value;
+			Engine.ActiveChanged(this, wasActive);
+		}
+
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		public Component AddComponent(Type componentType)
+		{
+			foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(required.m_Type0) == null)
+					AddComponent(required.m_Type0);
+			var c = (Component)Activator.CreateInstance(componentType, true);
+			c.gameObjectValue = this;
+			components.Add(c);
+			Engine.ComponentAdded(c);
+			return c;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
+
+		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
+
+		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+
+		public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
+
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+
+		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return Tree(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			return Tree(includeInactive).SelectMany(g => g.components.Where(type.IsInstanceOfType)).ToArray();
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				if (!t.gameObject.activeInHierarchy)
+					continue;
+				T c = t.gameObject.GetComponent<T>();
+				if (c != null)
+					return c;
+			}
+			return default(T);
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			var found = new List<T>();
+			for (Transform t = transform; t != null; t = t.parent)
+				if (includeInactive || t.gameObject.activeInHierarchy)
+					found.AddRange(t.gameObject.GetComponents<T>());
+			return found.ToArray();
+		}
+
+		internal IEnumerable<GameObject> Tree(bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy)
+				yield break;
+			yield return this;
+			foreach (Transform child in transform.children.ToList())
+				foreach (GameObject g in child.gameObject.Tree(includeInactive))
+					yield return g;
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			Deliver(new[] { this }, methodName, value, options);
+		}
+
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			Deliver(Tree(false).ToList(), methodName, parameter, options);
+		}
+
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			var chain = new List<GameObject>();
+			for (Transform t = transform; t != null; t = t.parent)
+				chain.Add(t.gameObject);
+			Deliver(chain, methodName, value, options);
+		}
+
+		static void Deliver(IEnumerable<GameObject> targets, string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (GameObject go in targets)
+			{
+				if (!go.activeInHierarchy)
+					continue;
+				foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
+					received |= Messages.Send(mb, methodName, value);
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public static GameObject Find(string name)
+		{
+			if (name.Contains("/"))
+			{
+				string[] parts = name.Trim('/').Split('/');
+				foreach (GameObject root in Engine.SceneObjects().Where(g => g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy))
+				{
+					Transform t = root.transform.Find(string.Join("/", parts.Skip(1)));
+					if (parts.Length == 1)
+						return root;
+					if (t != null && t.gameObject.activeInHierarchy)
+						return t.gameObject;
+				}
+				return null;
+			}
+			return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		}
+
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+		}
+	}
+
+	public enum SendMessageOptions
+	{
+		RequireReceiver,
+		DontRequireReceiver
+	}
+}
