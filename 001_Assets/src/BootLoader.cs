@@ -91,13 +91,13 @@ public class BootLoader : InitializationBehavior
 
         if (oldVersion < 10)
         {
-            DlPlayfab.RemoveAll();
+            CompressedDataCache.RemoveAll();
         }
     }
 
     void DialogCallback()
     {
-        DlPlayfab.RemoveAll();
+        CompressedDataCache.RemoveAll();
 
         PlayerPrefs.DeleteAll();
         SingletonMonobehavior<PlayerData>.Instance.Initialize();

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Application: scenes loaded by name through the host's builders, the data paths, Quit.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -7,7 +8,7 @@ namespace UnityEngine
 	{
 		internal static bool quitRequested;
 
-		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+		public static string persistentDataPath { get { return Directory.CreateDirectory(EngineHost.PersistentDataPath).FullName; } }
 
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 

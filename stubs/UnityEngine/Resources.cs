@@ -35,9 +35,30 @@ namespace UnityEngine
 			string file = Directory.Exists(dir)
 				? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && !f.EndsWith(".cs"))
 				: null;
-			if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
+			if (file != null && file.EndsWith(".prefab") && type.IsAssignableFrom(typeof(GameObject)))
+				return Prefabs.Read(File.ReadAllText(file), Path.GetFileName(full));
+			if (file != null && !file.EndsWith(".prefab") && type.IsAssignableFrom(typeof(TextAsset)))
 				return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(full) };
-			return null;
+			if (file != null || type == typeof(TextAsset))
+				return null;
+			return Placeholder(path, type == typeof(Object) ? typeof(GameObject) : type);
+		}
+
+		// Missing art: a blank object of the asked type.
+		static Object Placeholder(string path, Type type)
+		{
+			Debug.LogWarning("Resources: no file for " + type.Name + " '" + path + "', using a blank placeholder.");
+			Object blank;
+			if (type == typeof(GameObject))
+				blank = new GameObject(Path.GetFileName(path)) { isAsset = true };
+			else if (type == typeof(Material))
+				blank = new Material((Shader)null);
+			else if (type == typeof(Texture2D) || type == typeof(Texture))
+				blank = new Texture2D(1, 1);
+			else
+				blank = (Object)Activator.CreateInstance(type, true);
+			blank.name = Path.GetFileName(path);
+			return blank;
 		}
 
 		public static void UnloadAsset(Object assetToUnload) { }

@@ -16,7 +16,7 @@ public class AppStoreSKUProvider {
         get {
             if (_MarketItems == null) {
                 try {
-                    _MarketItems = (LocalStorage.GetData(PLAYER_PREFS_ID)).FromJson<Dictionary<string, MarketItem>>();
+                    _MarketItems = (CompressedDataCache.GetData(PLAYER_PREFS_ID)).FromJson<Dictionary<string, MarketItem>>();
                 } catch (Exception e) {
                     _MarketItems = new Dictionary<string, MarketItem>();
                     Debug.LogError(e.ToString());
@@ -32,15 +32,15 @@ public class AppStoreSKUProvider {
         for(int i = 0; i < items.Count; i++) {
             _MarketItems[items[i].ProductId] = items[i];
         }
-        LocalStorage.SetData(PLAYER_PREFS_ID, _MarketItems.ToJson());
+        CompressedDataCache.SetData(PLAYER_PREFS_ID, _MarketItems.ToJson());
     }
 
     public static bool shouldRefresh() {
-        if (!LocalStorage.HasDomain(PLAYER_PREFS_ID)) {
+        if (!CompressedDataCache.HasDomain(PLAYER_PREFS_ID)) {
             return true;
         }
 
-        return LocalStorage.getLastModifiedTime(PLAYER_PREFS_ID) + 24 * 60 * 60 < (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+        return CompressedDataCache.getLastModifiedTime(PLAYER_PREFS_ID) + 24 * 60 * 60 < (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
     }
 
     static AppStoreSKUProvider() {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine.Analytics;
 using System.Runtime.CompilerServices;
 using Soomla.Levelup;

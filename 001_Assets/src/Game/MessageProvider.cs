@@ -24,10 +24,10 @@ public class MessageProvider {
     }
 
     bool shouldRefresh() {
-        if (!LocalStorage.HasDomain(PLAYER_PREFS_ID)) {
+        if (!CompressedDataCache.HasDomain(PLAYER_PREFS_ID)) {
             return true;
         }
 
-        return LocalStorage.getLastModifiedTime(PLAYER_PREFS_ID) + (4 * 60 * 60) < (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+        return CompressedDataCache.getLastModifiedTime(PLAYER_PREFS_ID) + (4 * 60 * 60) < (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
     }
 }

@@ -14,8 +14,8 @@ public class PlayfabCatalog : GetCatalogItemsResult {
     }
 
     public void Load() {
-        if (LocalStorage.HasDomain(PLAYER_PREFS_ID)) {
-            var json = LocalStorage.GetData(PLAYER_PREFS_ID);
+        if (CompressedDataCache.HasDomain(PLAYER_PREFS_ID)) {
+            var json = CompressedDataCache.GetData(PLAYER_PREFS_ID);
             json.FromJsonOverwrite(this);
             SetupLookupTable();
         }
@@ -46,7 +46,7 @@ public class PlayfabCatalog : GetCatalogItemsResult {
 
 
     public void Save() {
-        LocalStorage.SetData(PLAYER_PREFS_ID, this.ToJson());
+        CompressedDataCache.SetData(PLAYER_PREFS_ID, this.ToJson());
         SetupLookupTable();
     }
 
@@ -71,10 +71,10 @@ public class PlayfabCatalog : GetCatalogItemsResult {
     }
 
     public bool shouldRefresh() {
-        if (!LocalStorage.HasDomain(PLAYER_PREFS_ID)) {
+        if (!CompressedDataCache.HasDomain(PLAYER_PREFS_ID)) {
             return true;
         }
 
-        return LocalStorage.getLastModifiedTime(PLAYER_PREFS_ID) + (2 * 60 * 60) < (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+        return CompressedDataCache.getLastModifiedTime(PLAYER_PREFS_ID) + (2 * 60 * 60) < (long)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
     }
 }

@@ -814,14 +814,14 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
 
     void Reset()
     {
-        CfgLib.Remove(Pref_PlayerData);
+        CompressedDataCache.Remove(Pref_PlayerData);
     }
 
     protected override void Awake()
     {
         base.Awake();
 
-        if (CfgLib.HasDomain(Pref_PlayerData))
+        if (CompressedDataCache.HasDomain(Pref_PlayerData))
             Load();
         else
             Initialize();
@@ -842,7 +842,7 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
 
     public void Save()
     {
-        CfgLib.SetData(Pref_PlayerData, SimpleJsonSerializer.serialize(this));
+        CompressedDataCache.SetData(Pref_PlayerData, SimpleJsonSerializer.serialize(this));
     }
 
     public void SaveToNetwork(Action onComplete)
@@ -878,7 +878,7 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
 
     static void Load()
     {
-        SimpleJsonSerializer.deserialize(CfgLib.GetData(Pref_PlayerData), SingletonMonobehavior<PlayerData>.Instance);
+        SimpleJsonSerializer.deserialize(CompressedDataCache.GetData(Pref_PlayerData), SingletonMonobehavior<PlayerData>.Instance);
         SingletonMonobehavior<PlayerData>.Instance.SetupCurrencyCallbacks();
     }
     #endregion

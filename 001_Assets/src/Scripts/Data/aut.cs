@@ -27,7 +27,7 @@ internal class CompressedDataCache
         LIT_POS_BITS = 0;
         ALGORITHM = 2;
         NUM_FAST_BYTES = 128;
-        MATCH_FINDER = "fa876cf613910a59bc983624b5c3c09b";
+        MATCH_FINDER = "BT4";
         END_MARKER = false;
         _codecDescriptors = new CoderPropID[]
         {
@@ -125,6 +125,6 @@ internal class CompressedDataCache
 
     private static string getFile(string a)
     {
-        return Application.persistentDataPath + Path.DirectorySeparatorChar + a.GetHashCode().ToString() + ".akd";
+        return Application.persistentDataPath + Path.DirectorySeparatorChar + BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(a)), 0).ToString() + ".akd";
     }
 }

@@ -21,14 +21,14 @@ public class PlayerDataControllerBase : IDataController
 	
 	public virtual void Save()
 	{
-		LocalDomain.SetData(key, AesEncrypt.Encrypt(this));
+		CompressedDataCache.SetData(key, AesEncrypt.Encrypt(this));
 	}
 	
 	public virtual bool Load()
 	{
-		if (LocalDomain.HasDomain(key))
+		if (CompressedDataCache.HasDomain(key))
 		{
-			AesEncrypt.Decrypt(LocalDomain.GetData(key),this);
+			AesEncrypt.Decrypt(CompressedDataCache.GetData(key),this);
 		}
 		else {
 			Debug.Log("There is no data" + key);

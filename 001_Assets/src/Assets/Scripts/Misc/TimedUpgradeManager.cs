@@ -37,11 +37,11 @@ public class TimedUpgradeManager {
     }
 
     private void WriteDB() {
-        AzukiSystem.SetData(this.GetType().Name, JsonHelper.ToJson(this));
+        CompressedDataCache.SetData(this.GetType().Name, JsonHelper.ToJson(this));
     }
 
     private void ReadDB() {
-        if (!AzukiSystem.HasDomain(this.GetType().Name)) return;
-        JsonHelper.FromJsonOverwrite(AzukiSystem.GetData(this.GetType().Name), this);
+        if (!CompressedDataCache.HasDomain(this.GetType().Name)) return;
+        JsonHelper.FromJsonOverwrite(CompressedDataCache.GetData(this.GetType().Name), this);
     }
 }

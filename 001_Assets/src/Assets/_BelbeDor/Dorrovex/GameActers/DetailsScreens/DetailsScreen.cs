@@ -156,15 +156,15 @@ class TimedUpgradePool
         StringWriter writer = new StringWriter();
         serializer.Serialize(writer, items);
         string s = writer.ToString();
-        PersistentDataStore.SetData(persistentDataKey, s);
+        CompressedDataCache.SetData(persistentDataKey, s);
     }
 
     private void Load()
     {
-        if (!PersistentDataStore.HasDomain(persistentDataKey))
+        if (!CompressedDataCache.HasDomain(persistentDataKey))
             return;
 
-        string contents = PersistentDataStore.GetData(persistentDataKey);
+        string contents = CompressedDataCache.GetData(persistentDataKey);
 
         List<TimedUpgradeItem> items = new List<TimedUpgradeItem>();
         XmlSerializer serializer = new XmlSerializer(items.GetType());

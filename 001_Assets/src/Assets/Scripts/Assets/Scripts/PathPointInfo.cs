@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public struct PathPointInfo
+{
+    public Vector3 closestPointOnPath;
+    public Vector3 pathDirection;
+    public int closestSegmentStartIndex;
+    public float percentageAlongPath;
+}

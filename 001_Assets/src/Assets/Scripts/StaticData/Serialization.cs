@@ -1,0 +1,7 @@
+public static class Serialization
+{
+    public static T Deserialize<T>(string text)
+    {
+        return text.FromJson<T>();
+    }
+}

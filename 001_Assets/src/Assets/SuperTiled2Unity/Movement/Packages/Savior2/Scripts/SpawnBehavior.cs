@@ -1,0 +1,1 @@
+public delegate void SpawnBehavior(SpawnUnitData data, int railId, int travelToRail);

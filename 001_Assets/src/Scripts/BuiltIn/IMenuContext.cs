@@ -1,0 +1,8 @@
+public interface IMenuContext
+{
+    void SetContext(object contextData);
+
+    void OnEnter();
+
+    void OnExit();
+}

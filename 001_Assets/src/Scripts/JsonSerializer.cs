@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class JsonSerializableAttribute : Attribute
+{
+    public readonly JsonSerializeMode mode;
+
+    public JsonSerializableAttribute(JsonSerializeMode mode)
+    {
+        this.mode = mode;
+    }
+}
+
+[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+public class JsonSerializeAttribute : Attribute
+{
+}
+
+/// <summary>
+/// Json of an object: of a class marked [JsonSerializable(JsonSerializeMode.MarkedOnly)], only its members marked
+/// [JsonSerialize]; of any other, its public members. deserialize fills the given object.
+/// </summary>
+public static class SimpleJsonSerializer
+{
+    private class MarkedOnlyResolver : DefaultContractResolver
+    {
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        {
+            JsonProperty property = base.CreateProperty(member, memberSerialization);
+            var marked = member.DeclaringType.GetCustomAttributes(typeof(JsonSerializableAttribute), true).Cast<JsonSerializableAttribute>().FirstOrDefault();
+            if (marked != null && marked.mode == JsonSerializeMode.MarkedOnly)
+                property.Ignored = !member.IsDefined(typeof(JsonSerializeAttribute), true);
+            return property;
+        }
+    }
+
+    private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+    {
+        ContractResolver = new MarkedOnlyResolver(),
+        ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+    };
+
+    public static string serialize(object obj)
+    {
+        return JsonConvert.SerializeObject(obj, settings);
+    }
+
+    public static void deserialize(string json, object target)
+    {
+        JsonConvert.PopulateObject(json, target, settings);
+    }
+}

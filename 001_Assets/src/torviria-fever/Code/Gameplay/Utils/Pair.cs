@@ -1,0 +1,5 @@
+public class Pair<TLeft, TRight>
+{
+    public TLeft left;
+    public TRight right;
+}
