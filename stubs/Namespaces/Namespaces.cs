@@ -19,3 +19,45 @@ namespace UnityEngine.Events
 	{
 	}
 }
+
+namespace UnityEngine.UI
+{
+	internal static class Imported
+	{
+	}
+}
+
+namespace UnityEngine.Networking
+{
+	internal static class Imported
+	{
+	}
+}
+
+namespace UnityEngine.Analytics
+{
+	internal static class Imported
+	{
+	}
+}
+
+namespace UnityEngineInternal
+{
+	internal static class Imported
+	{
+	}
+}
+
+namespace Soomla.Levelup
+{
+	internal static class Imported
+	{
+	}
+}
+
+namespace Soomla.Profile
+{
+	internal static class Imported
+	{
+	}
+}
