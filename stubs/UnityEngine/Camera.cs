@@ -60,14 +60,14 @@ namespace UnityEngine
 			}
 		}
 
-		// Unity's camera looks down its local +z; view space looks down -z.
+		// Unity's camera looks down its local +z, unscaled; view space looks down -z.
 		Matrix4x4 View
 		{
 			get
 			{
 				Matrix4x4 flip = Matrix4x4.identity;
 				flip.m22 = -1f;
-				return flip * transform.worldToLocalMatrix;
+				return flip * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
 			}
 		}
 
