@@ -60,6 +60,8 @@ namespace UnityEngine
 
 		public AnimationClip clip { get; private set; }
 
+		public static implicit operator bool(AnimationState state) { return state != null; }
+
 		public string name { get { return clip.name; } }
 
 		public float length { get { return clip.length; } }
@@ -164,6 +166,8 @@ namespace UnityEngine
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
 		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f, QueueMode.CompleteOthers); }
+
+		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers); }
 
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
 		{

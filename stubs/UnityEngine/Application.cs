@@ -4,6 +4,11 @@ using System.IO;
 
 namespace UnityEngine
 {
+	public enum SystemLanguage
+	{
+		English = 10
+	}
+
 	public static class Application
 	{
 		internal static bool quitRequested;

@@ -33,7 +33,7 @@ namespace UnityEngine
 
 		public int pixelHeight { get { return Screen.height; } }
 
-		Matrix4x4 Projection
+		internal Matrix4x4 Projection
 		{
 			get
 			{
@@ -61,7 +61,7 @@ namespace UnityEngine
 		}
 
 		// Unity's camera looks down its local +z, unscaled; view space looks down -z.
-		Matrix4x4 View
+		internal Matrix4x4 View
 		{
 			get
 			{
@@ -109,6 +109,26 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			return ViewportPointToRay(new Vector3(position.x / pixelWidth, position.y / pixelHeight, 0f));
+		}
+	}
+
+	public static class GeometryUtility
+	{
+		// The six planes of a camera's frustum, facing inwards: left, right, bottom, top, near, far.
+		public static Plane[] CalculateFrustumPlanes(Camera camera)
+		{
+			Matrix4x4 m = camera.Projection * camera.View;
+			var planes = new Plane[6];
+			for (int i = 0; i < 6; i++)
+			{
+				int row = i / 2;
+				float sign = i % 2 == 0 ? 1f : -1f;
+				var n = new Vector3(m[3, 0] + sign * m[row, 0], m[3, 1] + sign * m[row, 1], m[3, 2] + sign * m[row, 2]);
+				float d = m[3, 3] + sign * m[row, 3];
+				float len = n.magnitude;
+				planes[i] = new Plane(n / len, d / len);
+			}
+			return planes;
 		}
 	}
 

@@ -21,6 +21,8 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
 
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
 
 		public static void Break() { }

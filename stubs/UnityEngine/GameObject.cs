@@ -62,8 +62,9 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(required.m_Type0) == null)
-					AddComponent(required.m_Type0);
+				foreach (Type t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+					if (t != null && GetComponent(t) == null)
+						AddComponent(t);
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.gameObjectValue = this;
 			components.Add(c);

@@ -78,6 +78,19 @@ namespace UnityEngine
 
 		public static float value { get { return (float)generator.NextDouble(); } }
 
+		public static Vector3 insideUnitSphere
+		{
+			get
+			{
+				while (true)
+				{
+					var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+					if (v.sqrMagnitude <= 1f)
+						return v;
+				}
+			}
+		}
+
 		public static float Range(float min, float max) { return min + (max - min) * (float)generator.NextDouble(); }
 
 		public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }

@@ -35,6 +35,12 @@ namespace UnityEngine
 			}
 		}
 
+		public void Scale(Vector2 scale)
+		{
+			x *= scale.x;
+			y *= scale.y;
+		}
+
 		public static float Dot(Vector2 lhs, Vector2 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y; }
 
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }

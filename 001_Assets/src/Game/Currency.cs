@@ -176,4 +176,99 @@ public class Currency {
     internal void AddListener(Action newListener) {
         onAmountChanged += newListener;
     }
+
+    public string Add(uint amt, string description) {
+        return Increment(amt, description);
+    }
+
+    public string AddValue(uint amt, string description) {
+        return Increment(amt, description);
+    }
+
+    public string addSetSource(uint amt, string description) {
+        return Increment(amt, description);
+    }
+
+    public string ChangeAmount(uint amt, string description) {
+        return Increment(amt, description);
+    }
+
+    public string Remove(uint amt, string description) {
+        return Decrement(amt, description);
+    }
+
+    public string SpendCurrency(uint amt, string description) {
+        return Decrement(amt, description);
+    }
+
+    public void Set(uint amt, string description) {
+        SetAmount(amt, description);
+    }
+
+    public bool Has(uint amt) {
+        return HaveEnough(amt);
+    }
+
+    public bool HasEnough(uint amt) {
+        return HaveEnough(amt);
+    }
+
+    public bool HasAtLeast(uint amt) {
+        return HaveEnough(amt);
+    }
+
+    public bool CanAfford(uint amt) {
+        return HaveEnough(amt);
+    }
+
+    // Spend and TrySubtract answer whether the wallet can pay; the purchase that follows (PlayerData.Purchase) takes the amount.
+    public bool Spend(uint amt) {
+        return HaveEnough(amt);
+    }
+
+    public bool TrySubtract(uint amt) {
+        return HaveEnough(amt);
+    }
+
+    public void onUpdate(Action listener) {
+        AddListener(listener);
+    }
+
+    // Pays for a savior with gems: taken now, and from the server at the next sync.
+    public static void SpendCoins(uint amt) {
+        SingletonMonobehavior<PlayerData>.Instance.SubtractPendingGems(amt, "savior");
+        TrackGemsSpent(amt);
+    }
+
+    public static void TrackGoldGranted(uint amt) {
+        TrackGoldEarned(amt);
+    }
+
+    public static void TrackGemsGranted(uint amt) {
+        TrackGemsEarned(amt);
+    }
+
+    public static void AddToGoldAmount(uint amt) {
+        TrackGoldEarned(amt);
+    }
+
+    public static void SavedTotalSaviorGoldCount(uint amt) {
+        TrackGoldEarned(amt);
+    }
+
+    public static void AddToStarCrystalAmount(uint amt) {
+        TrackGemsEarned(amt);
+    }
+
+    public static void TrackSpend(uint amt) {
+        TrackGemsSpent(amt);
+    }
+
+    public static void SpendGraviteLocal(uint amt) {
+        TrackGemsSpent(amt);
+    }
+
+    public static void UpdateAllSources(uint amt) {
+        TrackGoldSpent(amt);
+    }
 }

@@ -10,6 +10,7 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
 {
     public const string Pref_PlayerData = "PlayerData";
     public const string Pref_TitleScreenShown = "TitleScreenShown";
+    const int ProtocolVersion = 1;
     static bool s_isSyncing = false;
 
     [JsonSerialize]
@@ -202,6 +203,66 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
     internal bool IsSyncing()
     {
         return s_isSyncing;
+    }
+
+    public bool Busy()
+    {
+        return IsSyncing();
+    }
+
+    public bool IsSyncInProgress()
+    {
+        return IsSyncing();
+    }
+
+    public bool Available()
+    {
+        return IsSynced();
+    }
+
+    public bool IsLoaded()
+    {
+        return IsSynced();
+    }
+
+    public bool IsSyncedWithServer()
+    {
+        return IsSynced();
+    }
+
+    public void addTransaction(MarketPurchase p)
+    {
+        AddPendingPurchase(p);
+    }
+
+    public void AddMarketPurchase(MarketPurchase p)
+    {
+        AddPendingPurchase(p);
+    }
+
+    public void AddPendingMarketPurchase(MarketPurchase p)
+    {
+        AddPendingPurchase(p);
+    }
+
+    public void removeTransaction(MarketPurchase p)
+    {
+        RemovePendingMarketPurchase(p);
+    }
+
+    public void RemoveMarketPurchase(MarketPurchase p)
+    {
+        RemovePendingMarketPurchase(p);
+    }
+
+    public void ClearPendingMarketPurchase(MarketPurchase p)
+    {
+        RemovePendingMarketPurchase(p);
+    }
+
+    public bool ProtocolVersionMismatch()
+    {
+        return Version != ProtocolVersion;
     }
 
     void recalcGemBalance()
@@ -496,6 +557,21 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
         return true;
     }
 
+    public bool SyncWithServer()
+    {
+        return SyncWithServer(null, null);
+    }
+
+    public bool SyncPurchaseWithServer(Action complete, ErrorCallback errorCallback)
+    {
+        return SyncWithServer(complete, errorCallback);
+    }
+
+    public void syncInventory(Action complete, ErrorCallback errorCallback)
+    {
+        GetServerData(complete, errorCallback);
+    }
+
     public void TryServerSync()
     {
         if (CanRefreshData() && !IsSyncing())
@@ -550,9 +626,40 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
             });
     }
 
+    public void SpendGems(uint amount, string reason)
+    {
+        SubtractPendingGems(amount, reason);
+    }
+
+    public void SpendGravite(uint amount, string reason)
+    {
+        SubtractPendingGems(amount, reason);
+    }
+
+    public void AddToStarCrystal(uint amount, string reason)
+    {
+        AddPendingGems(amount, reason);
+    }
+
     #endregion
 
     #region Store Handlers
+
+    public bool Purchase(string itemId, string currencyType)
+    {
+        return ProcessPurchase(itemId, currencyType);
+    }
+
+    public bool PurchaseItem(string itemId, string currencyType)
+    {
+        return ProcessPurchase(itemId, currencyType);
+    }
+
+    public void RecordPurchase(string itemId, string currencyType)
+    {
+        if (GoogleAnalyticsV3.instance != null)
+            GoogleAnalyticsV3.instance.LogEvent("Transactions", itemId, currencyType, 0);
+    }
 
     internal bool ProcessPurchase(string itemId, string currencyType)
     {
@@ -856,6 +963,20 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
         },
         (result) => { onComplete(); },
         null
+        );
+    }
+
+    public void SaveToServer(Action onComplete, ErrorCallback onError)
+    {
+        PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
+        {
+            Data = new Dictionary<string, string>()
+            {
+                {Pref_PlayerData, SimpleJsonSerializer.serialize(this)}
+            }
+        },
+        (result) => { onComplete(); },
+        onError
         );
     }
 

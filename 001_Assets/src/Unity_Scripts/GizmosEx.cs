@@ -55,6 +55,20 @@ public class GizmosEx
         }
     }
 
+    public static void DrawFlatWireArrowArc(Vector3 center, Vector3 from, Vector3 to)
+    {
+        Vector3 previous = from;
+        for (int i = 1; i <= detail; i += 1)
+        {
+            Vector3 next = center + Vector3.Slerp(from - center, to - center, (float)i / detail);
+            if (i < detail)
+                Gizmos.DrawLine(previous, next);
+            else
+                DrawArrow(previous, next);
+            previous = next;
+        }
+    }
+
     public static void DrawBezierArrowCurve(Vector3 s, Vector3 st, Vector3 et, Vector3 e)
     {
         float deltaPercentage = 1f / detail;

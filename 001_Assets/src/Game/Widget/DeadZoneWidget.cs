@@ -11,10 +11,10 @@ public class DeadZoneWidget : MonoBehaviour {
     }
 
     public void OnDragStart() {
-        SingletonMonobehavior<InputManager>.Instance.takeDraggingFocus();
+        SingletonMonobehavior<InputManager>.Instance.takeDraggingFocus(null);
     }
 
     public void OnDragEnd() {
-        SingletonMonobehavior<InputManager>.Instance.releaseDraggingFocus();
+        SingletonMonobehavior<InputManager>.Instance.releaseDraggingFocus(null);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Triggers;
-using ZenveRix;
 
 public class UnitButton : DragDeployButton
 {

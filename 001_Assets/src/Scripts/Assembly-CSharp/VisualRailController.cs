@@ -36,6 +36,10 @@ public class VisualRailController : MonoBehaviour {
         SetColor(highlightMaterial);
     }
 
+    public void HighLightRail() {
+        SetColor(highlightMaterial);
+    }
+
     public void UnselectRail() {
         UpdateColor();
     }

@@ -12,6 +12,16 @@ public class AchievementManager : SingletonMonobehavior<AchievementManager>
 
 	internal string chapterTwoAchievement = "CgkIl8_Boo4QEAIQCg";
 
+	internal string MMA_Slayer = "MMA_Slayer";
+
+	internal string MMA_Samson = "MMA_Samson";
+
+	internal string MMA_Tourist = "MMA_Tourist";
+
+	internal string MMA_OneandDone = "MMA_OneandDone";
+
+	internal string firstMultiplayerGame = "firstMultiplayerGame";
+
 	protected override void Awake()
 	{
 		base.Awake();

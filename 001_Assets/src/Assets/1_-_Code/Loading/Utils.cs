@@ -218,7 +218,7 @@ public static class Utils
     /// <summary>
     /// Gets the collision mask of the enemies that correspond with the given player id.
     /// </summary>
-    public static int GetPlayerEnemyMask(int playerId, bool includeUnits, bool includeCastles, bool includeTowers)
+    public static int GetPlayerEnemyMask(int playerId, bool includeUnits = true, bool includeCastles = false, bool includeTowers = false)
     {
         TeamData td = SingletonMonobehavior<BattleManager>.Instance.GetPlayerEnemyTeamData(playerId);
         int mask = 0;

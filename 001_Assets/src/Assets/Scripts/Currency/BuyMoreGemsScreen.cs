@@ -1,8 +1,6 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
 using System;
-using Battle;
-using Loot;
 
 public class BuyMoreGemsScreen : UIScreen
 {
@@ -36,7 +34,7 @@ public class BuyMoreGemsScreen : UIScreen
 
 	    if (SingletonMonobehavior<BattleManager>.Exists)
 	    {
-		    SingletonMonobehavior<BattleManager>.Instance.TogglePauseState(true);
+		    SingletonMonobehavior<BattleManager>.Instance.SetPaused(true);
 		}
 	    if (GoogleAnalyticsV3.instance != null)
 	    {
@@ -56,7 +54,7 @@ public class BuyMoreGemsScreen : UIScreen
 	{
 	    if (SingletonMonobehavior<BattleManager>.Exists)
 	    {
-		    SingletonMonobehavior<BattleManager>.Instance.TogglePauseState(false);
+		    SingletonMonobehavior<BattleManager>.Instance.SetPaused(false);
 	    }
 	}
 

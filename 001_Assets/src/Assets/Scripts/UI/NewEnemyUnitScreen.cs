@@ -21,7 +21,7 @@ internal class NewEnemyUnitScreen : UIScreen
 	{
 		if (SingletonMonobehavior<BattleManager>.Exists)
 		{
-			SingletonMonobehavior<BattleManager>.Instance.PauseClockPhysics(true);
+			SingletonMonobehavior<BattleManager>.Instance.SetPaused(true);
 		}
 		if (SingletonMonobehavior<CommandController>.Exists)
 		{
@@ -78,7 +78,7 @@ internal class NewEnemyUnitScreen : UIScreen
 	{
 		if (SingletonMonobehavior<BattleManager>.Exists)
 		{
-			SingletonMonobehavior<BattleManager>.Instance.PauseClockPhysics(false);
+			SingletonMonobehavior<BattleManager>.Instance.SetPaused(false);
 		}
 	}
 	public void OnOkButtonPressed()
@@ -86,7 +86,7 @@ internal class NewEnemyUnitScreen : UIScreen
 		SingletonMonobehavior<StateMachineManager>.Instance.Pop(false, null);
 		if (SingletonMonobehavior<BattleManager>.Exists)
 		{
-			SingletonMonobehavior<BattleManager>.Instance.PauseClockPhysics(false);
+			SingletonMonobehavior<BattleManager>.Instance.SetPaused(false);
 		}
 	}
 

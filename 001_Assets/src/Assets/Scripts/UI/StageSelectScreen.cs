@@ -71,7 +71,7 @@ public class StageSelectScreen : SelectCardScreen<StageCard, StageCardData>
       if (card.CardData.newlyUnlocked)
       {
         onCardSelected(card.CardData);
-        card.SetLock(true); 
+        card.SetLock(true, false); 
       }
     }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using Decimation.Game;
 
 public class Pause : UIScreen
 {
@@ -33,7 +32,7 @@ public class Pause : UIScreen
 	{		
 		
 		if (BattleManager.Exists)
-			BattleManager.Instance.SetBattlePaused(true);
+			BattleManager.Instance.SetPaused(true);
 
 		if (soundSliders != null) {
 			soundSliders.InitializeSliders();
@@ -72,7 +71,7 @@ public class Pause : UIScreen
 		MasterAudio.UnpauseBus ("Charge Bar");
 
 		if (BattleManager.Exists)
-			BattleManager.Instance.SetBattlePaused(false);
+			BattleManager.Instance.SetPaused(false);
 	}
 
 	public override object OnExit()

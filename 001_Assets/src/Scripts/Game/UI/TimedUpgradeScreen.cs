@@ -1,6 +1,4 @@
 using UnityEngine;
-using Decimation.Game.Units;
-using Decimation.Game;
 
 public class TimedUpgradeScreen : UIScreen {
 

@@ -20,7 +20,7 @@ abstract public class BulletBase : MonoBehaviour {
 	protected Transform trans;
 	protected EntityBase owner = null;
 	protected TeamData teamData = null;
-	protected DamageType damageType = DamageType.melee;
+	protected DamageType damageType = DamageType.Melee;
 	protected string damageSound = null;
 	protected BulletBaseLocalData baseLocalData = new BulletBaseLocalData();
 
@@ -45,7 +45,7 @@ abstract public class BulletBase : MonoBehaviour {
 		this.targetPosition = target.impactSpawnPosition.position;
 		this.owner = ownerEntity;
 		this.teamData = owner.teamData;
-		this.damageType = owner == null ? DamageType.ranged : owner.damageType;
+		this.damageType = owner == null ? DamageType.Ranged : owner.damageType;
 
 		if (spawnOnFire != null)
 			ObjectPool.Spawn(spawnOnFire, trans.position, Quaternion.identity);

@@ -7,6 +7,10 @@ public class RailManager : InitializationSingleton< RailManager >
 
     public const int MaxCircleCollisionsInRailSegment = 20;
 
+    public static int attackerId = 0;
+
+    public static int defenderId = 1;
+
     #region Public_Variables
 
     public EntityRailSystem[] entityRailSystems;
@@ -1157,7 +1161,7 @@ public class RailManager : InitializationSingleton< RailManager >
 
     #endregion
 
-    internal void UnsubscribeFromInput()
+    internal void ClearAllCallbacks()
     {
         if ( InputManager.Exists )
         {

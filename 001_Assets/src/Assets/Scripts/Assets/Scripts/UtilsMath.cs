@@ -126,7 +126,7 @@ public static class UtilsMath
     /// <summary>
     /// Determines whether the given circles collide in 3D space being projected onto a 2d plane. Returns bool if collided.
     /// </summary>
-    public static bool CircleToCircle(Vector2 pos1, float radius1, Vector2 pos2, float radius2)
+    public static bool CircleToCircle(this Vector2 pos1, float radius1, Vector2 pos2, float radius2)
     {
         return Vector2.Distance(pos1, pos2) < radius1 + radius2;
     }
@@ -294,7 +294,7 @@ public static class UtilsMath
         return new Vector3(vec.x, 0, vec.y);
     }
 
-    public static Vector2 ToVec2Xz(Vector3 vec)
+    public static Vector2 ToVec2Xz(this Vector3 vec)
     {
         return new Vector2(vec.x, vec.z);
     }

@@ -34,7 +34,7 @@ class NewSavior : UIScreen
 		description.text = Localization.Get(data.saviorType.ToString()+"_Description");
 		iconSprite.spriteName= data.saviorSpriteName;
 
-		if( data.costType != SpellCardData.CostType.Gold ) 
+		if( data.costType != SlotType.Free ) 
 		{
 			iconBack.spriteName = "UI_IconBack_Purple_01";
 		}

@@ -37,7 +37,7 @@ internal class MiniMapClickerIcon : MonoBehaviour {
 	}
 
 	public void UpdateResourceClickers(int Id){
-		ResourceClicker rClicker = SingletonMonobehavior<ResourceClickerManager>.Instance.GetClickerAtId(Id);
+		ResourceClicker rClicker = SingletonMonobehavior<ResourceClickerManager>.Instance.GetClickerWithIdForTesting(Id);
 		if(rClicker ==  null){
 			return;
 		}

@@ -201,7 +201,7 @@ public class MiniMap : MonoBehaviour
         {
             if (mapClickerTemps[i].clickerId == clickerCommand.clickerId)
             {
-                mapClickerTemps[i].FinishResourceClickers();
+                mapClickerTemps[i].HideIcon();
             }
         }
     }

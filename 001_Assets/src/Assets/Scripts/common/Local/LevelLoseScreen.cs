@@ -51,7 +51,7 @@ public class LevelLoseScreen : UIScreen {
 		{
 	        switch(SingletonMonobehavior<BattleManager>.Instance.loseReason)
 	        {
-	            case BattleLoseReason.runOutOfTime: return Localization.Get(lostByTimeMessage);
+	            case BattleLoseReason.outOfTime: return Localization.Get(lostByTimeMessage);
 	            case BattleLoseReason.castleDestroyed: return Localization.Get(lostByDestructionMessage);
 	            default: return Localization.Get(lostByDestructionMessage);
 	        }

@@ -40,7 +40,7 @@ public class SaviorPlayerCastleDrag : SaviorDrag
             }
             else
             {
-                PathInfo info = SingletonMonobehavior<RailManager>.Instance.GetPathFromId(pathSpawn);
+                EntityPath info = SingletonMonobehavior<RailManager>.Instance.GetPathFromId(pathSpawn);
                 EntityRail spawnRail = info.pathRails[0];
               
                 //Get rail info and send if off.

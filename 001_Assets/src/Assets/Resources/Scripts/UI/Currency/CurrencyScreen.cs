@@ -1,7 +1,6 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
 using System;
-using Loot;
 
 public class CurrencyScreen : UIScreen
 {

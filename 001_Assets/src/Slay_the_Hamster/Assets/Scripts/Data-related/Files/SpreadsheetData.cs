@@ -142,7 +142,7 @@ public class ParsedSpreadsheetData<TRow,TCol,TData>
 	{
 		string[] lines = text.Split(UtilsParse.newLineSeperator, StringSplitOptions.RemoveEmptyEntries);
 		string[] columnHeaders = Utils.SplitIgnore(lines[readParams.columnHeadersRow], ',', readParams.ignoreStart, readParams.ignoreEnd, true);
-		resultSheet.colEntries = UtilsParse.TryParseArray(readParams.dataStartColumn, columnHeaders, parseParams.colTryParse, string.Empty);
+		resultSheet.colEntries = (TCol[])UtilsParse.TryParseArray(readParams.dataStartColumn, columnHeaders, parseParams.colTryParse, string.Empty);
 		int rows = lines.Length - readParams.dataStartRow;
 		int columns = columnHeaders.Length - readParams.dataStartColumn;
 		resultSheet.rowEntries = new TRow[rows];

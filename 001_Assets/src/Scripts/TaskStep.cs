@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// One step of a chain of asynchronous tasks: its function starts the work and, when the work has answered,
+/// calls notifyTaskDone to go on with the next step or notifyQuit to stop the chain.
+/// </summary>
+public class TaskStep
+{
+    public readonly object obj;
+
+    private readonly Func<TaskStep, object> function;
+    private bool done;
+    private bool quit;
+
+    public TaskStep(object obj, Func<TaskStep, object> function)
+    {
+        this.obj = obj;
+        this.function = function;
+    }
+
+    public TaskStep(Func<TaskStep, object> function) : this(null, function)
+    {
+    }
+
+    public void notifyTaskDone()
+    {
+        done = true;
+    }
+
+    public void notifyQuit()
+    {
+        quit = true;
+    }
+
+    /// <summary>
+    /// Runs the steps one after the other on the given behaviour; calls done when all are done, or fail when one quits.
+    /// </summary>
+    public static void ExecuteList(MonoBehaviour runner, List<TaskStep> steps, Action done, Action fail)
+    {
+        runner.StartCoroutine(Execute(steps, done, fail));
+    }
+
+    private static IEnumerator Execute(List<TaskStep> steps, Action done, Action fail)
+    {
+        foreach (TaskStep step in steps)
+        {
+            step.function(step);
+            while (!step.done && !step.quit)
+                yield return null;
+            if (step.quit)
+            {
+                if (fail != null)
+                    fail();
+                yield break;
+            }
+        }
+        if (done != null)
+            done();
+    }
+}
