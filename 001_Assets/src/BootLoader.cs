@@ -243,9 +243,9 @@ public class BootLoader : InitializationBehavior
         else
         {
             this.setStatusText(Localization.Get("Authenticating"));
-            AccountProcessor processor = new AccountProcessor();
+            AndroidAccountLogin processor = new AndroidAccountLogin();
             processor.setOnCompleteListener(new Action(this.FuncPlayFb));
-            processor.setOnErrorDialog(new AccountProcessor.ShowErrorCallback(this.showError));
+            processor.setOnErrorDialog(new AndroidAccountLogin.ShowErrorCallback(this.showError));
             processor.ProcessAccounts();
         }
     }
@@ -295,7 +295,7 @@ public class BootLoader : InitializationBehavior
             {
                 this.loadingGears.SetActive(false);
                 this.setStatusText(Localization.Get("Updating Status"));
-                PlayFbWrapper.UpdatePlayFBPlayerData(AccountProcessor.GameStateDict(), new Action(this.continueFromDownloadStatus), this.continueFromDownloadStatusFail);
+                PlayFbWrapper.UpdatePlayFBPlayerData(AndroidAccountLogin.GameStateDict(), new Action(this.continueFromDownloadStatus), this.continueFromDownloadStatusFail);
             }
             else
             {
@@ -354,7 +354,7 @@ public class BootLoader : InitializationBehavior
         SoomlaStore.StopIabServiceInBg();
     }
 
-    void ErrorCreateAccount(ModelError error) 
+    void ErrorCreateAccount(PlayFabError error) 
     {
         if (GoogleAnalyticsV3.instance != null)
         {
@@ -363,7 +363,7 @@ public class BootLoader : InitializationBehavior
         showError(error.ErrorMessage, new System.Action(this.ActCreateAccount));
     }
 
-    void ErrorSyncCatalog(ModelError error)
+    void ErrorSyncCatalog(PlayFabError error)
     {
         if (firstTimeLoggingIn == false) {
             if (NetworkManager.ErrorHandler(error, new EventDelegate.Callback(this.FuncPlayFb), new EventDelegate.Callback(this.continueToDecision)))
@@ -378,7 +378,7 @@ public class BootLoader : InitializationBehavior
         showError(error.ErrorMessage, new System.Action(this.FuncPlayFb));
     }
 
-    void ErrorSyncPlayer(ModelError error)
+    void ErrorSyncPlayer(PlayFabError error)
     {
         if (!firstTimeLoggingIn)
         {
@@ -399,7 +399,7 @@ public class BootLoader : InitializationBehavior
         CreateAccountRequest request = new CreateAccountRequest();
         request.Origination = "device";
         request.Username = Utils.GetDeviceId();
-        request.Password = AccountProcessor.AesSymmetricEncrypt(Utils.GetDeviceId());
+        request.Password = AndroidAccountLogin.AesSymmetricEncrypt(Utils.GetDeviceId());
         APIRequestDivider.CreatePlayfabAccount(request, this.CreateAccountResult, this.ErrorCreateAccount, null);
     }
 
@@ -411,7 +411,7 @@ public class BootLoader : InitializationBehavior
         FuncPlayFb();
     }
 
-    void continueFromDownloadStatusFail(ModelError error)
+    void continueFromDownloadStatusFail(PlayFabError error)
     {
         if (GoogleAnalyticsV3.instance != null)
         {

@@ -138,11 +138,6 @@ public enum JsonSerializeMode
 	MarkedOnly
 }
 
-public enum TimedUpgradeState
-{
-	None
-}
-
 public enum Paths
 {
 	BATTLE

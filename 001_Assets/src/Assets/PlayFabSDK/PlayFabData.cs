@@ -57,6 +57,27 @@ namespace PlayFab
 			}
 		}
 
+		/// <summary>
+		/// After a login: keeps the new session and the player's PlayFab id.
+		/// </summary>
+		public static void LoadAll()
+		{
+			AuthKey = PlayFabClientAPI.AuthKey;
+			storePlayFabId();
+		}
+
+		public static void storePlayFabId()
+		{
+			PlayerPrefs.SetString("pfid", SingletonMonobehavior<PlayerData>.Instance.PlayFabId);
+			PlayerPrefs.Save();
+		}
+
+		public static void deletePlayFabId(string key)
+		{
+			PlayerPrefs.DeleteKey(key);
+			PlayerPrefs.Save();
+		}
+
 		public static void ForgetAllCredentials()
 		{
 			PlayFabClientAPI.AuthKey = null;

@@ -8,6 +8,9 @@ using Object = UnityEngine.Object;
 // persistent data manager contains logic for loading in holder objects (loading in unit data etc)
 public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager>
 {
+    public const string kCategoryEntityType = "Type";
+    public const string kCategorySaviorPremiumStatus = "Free/Premium";
+
     public PersistentLevelData[] persistentLevelDatas;
     public PersistantTextAssets textAssets;
 
@@ -1169,6 +1172,16 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
         };
 
         m_difficultyClampData.Add(entryStr, newDifficultyData);
+    }
+
+    /// <summary>
+    /// The clamp (min, max) a row gives in a difficulty column such as "bulletPowerEasyVal", if it has that column and a value in it.
+    /// </summary>
+    private static bool TryGetFieldDifficultyClamp(int row, string columnName, SpreadsheetData sheet, out Vector2 clamp)
+    {
+        clamp = Vector2.zero;
+        var column = Utils.FindIndexIgnoreCase(sheet.colEntries, columnName);
+        return column != -1 && UtilsParse.Vector2TryParse(sheet.dataEntries[row, column], out clamp);
     }
 
     protected static bool TryParseStringExtras(object obj, FieldInfo field, string strToParse, string errorId)

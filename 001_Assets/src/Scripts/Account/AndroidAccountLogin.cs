@@ -118,6 +118,21 @@ internal class AndroidAccountLogin
             null);
     }
 
+    /// <summary>
+    /// The game's state as it is kept in the player's PlayFab user data.
+    /// </summary>
+    internal static System.Collections.Generic.Dictionary<string, string> GameStateDict()
+    {
+        var state = new System.Collections.Generic.Dictionary<string, string>();
+        state[PlayerData.Pref_PlayerData] = SimpleJsonSerializer.serialize(SingletonMonobehavior<PlayerData>.Instance);
+        return state;
+    }
+
+    internal static string AesSymmetricEncrypt(string text)
+    {
+        return AesEncrypt.Encrypt(text);
+    }
+
     internal static string HashPassword(string accountName)
     {
         MD5 md5 = MD5.Create();

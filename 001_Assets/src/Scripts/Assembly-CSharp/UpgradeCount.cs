@@ -8,7 +8,7 @@ public class UpgradeCount : MonoBehaviour
 
     public void OnEnable()
     {
-        List<TimedUpgradeItem> items = TimedUpgradeManager.GetItems();
+        List<TimedUpgradeItem> items = TimedUpgradePool.GetItems();
         if (items.Count > 0)
         {
             widget.SetActive(true);

@@ -19,7 +19,7 @@ public class WorkshopCard : SelectCard<UnitCardData>
 		{	TimedUpgradeItem upgradeItem = DataProvider.Instance.UpgradeData.GetUpgradeItem(cardData.baseEntityType, newCardData.Level);
 
 			// Display any timed upgrades currently in process
-			if (upgradeItem != null && upgradeItem.UpgradeState != TimedUpgradeState.None)
+			if (upgradeItem != null && upgradeItem.UpgradeState != TimedUpgradeItem.State.None)
 			{	upgradeWidget.SetMode(TimedUpgradeWidget.Mode.DisplayOnly);
 				upgradeWidget.SetTimedItem(upgradeItem);
 			}
@@ -27,7 +27,7 @@ public class WorkshopCard : SelectCard<UnitCardData>
 			{	// Show the normal upgrade ready badge
 				upgradeItem = DataProvider.Instance.UpgradeData.GetUpgradeUnitAbility(cardData.baseEntityType);
 				if (upgradeItem != null)
-				{	if (upgradeItem.UpgradeState != TimedUpgradeState.None)
+				{	if (upgradeItem.UpgradeState != TimedUpgradeItem.State.None)
 					{	upgradeWidget.SetMode(TimedUpgradeWidget.Mode.DisplayOnly);
 						upgradeWidget.SetTimedItem(upgradeItem);
 					}

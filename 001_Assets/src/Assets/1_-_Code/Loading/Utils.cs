@@ -30,6 +30,11 @@ public static class Utils
         return SystemInfo.deviceUniqueIdentifier;
     }
 
+    public static string GetAppStoreType()
+    {
+        return "GooglePlay";
+    }
+
     public static int GetCodeVersion()
     {
         AndroidJavaClass unityACJ = new AndroidJavaClass("com.unity3d.player.UnityPlayer");

@@ -27,7 +27,7 @@ public class LimitedTimeOfferScreen : UIScreen
 	private uint offerGravite;
 	private uint offerGold;
 	private PurchaseResult purchaseResult;
-	private SoomlaStorePaymentHandler paymentHandler = new SoomlaStorePaymentHandler();
+	private LimitedTimeOffersController paymentHandler = new LimitedTimeOffersController();
 
 	public LimitedTimeOfferScreen()
 	{

@@ -17,7 +17,7 @@ public class UpgradeScreen : UIScreen
 			GoogleAnalyticsV3.instance.LogScreen("Upgrades");
 		}
 		NGUITools.DestroyChildren(TableList.transform);
-		_upgradesList = TimedUpgrades.GetItems();
+		_upgradesList = TimedUpgradePool.GetItems();
 		CreateWidgets();
 		this.InvokeAsCoroutine(TableList.Reposition, 0.016f);
 	}

@@ -207,6 +207,36 @@ public class LevelProgress : PlayerDataControllerBase
         this.Save();
     }
 
+    public void AddStagePlayerStars(int stars, int level, int stage)
+    {
+        this.StageCompletedToNewHighScore(stars, level, stage);
+    }
+
+    public void CheckAndSetStageCompleteTime(float time, int level, int stage)
+    {
+        this.StageCompletedToNewBestTime(time, level, stage);
+    }
+
+    public int GetStarCountForStage(int levelId, int stageId)
+    {
+        return this.GetHighestStarCountById(levelId, stageId);
+    }
+
+    public float GetStageClearTime(int levelId, int stageId)
+    {
+        return this.GetStageBestTimeById(levelId, stageId);
+    }
+
+    public int GetLevelIndex(int levelId)
+    {
+        LevelProgressionInformation level = this.GetLevelById(levelId);
+        if (level != null)
+        {
+            return level.levelOrder;
+        }
+        return -1;
+    }
+
     internal float GetStageBestTime(int levelNumberByOrder, int stageNumberByOrder)
     {
         StageProgressionInformation stageByOrder = this.GetStageByOrder(this.GetLevelByOrder(levelNumberByOrder), stageNumberByOrder);

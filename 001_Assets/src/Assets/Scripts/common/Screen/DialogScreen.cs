@@ -41,10 +41,11 @@ public class DialogScreen : UIScreen
             Overlay = overlay;
         }
 
-        public void setPositiveButton(string message, EventDelegate.Callback callback = null)
+        public Context setPositiveButton(string message, EventDelegate.Callback callback = null)
         {
             PositiveButtonMessage = message;
             PositiveButtonCallback = callback;
+            return this;
         }
 
         public void setNegativeButton(string message, EventDelegate.Callback callback = null)

@@ -201,7 +201,7 @@ public class TimedUpgradeWidget : MonoBehaviour
 		                                                });
 		
 		item.UpgradeState = TimedUpgradeItem.State.Upgrading;
-		UpgradeTimer.AddItem(item);
+		TimedUpgradePool.AddItem(item);
 		SetTimedItem(item);
         MasterAudio.PlaySoundAndForget("UpgradeBuy");
         
@@ -290,7 +290,7 @@ public class TimedUpgradeWidget : MonoBehaviour
 
 				//Define the args for OnUpgradeComplete
 				var result = item.OnUpgrade();
-				UpgradeTimer.Remove(item);
+				TimedUpgradePool.Remove(item);
 				
 				//Call Upgrade Complete Action (if set)
 				if(OnUpgradeComplete != null) OnUpgradeComplete(item, result);

@@ -188,7 +188,7 @@ public class UpgradeDataProvider : TextStaticDataLoader<UpgradeInformationContai
 				int nextLevel = CurrentLevel+1;
 				string itemName = Localization.Get(baseEntityType.ToString()) + " " + Localization.Get("Unit") + " " + nextLevel.ToString();
 				var upgradeItem = new TimedUpgradeUnit(container.levelCosts[CurrentLevel-1], itemName, container.levelDurations[CurrentLevel-1], baseEntityType, nextLevel);
-				var item = inventoryDatabase.GetItemById(upgradeItem.GetUniqueId()) as TimedUpgradeUnit;
+				var item = TimedUpgradePool.GetItemById(upgradeItem.GetUniqueId()) as TimedUpgradeUnit;
 				if (item != null)
 				{
 					return item;
@@ -220,7 +220,7 @@ public class UpgradeDataProvider : TextStaticDataLoader<UpgradeInformationContai
 		var nextLevel = currentAbilityLevel + 1;
 		string name = Localization.Get(baseEntityType.ToString()) + " " + Localization.Get("Ability") + " " + nextLevel.ToString ();
 		var upgradeItem = new TimedUpgradeUnitAbility (possibleLevelInfo.cost, name, possibleLevelInfo.timeToCompleteUpgrade, baseEntityType, nextLevel);
-		var item = inventoryDatabase.GetItemById (upgradeItem.GetUniqueId ()) as TimedUpgradeUnitAbility;
+		var item = TimedUpgradePool.GetItemById (upgradeItem.GetUniqueId ()) as TimedUpgradeUnitAbility;
 		if (item != null) {
 			return item;
 		} else

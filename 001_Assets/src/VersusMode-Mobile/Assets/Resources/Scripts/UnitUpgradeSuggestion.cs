@@ -14,7 +14,7 @@ public class UnitUpgradeSuggestion : MonoBehaviour
 		{	int damage = PlayerDataManager.Instance.UpgradeProgress.GetCurrentNumericalUnitLevel(entityType);
 			
 			TimedUpgradeItem upgradeItem = DataProvider.Instance.UpgradeData.GetUpgradeItem(entityType, damage);
-			upgradeItem = CyrevioCatalog.GetItemById(upgradeItem.GetUniqueId());
+			upgradeItem = TimedUpgradePool.GetItemById(upgradeItem.GetUniqueId());
 			
 			//Keep the lowest level unit that is below the max level and has no catalog item
 			if (damage < mostDamagedLevel && damage < MaxUpgradeLevel && upgradeItem == null)

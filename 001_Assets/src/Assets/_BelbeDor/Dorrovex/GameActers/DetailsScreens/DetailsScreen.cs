@@ -32,6 +32,8 @@ public abstract class TimedUpgradeItem
         Uninitiated,
         Upgrading,
         Complete,
+        None,
+        Waiting = Uninitiated,
     }
 
     public string GetDescription()
@@ -273,7 +275,7 @@ public class TimedUpgradeUnitAbility : TimedUpgradeItem
 
     public override object OnUpgrade()
     {
-        UpgradeProgressionInformation unlockData = PlayerDataManager.Instance.UpgradeProgress.UnlockNextAbilityLevel(unitType);
+        PlayerDataManager.Instance.UpgradeProgress.UnlockNextAbilityLevel(unitType);
         Result result = new Result();
         result.level = abilityLevel - 1;
         return result;

@@ -1,3 +1,4 @@
+using PlayFab.ClientModels;
 using UnityEngine;
 
 public class BuySaviorScreen : UIScreen
