@@ -1,4 +1,5 @@
 using System.Linq;
+using PlayFab.ClientModels;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -14,8 +15,8 @@ class DailyBonusScreen: UIScreen
 	public override void OnCreate(object contextData)
 	{	base.OnCreate(contextData);
 
-		this.day = DailyRewards.currentRewardDay;
-		this.daysLoggedInAtTop = DailyRewards.daysLoggedIn;
+		this.day = ConsecutiveDayData.currentRewardDay;
+		this.daysLoggedInAtTop = ConsecutiveDayData.daysLoggedIn;
 		if (dayGrid != null)
 		{
 			this.rewardDayObjectsList = dayGrid.GetChildList();
@@ -39,7 +40,7 @@ class DailyBonusScreen: UIScreen
 
 	string dailyBonusItem = "dailyBonus";
 	void SelectBundleReward()
-	{	Item item;
+	{	CatalogItem item;
 		bool foundItem = DataProvider.Instance.playfabCatalog.itemLookup.TryGetValue(dailyBonusItem, out item);
 		if (! foundItem)
 		{	return;
@@ -49,7 +50,7 @@ class DailyBonusScreen: UIScreen
 		if (item.Bundle != null && item.Bundle.BundledItems != null)
 		{	int randomIndex = Random.Range(0, item.Bundle.BundledItems.Count);
 			string bundledItemKey = item.Bundle.BundledItems[randomIndex];
-			Item bundledItem;
+			CatalogItem bundledItem;
 			bool foundBundleItem = DataProvider.Instance.playfabCatalog.itemLookup.TryGetValue(bundledItemKey, out bundledItem);
 			if (foundBundleItem)
 			{	int value = GetRewardValue(bundledItem);
@@ -74,13 +75,13 @@ class DailyBonusScreen: UIScreen
 						currentRewardTarget.numberGiven = value;
 					}
 					
-					DailyRewards.GrantAward(rewardCurrency, value);
+					ConsecutiveDayData.GrantAward(rewardCurrency, value);
 				}
 			}
 		}
 	}
 	
-	int GetRewardValue(Item bundledItem)
+	int GetRewardValue(CatalogItem bundledItem)
 	{
 		if (bundledItem == null)
 		{	return -1;

@@ -42,7 +42,7 @@ public class LevelButton:MonoBehaviour
 	public void LevelSelected()
 	{	if (isLevelUnlocked && isSet && StateMachineManager.Instance.IsAtTop())
 		{	//Set current level so team full screen knows
-			PlayerDataManager.Instance.LevelProgress.SetCurrentLevel(levelNumber, levelId);
+			PlayerDataManager.Instance.LevelProgress.SetLastLevelPlayed(levelNumber, levelId);
 
 			//Send message to load the selected level
 			SingletonMonobehavior<CommandController>.Instance.BroadcastCommand(new CommandRequestLevelData(mapName, levelNumber, levelId, levelTitle));
@@ -65,7 +65,7 @@ public class LevelButton:MonoBehaviour
 		if (SingletonMonobehavior<PlayerDataManager>.Exists && isLevelUnlocked)
 		{
 			//Get number of stars this level has
-			int numStars = (int)SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.GetNumStarsForCurrentLevel(levelNumber);
+			int numStars = (int)SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.RemainingStars(levelNumber);
 
 			//Add the outlines for the "locked" stars
 			for (int i = 1; i <= starLocations.Length; i++)

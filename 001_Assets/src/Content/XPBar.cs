@@ -34,7 +34,7 @@ public class XPBar:MonoBehaviour
 	}
 
 	public void AwardXP()
-	{	float xpToAward = SingletonMonobehavior<BattleManager>.Instance.GetLevelEndXP();
+	{	float xpToAward = SingletonMonobehavior<BattleManager>.Instance.GetExperiencePayout();
 		bool alreadyBeatLevel = SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.IsStageBeaten(SingletonMonobehavior<BattleManager>.Instance.GetCurrentLevelNumber(),
 		                                                                                                 								SingletonMonobehavior<BattleManager>.Instance.GetCurrentStageNumber()) > 1;
 		

@@ -26,13 +26,13 @@ internal class ConsecutiveDayData
         switch (type)
         {
             case "gravite":
-                Currency.AddToStarCrystalAmount((uint)amount);
-                SingletonMonobehavior<PlayerData>.Instance.AddToStarCrystal((uint)amount, "Daily Quest " + amount + " Reward");
+                Currency.TrackGemsEarned((uint)amount);
+                SingletonMonobehavior<PlayerData>.Instance.AddPendingGems((uint)amount, "Daily Quest " + amount + " Reward");
                 SingletonMonobehavior<MessageQueueController>.Instance.AddParcel(new WorldMapParcelGravite { newGravite = amount });
                 break;
             case "gold":
-                Currency.AddToGoldAmount((uint)amount);
-                SingletonMonobehavior<PlayerData>.Instance.Gold.ChangeAmount((uint)amount, "Daily Quest " + amount + " Reward");
+                Currency.TrackGoldEarned((uint)amount);
+                SingletonMonobehavior<PlayerData>.Instance.Gold.Increment((uint)amount, "Daily Quest " + amount + " Reward");
                 SingletonMonobehavior<MessageQueueController>.Instance.AddParcel(new WorldMapParcelGold { newGold = amount });
                 break;
         }
@@ -138,6 +138,11 @@ internal class ConsecutiveDayData
 	    CalculateDailyRewards(yearDay1, flag);
 
         return false;
+    }
+
+    public static void ShowDailyBonus()
+    {
+        SingletonMonobehavior<StateMachineManager>.Instance.EnterState(Const.S_DailyBonus);
     }
 
     internal static void StartFinaleCutscene()

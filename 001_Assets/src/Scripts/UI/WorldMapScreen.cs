@@ -17,7 +17,7 @@ public class WorldMapScreen : UIScreen
     private int lastKnownGoldCount = 0;
     private bool sceneTransitioning = false;
     private float goldGraviteAwardAnimationDuration = 2f;
-    LimitedOfferManager limitedOfferManager = new LimitedOfferManager();
+    LimitedTimeOffersController limitedOfferManager = new LimitedTimeOffersController();
 
     public override void OnCreate(object contextData)
     {

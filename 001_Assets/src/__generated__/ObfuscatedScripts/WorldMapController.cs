@@ -29,7 +29,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 		CommandController.Instance.RegisterAction(CommandId.RequestLevelData, OnLevelDataRequest);
 		CommandController.Instance.RegisterAction(CommandId.LoadLevel, OnLevelLoad);
 		titleScreenDisplayed = PlayerPrefs.GetInt(bab.ojv(35915), 0) == 0;
-		dailyBonus = DailyRewardManager.ProcessDailyReward();
+		dailyBonus = ConsecutiveDayData.ProcessDailyReward();
 		if (titleScreenDisplayed)
 		{
 			if (GoogleAnalyticsV3.instance != null)
@@ -86,7 +86,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	}
 	public void DebugUnlockNextLevel()
 	{
-		int unlockLevelId = PlayerDataManager.Instance.LevelProgress.GetNextLevelInOrder(PlayerDataManager.Instance.LevelProgress.GetHighestUnlockedLevel());
+		int unlockLevelId = PlayerDataManager.Instance.LevelProgress.GetNextLevelInOrder(PlayerDataManager.Instance.LevelProgress.GetHighestLevelOrderCompleted());
 		PlayerDataManager.Instance.LevelProgress.UnlockLevel(unlockLevelId);
 		LevelButton currentOrNextLevelButton = GetCurrentOrNextLevelButton();
 		currentOrNextLevelButton.SetLock(true);
@@ -114,7 +114,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 			PlayerDataManager.Instance.LevelProgress.RemoveNewlyUnlockedStatus(currentOrNextLevelButton.levelId);
 		}
 		StateMachineManager.Instance.EnterState(bab.ojv(36275));
-		CommandController.Instance.BroadcastCommand(new CommandLockCameraControls(false));
+		CommandController.Instance.BroadcastCommand(new CommandLockCameraControls(false, false));
 		this.InvokeAsCoroutine(DisplayAvailableUpgradeTutorial, 0.5f);
 	}
 	void DisplayAvailableUpgradeTutorial()
@@ -141,7 +141,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 		bool showDailyBonusTutorial = !dailyBonus && PlayerDataManager.Instance.LevelProgress.LevelUnlocked(15);
 		if (showDailyBonusTutorial || PlayerPrefs.GetInt(WorldMapTutorialProcessor.Instance.showDailyBonusFirstTimeKey, 0) != 0)
 		{
-			DailyRewardManager.DisplayDailyBonusTutorial();
+			ConsecutiveDayData.ShowDailyBonus();
 		}
 	}
 	void DisplayLoadoutTutorialOne()
@@ -166,7 +166,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	void OnDisplayBattleButton()
 	{
 		cameraMoving = false;
-		CommandController.Instance.BroadcastCommand(new CommandLockCameraControls(false));
+		CommandController.Instance.BroadcastCommand(new CommandLockCameraControls(false, false));
 		LevelButton currentLevelButton = GetCurrentLevelButton();
 		currentLevelButton.LevelSelected();
 	}
@@ -189,10 +189,10 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	}
 	LevelButton GetCurrentOrNextLevelButton()
 	{
-		int levelId = PlayerDataManager.Instance.LevelProgress.GetNextPlayableLevel();
+		int levelId = PlayerDataManager.Instance.LevelProgress.GetNewlyUnlockedLevelId();
 		if (levelId < 0)
 		{
-			levelId = PlayerDataManager.Instance.LevelProgress.GetFallbackLevel();
+			levelId = PlayerDataManager.Instance.LevelProgress.GetHighestLevelIdCompleted();
 		}
 		if (WorldMapTutorialProcessor.Exists && PlayerPrefs.GetInt(WorldMapTutorialProcessor.Instance.showChallengeLevels, 0) == 1)
 		{
@@ -202,7 +202,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	}
 	LevelButton GetCurrentLevelButton()
 	{
-		int levelContainer = PlayerDataManager.Instance.LevelProgress.GetCurrentLevelContainer();
+		int levelContainer = PlayerDataManager.Instance.LevelProgress.GetLastLevelIdPlayed();
 		return GetLevelButtonById(levelContainer);
 	}
 	LevelButton GetLevelButtonById(int id)
@@ -220,11 +220,11 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	}
 	bool ShouldShowConnectionAt(int i)
 	{
-		return i < PlayerDataManager.Instance.LevelProgress.GetHighestUnlockedLevel();
+		return i < PlayerDataManager.Instance.LevelProgress.GetHighestLevelOrderCompleted();
 	}
 	void SetWorldMapButtons()
 	{
-		worldMapButtons = JSONLoader.Load<WorldMapButton[]>(worldMapButtonsLocation.text);
+		worldMapButtons = JsonHelper.FromJson<WorldMapButton[]>(worldMapButtonsLocation.text);
 		levelButtons = new LevelButton[worldMapButtons.Length];
 		for (int i = 0; i < worldMapButtons.Length; i++)
 		{

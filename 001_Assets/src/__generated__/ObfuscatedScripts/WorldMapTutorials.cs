@@ -15,23 +15,23 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 
 	public void Awake()
 	{
-		tutorialState = 0;
-		Advance();
+		step = 0;
+		NextStep();
 	}
-	protected override void Advance()
+	protected override void NextStep()
 	{
-		switch (tutorialState)
+		switch (step)
 		{
 			case 0:
 				{
-					UIWidget stagePanel = GetWidgetFromWidgetRoot(stagePanelName);
+					UIWidget stagePanel = GetWorldMapWidget(stagePanelName);
 					if (stagePanel == null)
 					{
 						Debug.Log(bab.ojv(36550));
 						return;
 					}
-					ShowCallout(Localization.Get(unlockedStages), stagePanel, Advance, 1f, UIWidget.Pivot.Top);
-					tutorialState++;
+					ShowTutorialCallout(Localization.Get(unlockedStages), stagePanel, NextStep, 1f, UIWidget.Pivot.Top);
+					step++;
 					break;
 				}
 			case 1:
@@ -53,7 +53,7 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					{
 						if (stageCard.CardData.stageData.displayName.EqualIgnoreCase(challengeOneName))
 						{
-							forceObj2 = GetWidgetFromButton(stageCard.selectButton);
+							forceObj2 = GetWorldMapWidget(stageCard.selectButton);
 						}
 					}
 					if (forceObj2 == null)
@@ -61,8 +61,8 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 						Debug.Log(bab.ojv(36597));
 						return;
 					}
-					ShowCallout(Localization.Get(gcDescription), forceObj2, Advance, 1f, UIWidget.Pivot.Bottom);
-					tutorialState++;
+					ShowTutorialCallout(Localization.Get(gcDescription), forceObj2, NextStep, 1f, UIWidget.Pivot.Bottom);
+					step++;
 					break;
 				}
 			case 2:
@@ -87,7 +87,7 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					{
 						if (stageCard2.CardData.stageData.displayName.EqualIgnoreCase(challengeTwoName))
 						{
-							forceObj = GetWidgetFromButton(stageCard2.selectButton);
+							forceObj = GetWorldMapWidget(stageCard2.selectButton);
 						}
 					}
 					if (forceObj == null)
@@ -95,8 +95,8 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 						Debug.Log(bab.ojv(36597));
 						return;
 					}
-					ShowCallout(Localization.Get(smDescription), forceObj, Advance, 1f, UIWidget.Pivot.Left);
-					tutorialState++;
+					ShowTutorialCallout(Localization.Get(smDescription), forceObj, NextStep, 1f, UIWidget.Pivot.Left);
+					step++;
 					break;
 				}
 			default:
@@ -118,43 +118,43 @@ class LoadoutTutorialOne : WorldMapTutorial
 
 	public void Awake()
 	{
-		tutorialState = 0;
-		Advance();
+		step = 0;
+		NextStep();
 	}
-	protected override void Advance()
+	protected override void NextStep()
 	{
 		UIWidget widget;
-		switch (tutorialState)
+		switch (step)
 		{
 			case 0:
-				widget = GetWidgetFromWidgetRoot(stagePanelName);
+				widget = GetWorldMapWidget(stagePanelName);
 				if (widget == null)
 				{
 					Debug.Log(bab.ojv(36550));
 					return;
 				}
-				ShowCallout(Localization.Get(stageProgress), widget, Advance, 1f, UIWidget.Pivot.Top);
-				tutorialState++;
+				ShowTutorialCallout(Localization.Get(stageProgress), widget, NextStep, 1f, UIWidget.Pivot.Top);
+				step++;
 				break;
 			case 1:
-				widget = GetWidgetFromWidgetRoot(loadoutPanelName);
+				widget = GetWorldMapWidget(loadoutPanelName);
 				if (widget == null)
 				{
 					Debug.Log(bab.ojv(36479));
 					return;
 				}
-				ShowCallout(Localization.Get(loadoutDescription), widget, Advance, 1f, UIWidget.Pivot.Top);
-				tutorialState++;
+				ShowTutorialCallout(Localization.Get(loadoutDescription), widget, NextStep, 1f, UIWidget.Pivot.Top);
+				step++;
 				break;
 			case 2:
-				widget = GetWidgetFromMainPanel(battleButtonName);
+				widget = GetWorldMapButtonWidget(battleButtonName);
 				if (widget == null)
 				{
 					Debug.Log(bab.ojv(36749));
 					return;
 				}
-				ShowCallout(Localization.Get(battleButtonDescription), widget, Advance, 1f, UIWidget.Pivot.Left);
-				tutorialState++;
+				ShowTutorialCallout(Localization.Get(battleButtonDescription), widget, NextStep, 1f, UIWidget.Pivot.Left);
+				step++;
 				break;
 			default:
 				PlayerPrefs.SetInt(SingletonMonobehavior<WorldMapTutorialProcessor>.Instance.loadoutTutorialOneKey, 1);

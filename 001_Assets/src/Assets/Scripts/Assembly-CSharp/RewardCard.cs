@@ -69,7 +69,7 @@ internal class RewardCard : MonoBehaviour
 		{
 			EventDelegate.Add(button.onClick, OnCardClick);
 		}
-		daysLoggedIn = DailyLogin.daysLoggedIn;
+		daysLoggedIn = ConsecutiveDayData.daysLoggedIn;
 		thisSprite = base.gameObject.GetComponent<UISprite>();
 	}
 

@@ -18,7 +18,7 @@ internal class NotificationWindowUtilities
 	public static List<LocalNotificationEvent> GetNextNotificationEventsIgnoreTimeWindow()
 	{
 		List<LocalNotificationEvent> list = new List<LocalNotificationEvent>();
-		awz offers = new awz();
+		LimitedTimeOffersController offers = new LimitedTimeOffersController();
 		offers.Start();
 		if (offers.ActiveOffersExist())
 		{
@@ -64,7 +64,7 @@ internal class NotificationWindowUtilities
 		{
 			return;
 		}
-		List<TimedUpgradeItem> items = axb.GetItems();
+		List<TimedUpgradeItem> items = TimedUpgradePool.GetItems();
 		if (items == null || items.Count == 0)
 		{
 			EventDialogEvent(nextEvents);
@@ -87,7 +87,7 @@ internal class NotificationWindowUtilities
 		DateTime dateTime = DateTime.Now;
 		dateTime = ConvertFromEpochToDateTime(items[num2].EndTime);
 		TimeSpan timeSpan = dateTime - DateTime.Now;
-		if (timeSpan.Days > 1 || (timeSpan.Days < 1 && timeSpan.Hours < SingletonMonobehavior<NotificationDirector>.Instance.mee.tempPlayNotificationHourWindow))
+		if (timeSpan.Days > 1 || (timeSpan.Days < 1 && timeSpan.Hours < SingletonMonobehavior<NotificationDirector>.Instance.notificationDataController.tempPlayNotificationHourWindow))
 		{
 			EventDialogEvent(nextEvents);
 		}

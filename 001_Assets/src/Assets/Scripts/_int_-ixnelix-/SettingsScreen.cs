@@ -39,7 +39,7 @@ public class SettingsScreen : UIScreen {
 			EventDelegate.Add(supportButton.onClick,EmailSupport);
 		}
         if(dailyBonusButton) {
-            EventDelegate.Add(dailyBonusButton.onClick, DailyBonusManager.ShowDailyBonus);
+            EventDelegate.Add(dailyBonusButton.onClick, ConsecutiveDayData.ShowDailyBonus);
         }
 		if(googlePlayButton) {
 			if(!GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated()) {

@@ -87,7 +87,7 @@ public class SpellSelectScreen : UIScreen
 						
 						sCard.selectButton.gameObject.SetActive(false);
 						
-						EventDelegate.Set(sCard.fakeButton.onClick, StateMachineManager.Instance.Pop);
+						EventDelegate.Set(sCard.fakeButton.onClick, () => StateMachineManager.Instance.Pop());
 					}
 					
 					if (!SingletonMonobehavior<PlayerDataManager>.Instance.UpgradeProgress.IsSaviorUnlocked(slots[i]))

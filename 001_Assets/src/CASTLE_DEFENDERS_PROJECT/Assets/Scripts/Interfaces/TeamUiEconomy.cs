@@ -120,7 +120,7 @@ public class TeamUiEconomy : MonoBehaviour
         CommandCurrencyChange changeCommand = command as CommandCurrencyChange;
         if( changeCommand != null )
         {
-            if( changeCommand.currencyType == CurrencyType.Gold )
+            if( changeCommand.currencyType == CurrencyType.GO )
                 DisplayCurrencyGold( changeCommand.Amount );
         }
     }

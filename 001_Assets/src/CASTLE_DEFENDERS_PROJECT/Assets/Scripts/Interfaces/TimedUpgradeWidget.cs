@@ -119,7 +119,7 @@ public class TimedUpgradeWidget : MonoBehaviour
 						if (CollectButton != null)
 						{
 							CollectButton.gameObject.SetActive(true);
-							EventDelegate.Set(CollectButton.onClick , item.ShowItem);	
+							EventDelegate.Set(CollectButton.onClick , () => item.ShowItem());	
 						}
 					}
 				}
@@ -282,7 +282,7 @@ public class TimedUpgradeWidget : MonoBehaviour
 				if (CollectButton != null)
 				{
 					CollectButton.gameObject.SetActive(true);
-					EventDelegate.Set(CollectButton.onClick , item.ShowItem);	
+					EventDelegate.Set(CollectButton.onClick , () => item.ShowItem());	
 				}
 				if(OnUpgradeComplete != null) OnUpgradeComplete(item, null);
 			break;

@@ -11,6 +11,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 
 	
 	internal AnalyticsDataController notificationDataController;
+	internal AnalyticsDataController genericDatamodel { get { return notificationDataController; } }
 
 	DateTime sessionLaunchTime;/// Records DateTime of application launch.
 	int launchNotificationId;/// Value containing id of the notification used to open the application
@@ -90,8 +91,8 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 	/// Schedules all notifications that ignore the notification time window.
 	/// </summary>
 	void ScheduleAllStaticNotifications() {
-		List<NotificationItem> staticNotifications = PlayerDataController.GetNextNotificationEventsIgnoreTimeWindow();
-		foreach(NotificationItem notificationItem in staticNotifications) {
+		List<LocalNotificationEvent> staticNotifications = NotificationWindowUtilities.GetNextNotificationEventsIgnoreTimeWindow();
+		foreach(LocalNotificationEvent notificationItem in staticNotifications) {
 			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.t(45924));
 		}
 	}
@@ -100,9 +101,9 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 	/// Schedules all pending dynamic notifications at the nearest allowed time.
 	/// </summary>
 	void CancelFutureNotifications() {
-		List<NotificationItem> futureNotifications = PlayerDataController.GetNextNotificationEvents();
+		List<LocalNotificationEvent> futureNotifications = NotificationWindowUtilities.GetNextNotificationEvents();
 		if (futureNotifications == null || futureNotifications.Count == 0) return;
-		foreach(NotificationItem notificationItem in futureNotifications) {
+		foreach(LocalNotificationEvent notificationItem in futureNotifications) {
 			notificationItem.launchTime = notificationDataController.GetNearestAvailableTime(notificationItem.launchTime);
 			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.t(45924));
 		}

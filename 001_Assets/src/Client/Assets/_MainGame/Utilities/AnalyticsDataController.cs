@@ -7,7 +7,7 @@ using UnityEngine;
 class AnalyticsDataController : PlayerDataControllerBase {
 
 	[SaveListField]
-	public List<Session> sessions;
+	public List<NotificationTimeSpan> sessions;
 
 	[SaveListField]
 	public List<NotificationWindow> notificationWindow;
@@ -43,7 +43,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 	/// Resets all the analytics to a default empty state.
 	/// </summary>
 	private void CreateNewAndSave() {
-		this.sessions = new List<Session>();
+		this.sessions = new List<NotificationTimeSpan>();
 		notificationWindow = new List<NotificationWindow>();
 		SetDefaultNotificationWindow();
 		Save();
@@ -85,7 +85,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 		int minHour = 24;
 		int sessions = 0;
 
-		foreach (Session session in this.sessions) {
+		foreach (NotificationTimeSpan session in this.sessions) {
 			if (!IsInWindowRange((int)session.startTime.DayOfWeek, window)) continue;
 			sessions ++;
 			int hour = session.startTime.Hour;
@@ -106,7 +106,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 	double CalculatePlayTimeAverage(NotificationWindow window) {
 		int totalMins = 0;
 		List<double> sessionTimes = new List<double>();
-		foreach (Session session in this.sessions) {
+		foreach (NotificationTimeSpan session in this.sessions) {
 			// get value only if between profered dates.
 			if (IsInWindowRange((int)session.startTime.DayOfWeek, window)) {
 				sessionTimes.Add(session.startTime.TimeOfDay.TotalHours * session.duration.Minutes);
@@ -223,7 +223,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 	/// <returns>The total minutes played.</returns>
 	public int GetTotalMinutesPlayed() {
 		int res = 0;
-		foreach (Session session in sessions) {
+		foreach (NotificationTimeSpan session in sessions) {
 			res += (int)session.duration.Minutes;
 		}
 		if (NotificationDirector.Exists) {
@@ -238,7 +238,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 	/// <param name="startTime">Start time.</param>
 	/// <param name="duration">Duration.</param>
 	public void RegisterSession (DateTime startTime, TimeSpan duration) {
-		Session session = new Session(startTime, duration);
+		NotificationTimeSpan session = new NotificationTimeSpan(startTime, duration);
 		sessions.Add(session);
 		RemoveOldSessions();
 		EvaluateNotificationWindow();

@@ -64,7 +64,7 @@ public class UnitSelectScreen : UIScreen {
 							if(cardData.baseEntityType == context.unit) {
 								if(card.fakebutton != null) {
 									card.fakebutton.gameObject.SetActive(true);
-									EventDelegate.Set(card.fakebutton.onClick, SingletonMonobehavior<StateMachineManager>.Instance.Pop);
+									EventDelegate.Set(card.fakebutton.onClick, () => SingletonMonobehavior<StateMachineManager>.Instance.Pop());
 								}
 								card.selectButton.gameObject.SetActive(false);
 							}

@@ -19,30 +19,30 @@ class LevelWinTutorial : WorldMapTutorial
 
 	public void Awake()
 	{
-		currStateIndex = 0;
+		step = 0;
 		victoryScreen = GameObject.Find("VictoryScreen").GetComponentInChildren<LevelWinScreen>();
-    	MoveToNextState();
+    	NextStep();
 	}
 
-	override protected void MoveToNextState()
+	override protected void NextStep()
 	{
 	    UIWidget target = null;
-	    switch(currStateIndex)
+	    switch(step)
 	    {
 	        case 0:
-	            target = ItemWithName(starsRewardsName);
+	            target = GetWorldMapWidget(starsRewardsName);
 	            if(target == null)
 	                return;
-	            CalloutGuide(starsDescription, target, MoveToNextState, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
-	            currStateIndex++;
+	            ShowTutorialCallout(starsDescription, target, NextStep, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
+	            step++;
 	            break;
 	        case 1:
 	        	victoryScreen.StartFillBar();
-	            target = ItemWithName(xpRewardName);
+	            target = GetWorldMapWidget(xpRewardName);
 	            if(target == null)
 	                return;
-	            CalloutGuide(xpDescription, target, MoveToNextState, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
-	            currStateIndex++;
+	            ShowTutorialCallout(xpDescription, target, NextStep, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
+	            step++;
 	            break;
 	        case 2:
 	        	victoryScreen.StartGraviteReward();
@@ -52,23 +52,23 @@ class LevelWinTutorial : WorldMapTutorial
 	            UIWidget graviteReward = go.GetComponent<UIWidget>();
 	            if(graviteReward == null)
 	                return;
-	            CalloutGuide(graviteDescription, graviteReward, MoveToNextState, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
-	           	currStateIndex++;
+	            ShowTutorialCallout(graviteDescription, graviteReward, NextStep, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
+	           	step++;
 	            break;
 	        case 3:
 	        	victoryScreen.StartGoldReward();
-	            target = ItemWithName(goldRewardName);
+	            target = GetWorldMapWidget(goldRewardName);
 	            if(target == null)
 	                return;
-	            CalloutGuide(goldDescription, target, MoveToNextState, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
-	            currStateIndex++;
+	            ShowTutorialCallout(goldDescription, target, NextStep, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
+	            step++;
 	            break;
 	        case 4:
 	            target = victoryScreen.backgroundSprite;
 	            if(target == null)
 	                return;
-	            CalloutGuide(firstTimeRewardsDescription, target, MoveToNextState, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
-	            currStateIndex++;
+	            ShowTutorialCallout(firstTimeRewardsDescription, target, NextStep, overDrawSize, UIWidget.Pivot.Top, CalloutMaskShape.Rectangle);
+	            step++;
 	            break;
 	        default:
 	            PlayerPrefs.SetInt(SingletonMonobehavior<WorldMapTutorialProcessor>.Instance.levelWinTutorialKey, 1);

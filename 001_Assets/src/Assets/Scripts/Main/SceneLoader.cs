@@ -1,0 +1,19 @@
+using UnityEngine;
+
+// Loads the scene that LevelManager is to load into, in the background; the loading screen shows the progress
+// and lets the scene in when the bar is full.
+public class SceneLoader : MonoBehaviour
+{
+	AsyncOperation asyncLoader;
+
+	public AsyncOperation AsyncLoader
+	{
+		get { return asyncLoader; }
+	}
+
+	public void LoadScene()
+	{
+		asyncLoader = Application.LoadLevelAsync(SingletonMonobehavior<LevelManager>.Instance.SceneToLoadInto);
+		asyncLoader.allowSceneActivation = false;
+	}
+}

@@ -1,0 +1,4 @@
+public static class AnimationNames
+{
+	public const string ATTACK = "Attack";
+}
