@@ -37,7 +37,7 @@ namespace DarkTonic.MasterAudio
 		internal readonly HashSet<string> pausedBuses = new HashSet<string>();
 		internal readonly List<string> queued = new List<string>();
 		internal string playlist, clip;
-		internal float volume = 1f;
+		internal float volume = 1f, playlistMasterVolume = 1f, masterVolume = 1f;
 		float fadeFrom, fadeTo, fadeTime, fadeElapsed;
 
 		internal static bool Exists { get { return current != null; } }

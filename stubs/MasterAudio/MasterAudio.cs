@@ -68,6 +68,18 @@ namespace DarkTonic.MasterAudio
 			Speaker.Current.queued.Add(clipName);
 		}
 
+		public static float PlaylistMasterVolume
+		{
+			get { return Speaker.Current.playlistMasterVolume; }
+			set { Speaker.Current.playlistMasterVolume = value; }
+		}
+
+		public static float MasterVolumeLevel
+		{
+			get { return Speaker.Current.masterVolume; }
+			set { Speaker.Current.masterVolume = value; }
+		}
+
 		public static void FadePlaylistToVolume(float targetVolume, float fadeTime)
 		{
 			Speaker.Current.Fade(targetVolume, fadeTime);

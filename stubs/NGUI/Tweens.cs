@@ -31,7 +31,7 @@ public class TweenAlpha : UITweener
 		}
 	}
 
-	internal override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
@@ -61,7 +61,7 @@ public class TweenPosition : UITweener
 		}
 	}
 
-	internal override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
 
@@ -83,7 +83,7 @@ public class TweenScale : UITweener
 
 	internal Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
-	internal override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
@@ -115,7 +115,7 @@ public class TweenColor : UITweener
 		}
 	}
 
-	internal override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 }
 
 public class TweenRotation : UITweener
@@ -125,5 +125,5 @@ public class TweenRotation : UITweener
 
 	internal Quaternion value { get { return transform.localRotation; } set { transform.localRotation = value; } }
 
-	internal override void OnUpdate(float factor, bool isFinished) { value = Quaternion.Euler(from * (1f - factor) + to * factor); }
+	protected override void OnUpdate(float factor, bool isFinished) { value = Quaternion.Euler(from * (1f - factor) + to * factor); }
 }

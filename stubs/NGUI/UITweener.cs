@@ -93,7 +93,7 @@ public abstract class UITweener : MonoBehaviour
 			Sample(factor, false);
 	}
 
-	void Sample(float factor, bool isFinished)
+	public void Sample(float factor, bool isFinished)
 	{
 		float t = Mathf.Clamp01(factor);
 		switch (method)
@@ -136,7 +136,7 @@ public abstract class UITweener : MonoBehaviour
 		return 7.5625f * t * t + 0.984375f;
 	}
 
-	internal abstract void OnUpdate(float factor, bool isFinished);
+	protected abstract void OnUpdate(float factor, bool isFinished);
 
 	internal void Play(bool forward)
 	{
@@ -158,7 +158,7 @@ public abstract class UITweener : MonoBehaviour
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
 
 	// Adds a tween of type T to the object (or takes the one there outside any tween group) and starts it from the top.
-	internal static T Begin<T>(GameObject go, float duration) where T : UITweener
+	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = null;
 		foreach (T t in go.GetComponents<T>())

@@ -163,6 +163,8 @@ namespace PlayFab.ClientModels
 
 	public class TitleNewsItem
 	{
+		public string Title;
+		public string Body;
 	}
 
 	public class CatalogItem

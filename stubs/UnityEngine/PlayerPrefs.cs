@@ -35,6 +35,14 @@ namespace UnityEngine
 
 		public static void SetString(string key, string value) { Set(key, value); }
 
+		public static void SetFloat(string key, float value) { Set(key, value); }
+
+		public static float GetFloat(string key, float defaultValue)
+		{
+			JsonElement e;
+			return Prefs.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
+		}
+
 		public static int GetInt(string key) { return GetInt(key, 0); }
 
 		public static int GetInt(string key, int defaultValue)
