@@ -1,28 +1,119 @@
 // The start: plays Unity's part for the game. It registers the scenes the game loads by name, building in code
-// only the objects a scene must hold that the game cannot create itself, loads the first scene, steps frames and
-// prints the game's log.
+// only the objects a scene must hold that the game cannot create itself (with their inspector values; views come
+// from the prefab files under the Resources root), loads the first scene, steps frames and prints the game's log.
 using System;
 using UnityEngine;
 
 public static class Program
 {
-	public const string FirstScene = "Splash";
+	public const string FirstScene = "Startup";
 
 	public static void RegisterScenes()
 	{
-		EngineHost.RegisterScene(FirstScene, Splash);
+		EngineHost.RegisterScene(FirstScene, Startup);
 		EngineHost.RegisterScene("sqnbjet", Boot);
+		EngineHost.RegisterScene("Global", Global);
+		EngineHost.RegisterScene("WorldMap", WorldMap);
+	}
+
+	static GameObject Make(string name, Transform parent)
+	{
+		var go = new GameObject(name);
+		if (parent != null)
+			go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	static T Add<T>(string name, Transform parent) where T : Component
+	{
+		return Make(name, parent).AddComponent<T>();
+	}
+
+	static TextAsset Data(string name)
+	{
+		return Resources.Load<TextAsset>("Data/" + name);
 	}
 
 	// The first scene: the splash screen, which loads the boot scene.
-	static void Splash()
+	static void Startup()
 	{
-		new GameObject("SplashScreen").AddComponent<SplashScreen>();
+		Add<SplashScreen>("SplashScreen", null);
 	}
 
-	// The boot scene.
+	// The boot scene: the global scene's loader and the boot sequence with its status text and loading gears.
 	static void Boot()
 	{
+		Add<GlobalLoader>("GlobalLoader", null);
+		var boot = Add<BootLoader>("BootLoader", null);
+		boot.statusLabel = Add<UILabel>("Status", boot.transform);
+		boot.loadingGears = Make("LoadingGears", boot.transform);
+		boot.loadingGears.SetActive(false);
+	}
+
+	// The global scene: the singletons every scene uses, and the UI's state machines with their states.
+	static void Global()
+	{
+		Transform global = Make("Global", null).transform;
+		global.gameObject.AddComponent<DontDestroyOnLoad>();
+		Add<CommandController>("CommandController", global);
+		Add<PlayFab.PlayFabData>("PlayFabData", global);
+		var persistent = Add<PersistentDataManager>("PersistentDataManager", global);
+		persistent.textAssets = new PersistantTextAssets
+		{
+			globalDataJson = Data("GlobalData"),
+			genericBattleDataJson = Data("GenericBattleData"),
+			levelDataText = Data("Levels"),
+			unitDataText = Data("Units"),
+			saviorDataText = Data("Saviors"),
+			aiDataText = Data("AI"),
+			wavesDataText = Data("Waves"),
+			buffFieldEffectsText = Data("BuffFieldEffects"),
+			aggroPriortyText = Data("AggroPriority"),
+			damageTypeWeaknessText = Data("DamageTypeWeakness"),
+			equipSlotText = Data("EquipSlots")
+		};
+		Add<PlayerData>("PlayerData", global);
+		Add<PlayerDataManager>("PlayerDataManager", global);
+		var data = Add<DataProvider>("DataProvider", global);
+		data.UpgradeData = new UpgradeDataProvider { asset = Data("UpgradeData") };
+		data.LevelData = new LevelDataProvider { asset = Data("LevelData") };
+		data.AbilityData = new AbilityDataProvider { asset = Data("AbilityData") };
+		Add<LevelManager>("LevelManager", global);
+		Add<MessageQueueController>("MessageQueueController", global);
+		Add<AchievementManager>("AchievementManager", global);
+		Add<ClientTimeout>("ClientTimeout", global);
+		Add<NotificationDirector>("NotificationDirector", global);
+		Add<VolumeControl>("VolumeControl", global);
+		Add<ObjectPool>("ObjectPool", global);
+		Add<IT_Gesture>("IT_Gesture", global);
+
+		var manager = Add<StateMachineManager>("StateMachineManager", null);
+		Transform root = Add<UIRoot>("UI Root", manager.transform).transform;
+		var camera = Add<Camera>("Camera", root);
+		camera.orthographic = true;
+		camera.orthographicSize = 1f;
+		camera.cullingMask = 1 << 10;
+		camera.gameObject.layer = 10;
+		camera.gameObject.AddComponent<UICamera>();
+		Toast toast = Add<Toast>("Toast", root);
+		toast.prefab = Resources.Load<GameObject>("Prefabs/GUI/Toast");
+		UIMessage message = Add<UIMessage>("UIMessage", root);
+		message.prefab = Resources.Load<GameObject>("Prefabs/GUI/UIMessage");
+		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
+	}
+
+	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.
+	static void StateMachine(Transform root, string name, params string[] states)
+	{
+		Transform machine = Add<StateMachine>(name, root).transform;
+		foreach (string state in states)
+			Add<State>(state, machine).prefabToSpawn = "Prefabs/GUI/Screens/" + state;
+	}
+
+	// The world map scene: until the world map joins, the scene the boot ends in.
+	static void WorldMap()
+	{
+		Add<GlobalLoader>("GlobalLoader", null);
 	}
 
 	public static int Main(string[] args)
@@ -30,7 +121,7 @@ public static class Program
 		RegisterScenes();
 		Application.LoadLevel(FirstScene);
 		string scene = "";
-		for (int frame = 0; frame < 300 && !EngineHost.Quit; frame++)
+		for (int frame = 0; frame < 3000 && !EngineHost.Quit && scene != "WorldMap"; frame++)
 		{
 			EngineHost.Step(1);
 			if (Application.loadedLevelName != scene)

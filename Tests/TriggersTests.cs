@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
 using Triggers;
 using UnityEngine;
 using Xunit;
@@ -9,7 +7,7 @@ using Xunit;
 // conditions and runs its actions.
 public class TriggersTests
 {
-	static Trigger Build(bool condition, string message)
+	static Trigger Build(bool match)
 	{
 		World.Reset();
 		ElementFactory.RegisterDefaults();
@@ -27,15 +25,16 @@ public class TriggersTests
 		trigger.conditions = (AndCondition)ElementFactory.CreateCondition(trigger, "Logic", "And");
 		trigger.conditions.conditions = ScriptableObject.CreateInstance<Conditions>();
 		trigger.conditions.conditions.Initialize(trigger, trigger.conditions);
-		var check = ElementFactory.Create(new InvokerCreator<InvokerCondition>(typeof(Logic).GetMethod("ReturnBool")), trigger, trigger.conditions.conditions);
-		check.descriptor.entries[0].value = condition;
+		var check = ElementFactory.Create(new InvokerCreator<InvokerCondition>(typeof(CustomTriggerFunctions).GetMethod("EntityTypeEquals")), trigger, trigger.conditions.conditions);
+		check.descriptor.entries[0].value = EntityType.HumanPikeman;
+		check.descriptor.entries[1].value = match ? EntityType.HumanPikeman : EntityType.ElfMelee;
 		trigger.conditions.conditions.Add((Condition)check);
 
 		trigger.actions = ScriptableObject.CreateInstance<Actions>();
 		trigger.actions.Initialize(trigger);
-		var log = ElementFactory.Create(new InvokerCreator<InvokerAction>(typeof(DebugFuncs).GetMethod("Log")), trigger, trigger.actions);
-		log.descriptor.entries[0].value = message;
-		trigger.actions.Add((Triggers.Action)log);
+		var pause = ElementFactory.Create(new InvokerCreator<InvokerAction>(typeof(CustomTriggerFunctions).GetMethod("EnableTime")), trigger, trigger.actions);
+		pause.descriptor.entries[0].value = false;
+		trigger.actions.Add((Triggers.Action)pause);
 		var set = (SetVariableAction)ElementFactory.CreateAction(trigger, "Logic", "Set Variable", trigger.actions);
 		set.varEntry.variableName = "counter";
 		set.valueEntry.value = 5;
@@ -43,33 +42,31 @@ public class TriggersTests
 		return trigger;
 	}
 
-	static (TriggerController, StringWriter) Run(Trigger trigger, int frames)
+	static TriggerController Run(Trigger trigger, int frames)
 	{
-		var output = new StringWriter();
-		Console.SetOut(output);
 		var controller = new GameObject("Triggers").AddComponent<TriggerController>();
 		controller.triggers.Add(trigger);
 		EngineHost.Step(frames);
-		return (controller, output);
+		return controller;
 	}
 
 	[Fact]
 	public void TimeElapsedTriggerRunsItsActionsAfterItsSeconds()
 	{
-		var (controller, output) = Run(Build(true, "wave incoming"), 50);
-		Assert.DoesNotContain("wave incoming", output.ToString());
+		var controller = Run(Build(true), 50);
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0, controller.GetTrigger("Tutorial").GetVariable("counter").Get());
 
 		EngineHost.Step(10);
-		Assert.True(output.ToString().Contains("wave incoming"), output.ToString());
+		Assert.Equal(0f, Time.timeScale);
 		Assert.Equal(5, controller.GetTrigger("Tutorial").GetVariable("counter").Get());
 	}
 
 	[Fact]
 	public void FalseConditionStopsTheRun()
 	{
-		var (controller, output) = Run(Build(false, "wave incoming"), 100);
-		Assert.DoesNotContain("wave incoming", output.ToString());
+		var controller = Run(Build(false), 100);
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0, controller.GetTrigger("Tutorial").GetVariable("counter").Get());
 	}
 }

@@ -92,6 +92,30 @@ namespace UnityEngine
 				receiver.OnAfterDeserialize();
 		}
 
+		// As Unity's serializer leaves them on a new object: no serialized field of a serializable class, list or array is
+		// null (to the serializer's depth limit).
+		internal static void FillDefaults(object target, int depth)
+		{
+			if (depth > 7)
+				return;
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			{
+				Type t = f.FieldType;
+				if (f.GetValue(target) != null || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || !IsSerializable(t) || t.IsValueType)
+					continue;
+				object value;
+				if (t.IsArray)
+					value = Array.CreateInstance(t.GetElementType(), 0);
+				else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					value = Activator.CreateInstance(t, true);
+				else
+					continue;
+				if (!t.IsArray && !(value is IList))
+					FillDefaults(value, depth + 1);
+				f.SetValue(target, value);
+			}
+		}
+
 		static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
 			for (Type t = type; t != null && !bookkeeping.Contains(t); t = t.BaseType)

@@ -66,6 +66,7 @@ namespace UnityEngine
 					if (t != null && GetComponent(t) == null)
 						AddComponent(t);
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.FillDefaults(c, 0);
 			c.gameObjectValue = this;
 			components.Add(c);
 			Engine.ComponentAdded(c);

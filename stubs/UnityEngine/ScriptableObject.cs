@@ -15,6 +15,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Cloner.FillDefaults(so, 0);
 			Enable(so);
 			return so;
 		}

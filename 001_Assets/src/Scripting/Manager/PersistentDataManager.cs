@@ -154,7 +154,7 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
             spreadSheet.FillObject(rowID, persistentLevelData, false);
 
             // Parse the level/stage number from the internalName
-            var rowIDParse = rowID.Split('_');
+            var rowIDParse = rowID.Split(new[] { "_STAGE_", "_DIFF_" }, StringSplitOptions.None);
 
             if (rowIDParse.Length > 1)
             {
@@ -1020,7 +1020,7 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
         // clamp result 
         var outputF = ApplyClampToData(
             valueToBuff,
-            allDataParams.entryName,
+            allDataParams.entryName + curFieldName,
             allDataParams.fieldParams.difficulty
             );
 
