@@ -120,7 +120,7 @@ public static class Program
 	{
 		RegisterScenes();
 		Application.LoadLevel(FirstScene);
-		string scene = "";
+		string scene = "", status = "";
 		for (int frame = 0; frame < 3000 && !EngineHost.Quit && scene != "WorldMap"; frame++)
 		{
 			EngineHost.Step(1);
@@ -128,6 +128,12 @@ public static class Program
 			{
 				scene = Application.loadedLevelName;
 				Console.WriteLine("[Host] frame " + Time.frameCount + ": scene " + scene);
+			}
+			BootLoader boot = UnityEngine.Object.FindObjectOfType<BootLoader>();
+			if (boot != null && boot.statusLabel.text != status)
+			{
+				status = boot.statusLabel.text;
+				Console.WriteLine("[Host] frame " + Time.frameCount + ": boot status \"" + status.Replace("\n", " ") + "\"");
 			}
 		}
 		Console.WriteLine("[Host] stopped after " + Time.frameCount + " frames in scene " + Application.loadedLevelName);

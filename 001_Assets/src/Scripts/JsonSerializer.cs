@@ -28,13 +28,13 @@ public static class SimpleJsonSerializer
 {
     private class MarkedOnlyResolver : DefaultContractResolver
     {
-        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        protected override System.Collections.Generic.IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
         {
-            JsonProperty property = base.CreateProperty(member, memberSerialization);
-            var marked = member.DeclaringType.GetCustomAttributes(typeof(JsonSerializableAttribute), true).Cast<JsonSerializableAttribute>().FirstOrDefault();
+            var properties = base.CreateProperties(type, memberSerialization);
+            var marked = type.GetCustomAttributes(typeof(JsonSerializableAttribute), true).Cast<JsonSerializableAttribute>().FirstOrDefault();
             if (marked != null && marked.mode == JsonSerializeMode.MarkedOnly)
-                property.Ignored = !member.IsDefined(typeof(JsonSerializeAttribute), true);
-            return property;
+                return properties.Where(p => p.AttributeProvider.GetAttributes(typeof(JsonSerializeAttribute), true).Count > 0).ToList();
+            return properties;
         }
     }
 

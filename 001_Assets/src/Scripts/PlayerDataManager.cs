@@ -14,9 +14,18 @@ public class PlayerDataManager : SingletonMonobehavior<PlayerDataManager>
     private LevelProgress levelProgress;
     private UpgradeProgress upgradeProgress;
 
+    // Loaded as it is created: DataProvider sets the levels of the data files into it, over the saved progress, as it wakes.
     public LevelProgress LevelProgress
     {
-        get { return levelProgress ?? (levelProgress = new LevelProgress()); }
+        get
+        {
+            if (levelProgress == null)
+            {
+                levelProgress = new LevelProgress();
+                levelProgress.Load();
+            }
+            return levelProgress;
+        }
     }
 
     public UpgradeProgress UpgradeProgress

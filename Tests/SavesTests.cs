@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+// Job 3: the player's currencies, units and saviors, and stage progress are kept on the device and come back in a
+// new Global scene; without a save the player starts a new profile.
+public class SavesTests
+{
+	static void LoadGlobal()
+	{
+		Application.LoadLevel("Global");
+		EngineHost.Step(2);
+	}
+
+	[Fact]
+	public void ProgressSurvivesANewScene()
+	{
+		string path = World.Reset();
+		LoadGlobal();
+		Assert.Equal(1000u, PlayerData.Instance.Gold.amount);
+		Assert.Equal(50u, PlayerData.Instance.Gems.amount);
+		Assert.False(PlayerDataManager.Instance.LevelProgress.IsStageUnlocked(0, 1));
+
+		PlayerData.Instance.SpendGems(20, "test");
+		PlayerDataManager.Instance.UpgradeProgress.AddSavior(SaviorType.Oaf);
+		CommandController.Instance.BroadcastCommand(new CommandStageComplete(0, 0));
+		PlayerDataManager.Instance.LevelProgress.AddStagePlayerStars(3, 0, 0);
+		PlayerDataManager.Instance.SaveData();
+
+		EngineHost.Reset();
+		EngineHost.PersistentDataPath = path;
+		Program.RegisterScenes();
+		LoadGlobal();
+		LevelProgress levels = PlayerDataManager.Instance.LevelProgress;
+		Assert.Equal(30u, PlayerData.Instance.Gems.amount);
+		Assert.Equal(1000u, PlayerData.Instance.Gold.amount);
+		Assert.Contains(SaviorType.Oaf, PlayerDataManager.Instance.UpgradeProgress.GetAllSaviors());
+		Assert.Equal(3, levels.GetStarCountForStage(0, 0));
+		Assert.Equal(1, levels.IsStageBeaten(0, 0));
+		Assert.True(levels.StageNewlyUnlocked(0, 1));
+	}
+}
