@@ -27,13 +27,16 @@ namespace PlayFab
 		public delegate void GetTitleNewsCallback(GetTitleNewsResult result);
 
 		static PlayFabServer server;
+		static int generation;
 		static string authKey;
 
-		// The server of the current persistentDataPath; a new path is a new server, and the client starts over.
+		// The server of the current persistentDataPath; a new path is a new server, and the client starts over, as it
+		// does in a new game process (an engine reset).
 		static void Connect()
 		{
-			if (server != null && server.Folder == Application.persistentDataPath)
+			if (server != null && server.Folder == Application.persistentDataPath && generation == Engine.Generation)
 				return;
+			generation = Engine.Generation;
 			server = new PlayFabServer(Application.persistentDataPath);
 			authKey = null;
 			PlayFabAnswers.Clear();

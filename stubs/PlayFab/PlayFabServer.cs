@@ -1,6 +1,6 @@
 // Stand-in for the PlayFab title's server: accounts, sessions, inventories, virtual currencies, user data and used
 // receipts kept in PlayFabServer.json under one persistentDataPath; the catalog, the title's currencies and its news
-// read from PlayFab/catalog.json next to the build. A refused request throws ServerError, which becomes a PlayFabError.
+// (with the balances a new account starts with) read from PlayFab/catalog.json next to the build. A refused request throws ServerError, which becomes a PlayFabError.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +22,7 @@ namespace PlayFab
 		internal class Title
 		{
 			public List<string> VirtualCurrencies = new List<string>();
+			public Dictionary<string, int> InitialDeposits = new Dictionary<string, int>();
 			public List<CatalogItem> Catalog = new List<CatalogItem>();
 			public List<TitleNewsItem> News = new List<TitleNewsItem>();
 		}
@@ -90,6 +91,7 @@ namespace PlayFab
 		Account CreateAccount()
 		{
 			var account = new Account { PlayFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant() };
+			account.VirtualCurrency = new Dictionary<string, int>(TitleData.InitialDeposits);
 			state.Accounts.Add(account);
 			return account;
 		}

@@ -43,8 +43,12 @@ namespace UnityEngine
 			public int frame;
 		}
 
+		// Counts the resets: a host's reset is a new game process.
+		internal static int Generation;
+
 		internal static void Reset()
 		{
+			Generation++;
 			foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToList())
 				DestroyNow(go);
 			foreach (ScriptableObject so in scriptables.ToList())

@@ -36,7 +36,8 @@ public class TaskStep
     }
 
     /// <summary>
-    /// Runs the steps one after the other on the given behaviour; calls done when all are done, or fail when one quits.
+    /// Runs the steps one after the other on the given behaviour; calls done when all are done. A step that quits has
+    /// reported its error and stops the chain; fail is called when a step's function throws.
     /// </summary>
     public static void ExecuteList(MonoBehaviour runner, List<TaskStep> steps, Action done, Action fail)
     {
@@ -47,15 +48,20 @@ public class TaskStep
     {
         foreach (TaskStep step in steps)
         {
-            step.function(step);
-            while (!step.done && !step.quit)
-                yield return null;
-            if (step.quit)
+            try
+            {
+                step.function(step);
+            }
+            catch (Exception)
             {
                 if (fail != null)
                     fail();
                 yield break;
             }
+            while (!step.done && !step.quit)
+                yield return null;
+            if (step.quit)
+                yield break;
         }
         if (done != null)
             done();
