@@ -1,6 +1,7 @@
 // Stand-in for the PlayFab title's server: accounts, sessions, inventories, virtual currencies, user data and used
-// receipts kept in PlayFabServer.json under one persistentDataPath; the catalog, the title's currencies and its news
-// (with the balances a new account starts with) read from PlayFab/catalog.json next to the build. A refused request throws ServerError, which becomes a PlayFabError.
+// receipts kept in PlayFabServer.json under one persistentDataPath; the catalog, the title's currencies (with the
+// balances a new account starts with) and its news read from PlayFab/catalog.json next to the build. A refused
+// request throws ServerError, which becomes a PlayFabError.
 using System;
 using System.Collections.Generic;
 using System.IO;
