@@ -189,10 +189,6 @@ public class Currency {
         return Increment(amt, description);
     }
 
-    public string ChangeAmount(uint amt, string description) {
-        return Increment(amt, description);
-    }
-
     public string Remove(uint amt, string description) {
         return Decrement(amt, description);
     }
@@ -248,16 +244,8 @@ public class Currency {
         TrackGemsEarned(amt);
     }
 
-    public static void AddToGoldAmount(uint amt) {
-        TrackGoldEarned(amt);
-    }
-
     public static void SavedTotalSaviorGoldCount(uint amt) {
         TrackGoldEarned(amt);
-    }
-
-    public static void AddToStarCrystalAmount(uint amt) {
-        TrackGemsEarned(amt);
     }
 
     public static void TrackSpend(uint amt) {

@@ -636,11 +636,6 @@ public class PlayerData : SingletonMonobehavior<PlayerData>
         SubtractPendingGems(amount, reason);
     }
 
-    public void AddToStarCrystal(uint amount, string reason)
-    {
-        AddPendingGems(amount, reason);
-    }
-
     #endregion
 
     #region Store Handlers
