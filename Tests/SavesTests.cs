@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 3: the player's currencies, units and saviors, and stage progress are kept on the device and come back in a
+// Job 3: the player's currencies, unit levels and stage progress are kept on the device and come back in a
 // new Global scene; without a save the player starts a new profile.
 public class SavesTests
 {
@@ -21,7 +21,7 @@ public class SavesTests
 		Assert.False(PlayerDataManager.Instance.LevelProgress.IsStageUnlocked(0, 1));
 
 		PlayerData.Instance.SpendGems(20, "test");
-		PlayerDataManager.Instance.UpgradeProgress.AddSavior(SaviorType.Oaf);
+		PlayerDataManager.Instance.UpgradeProgress.UnlockNextLevel(EntityType.HumanMusketeer);
 		CommandController.Instance.BroadcastCommand(new CommandStageComplete(0, 0));
 		PlayerDataManager.Instance.LevelProgress.AddStagePlayerStars(3, 0, 0);
 		PlayerDataManager.Instance.SaveData();
@@ -33,7 +33,7 @@ public class SavesTests
 		LevelProgress levels = PlayerDataManager.Instance.LevelProgress;
 		Assert.Equal(30u, PlayerData.Instance.Gems.amount);
 		Assert.Equal(1000u, PlayerData.Instance.Gold.amount);
-		Assert.Contains(SaviorType.Oaf, PlayerDataManager.Instance.UpgradeProgress.GetAllSaviors());
+		Assert.Equal(EntityType.HumanMusketeer3, PlayerDataManager.Instance.UpgradeProgress.GetCurrentUnitLevel(EntityType.HumanMusketeer));
 		Assert.Equal(3, levels.GetStarCountForStage(0, 0));
 		Assert.Equal(1, levels.IsStageBeaten(0, 0));
 		Assert.True(levels.StageNewlyUnlocked(0, 1));
