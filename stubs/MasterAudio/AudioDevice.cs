@@ -1,27 +1,12 @@
 // Stand-in for the sound device behind MasterAudio: a hidden object (made on demand, kept across scene loads, made anew
 // after the engine is reset) that keeps the playlist, its clips, the paused buses, the playlist volume (fading over real
-// time) and the sounds played in order, a delayed sound once its delay is over. AudioDevice is how a host or a test reads it.
+// time) and the sounds played in order, a delayed sound once its delay is over.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
 {
-	public static class AudioDevice
-	{
-		public static IReadOnlyList<string> Played { get { return Speaker.Current.played; } }
-
-		public static string Playlist { get { return Speaker.Current.playlist; } }
-
-		public static string PlaylistClip { get { return Speaker.Current.clip; } }
-
-		public static IReadOnlyList<string> QueuedClips { get { return Speaker.Current.queued; } }
-
-		public static float PlaylistVolume { get { return Speaker.Current.volume; } }
-
-		public static bool IsBusPaused(string busName) { return Speaker.Current.pausedBuses.Contains(busName); }
-	}
-
 	internal sealed class Speaker : MonoBehaviour
 	{
 		internal class Sound

@@ -22,10 +22,4 @@ public class UIEventListener : MonoBehaviour
 		if (onPress != null)
 			onPress(gameObject, isPressed);
 	}
-
-	public static UIEventListener Get(GameObject go)
-	{
-		var listener = go.GetComponent<UIEventListener>();
-		return listener != null ? listener : go.AddComponent<UIEventListener>();
-	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIGrid: places its children in rows (Horizontal) or columns (Vertical) of cellWidth by
+// Stand-in for NGUI's UIGrid: places its children in rows (Horizontal) of cellWidth by
 // cellHeight, maxPerLine to a line, in the order its sorting gives, when Reposition is called, on Start, or on the
 // next update after repositionNow is set.
 using System;
@@ -10,8 +10,7 @@ public class UIGrid : MonoBehaviour
 {
 	public enum Arrangement
 	{
-		Horizontal,
-		Vertical
+		Horizontal
 	}
 
 	public enum Sorting
@@ -19,8 +18,7 @@ public class UIGrid : MonoBehaviour
 		None,
 		Alphabetic,
 		Horizontal,
-		Vertical,
-		Custom
+		Vertical
 	}
 
 	public Arrangement arrangement = Arrangement.Horizontal;

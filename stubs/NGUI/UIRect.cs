@@ -27,8 +27,7 @@ public abstract class UIRect : MonoBehaviour
 	public enum AnchorUpdate
 	{
 		OnEnable,
-		OnUpdate,
-		OnStart
+		OnUpdate
 	}
 
 	public AnchorPoint leftAnchor = new AnchorPoint(0f);

@@ -1,6 +1,6 @@
 // Stand-in for UTNotifications' Manager and ReceivedNotification: the device's local notifications. It keeps the
 // notifications scheduled (by id, with the time each is due; scheduling an id again replaces it) until they are
-// cancelled. A host or a test plays the player tapping a scheduled notification (Tap), which raises OnNotificationClicked.
+// cancelled.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,10 +25,8 @@ namespace UTNotifications
 
 		public static Manager Instance { get { return instance; } }
 
-		public event Action<ReceivedNotification> OnNotificationClicked;
-
-		// The notifications waiting to be shown, by id, with the time each is due; read by a host or a test.
-		public IReadOnlyDictionary<int, DateTime> ScheduledNotifications { get { return scheduled; } }
+		// Nobody taps a notification here, so the handlers are never called.
+		public event Action<ReceivedNotification> OnNotificationClicked { add { } remove { } }
 
 		public void Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId)
 		{
@@ -48,15 +46,6 @@ namespace UTNotifications
 		public void CancelAllNotifications()
 		{
 			scheduled.Clear();
-		}
-
-		// The player taps the scheduled notification with this id: it leaves the device and the app is told.
-		public void Tap(int id)
-		{
-			if (!scheduled.Remove(id))
-				return;
-			if (OnNotificationClicked != null)
-				OnNotificationClicked(new ReceivedNotification(id));
 		}
 	}
 }

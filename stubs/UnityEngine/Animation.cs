@@ -13,8 +13,7 @@ namespace UnityEngine
 		Loop = 2,
 		PingPong = 4,
 		Default = 0,
-		ClampForever = 8,
-		Clamp = 1
+		ClampForever = 8
 	}
 
 	public enum PlayMode
@@ -25,8 +24,7 @@ namespace UnityEngine
 
 	public enum QueueMode
 	{
-		CompleteOthers = 0,
-		PlayNow = 2
+		CompleteOthers = 0
 	}
 
 	public enum AnimationBlendMode
@@ -38,8 +36,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length { get; set; } = 1f;
-
-		public float frameRate { get; set; } = 30f;
 
 		public WrapMode wrapMode { get; set; }
 	}
@@ -83,8 +79,6 @@ namespace UnityEngine
 			get { return playing ? (Time.time - startTime) * speed : 0f; }
 			set { startTime = Time.time - (speed == 0f ? 0f : value / speed); }
 		}
-
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 
 		internal bool Running
 		{
@@ -132,12 +126,6 @@ namespace UnityEngine
 			return s == null ? null : s.clip;
 		}
 
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			clip.name = newName;
-			clips = clips.Concat(new[] { clip }).ToArray();
-		}
-
 		public bool isPlaying { get { return States.Any(s => s.Running); } }
 
 		public bool IsPlaying(string name)
@@ -160,8 +148,6 @@ namespace UnityEngine
 			s.startTime = Time.time;
 			return true;
 		}
-
-		public void CrossFade(string animation) { Play(animation); }
 
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
@@ -228,16 +214,6 @@ namespace UnityEngine
 		public Keyframe[] keys = new Keyframe[0];
 
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-
-		public int length { get { return keys.Length; } }
-
-		public Keyframe this[int index] { get { return keys[index]; } }
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
 
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{

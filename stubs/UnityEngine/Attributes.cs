@@ -43,8 +43,6 @@ namespace UnityEngine
 	public sealed class MultilineAttribute : PropertyAttribute
 	{
 		public MultilineAttribute() { }
-
-		public MultilineAttribute(int lines) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

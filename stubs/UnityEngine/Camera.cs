@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Camera, Screen and Input: a perspective or orthographic projection onto a screen of a
-// set size; the mouse, keys and touches are set by a host or a test through EngineHost.
+// set size; a host or a test presses keys through EngineHost; the mouse never moves or clicks and there are no touches.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,12 +78,6 @@ namespace UnityEngine
 			return new Vector3((clip.x + 1f) / 2f, (clip.y + 1f) / 2f, -view.z);
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 v = WorldToViewportPoint(position);
-			return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-		}
-
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			Matrix4x4 inverse = (Projection * View).inverse;
@@ -92,11 +86,6 @@ namespace UnityEngine
 			Vector3 dir = (far - near).normalized;
 			float along = orthographic ? position.z - nearClipPlane : position.z / Vector3.Dot(dir, transform.forward);
 			return (orthographic ? near : transform.position) + dir * along;
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
 		}
 
 		public Ray ViewportPointToRay(Vector3 position)
@@ -155,13 +144,11 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public enum TouchPhase
 	{
 		Began,
-		Moved,
 		Stationary,
 		Ended,
 		Canceled
@@ -181,16 +168,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		Delete = 127,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276
+		Escape = 27
 	}
 
 	public static class Input
@@ -199,7 +177,7 @@ namespace UnityEngine
 		internal static readonly bool[] buttonsHeld = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
 		internal static List<Touch> touchList = new List<Touch>();
 
-		public static Vector3 mousePosition { get; internal set; }
+		public static Vector3 mousePosition { get; }
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 

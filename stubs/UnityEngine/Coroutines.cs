@@ -46,7 +46,5 @@ namespace UnityEngine
 		public float progress { get; internal set; }
 
 		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
 	}
 }

@@ -18,17 +18,11 @@ namespace UnityEngine
 
 	public enum FullScreenMovieControlMode
 	{
-		Full,
-		Minimal,
-		CancelOnInput,
 		Hidden
 	}
 
 	public enum FullScreenMovieScalingMode
 	{
-		None,
-		AspectFit,
-		AspectFill,
 		Fill
 	}
 

@@ -309,16 +309,6 @@ namespace UnityEngine
 			invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + delay, repeat = repeat });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour target, string method)
-		{
-			invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return invokes.Any(i => i.target == target && (method == null || i.method == method));
-		}
-
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry entry in invokes.OrderBy(i => i.time).ToList())

@@ -33,18 +33,8 @@ namespace UnityEngine
 
 		public static void Step(int frames) { Engine.Step(frames); }
 
-		// Input for the next frame: a key pressed, the mouse moved with button 0 held or released, the touches on screen.
+		// Input for the next frame: a key pressed.
 		public static void PressKey(KeyCode key) { Input.keysDown.Add(key); }
-
-		public static void SetMouse(Vector3 position, bool held)
-		{
-			Input.mousePosition = position;
-			Input.buttonsDown[0] = held && !Input.buttonsHeld[0];
-			Input.buttonsUp[0] = !held && Input.buttonsHeld[0];
-			Input.buttonsHeld[0] = held;
-		}
-
-		public static void SetTouches(params Touch[] touches) { Input.touchList = new System.Collections.Generic.List<Touch>(touches); }
 
 		public static bool Quit { get { return Application.quitRequested; } }
 

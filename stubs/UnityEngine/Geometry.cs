@@ -33,23 +33,10 @@ namespace UnityEngine
 
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
-		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.y >= lo.y && point.z >= lo.z && point.x <= hi.x && point.y <= hi.y && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			return min.x <= bounds.max.x && max.x >= bounds.min.x && min.y <= bounds.max.y && max.y >= bounds.min.y && min.z <= bounds.max.z && max.z >= bounds.min.z;
 		}
 
 		public bool IntersectRay(Ray ray, out float distance)
@@ -98,22 +85,6 @@ namespace UnityEngine
 
 		public float height { get; set; }
 
-		public float xMin { get { return x; } }
-
-		public float yMin { get { return y; } }
-
-		public float xMax { get { return x + width; } }
-
-		public float yMax { get { return y + height; } }
-
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-
-		public Vector2 size { get { return new Vector2(width, height); } }
-
-		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
-
-		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
-
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
 
@@ -151,10 +122,6 @@ namespace UnityEngine
 			m_Normal = inNormal.normalized;
 			m_Distance = d;
 		}
-
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
 		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_Normal, point) + m_Distance; }
 

@@ -36,20 +36,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), new JsonSerializerOptions(options) { WriteIndented = prettyPrint });
-		}
-
-		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-		public static object FromJson(string json, Type type) { return JsonSerializer.Deserialize(json, type, options); }
-
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
-			object read = FromJson(json, objectToOverwrite.GetType());
+			object read = JsonSerializer.Deserialize(json, objectToOverwrite.GetType(), options);
 			using (JsonDocument doc = JsonDocument.Parse(json))
 			{
 				foreach (JsonProperty p in doc.RootElement.EnumerateObject())

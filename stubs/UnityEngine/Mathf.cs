@@ -31,8 +31,6 @@ namespace UnityEngine
 
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-
 		public static float Min(float a, float b) { return a < b ? a : b; }
 
 		public static int Min(int a, int b) { return a < b ? a : b; }
@@ -75,8 +73,6 @@ namespace UnityEngine
 		static System.Random generator = new System.Random(0);
 
 		public static void InitState(int seed) { generator = new System.Random(seed); }
-
-		public static float value { get { return (float)generator.NextDouble(); } }
 
 		public static Vector3 insideUnitSphere
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object: names, instance ids, Unity's "a destroyed object equals null" rule,
+// Stand-in for UnityEngine.Object: names, Unity's "a destroyed object equals null" rule,
 // Instantiate (a clone of the serialized fields), Destroy at the end of the frame, DontDestroyOnLoad and FindObjectOfType.
 using System;
 using System.Collections.Generic;
@@ -16,8 +16,6 @@ namespace UnityEngine
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return instanceId; }
 
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -51,13 +49,6 @@ namespace UnityEngine
 			return (T)Cloner.Clone(original, position, rotation, null);
 		}
 
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Cloner.Clone(original, position, rotation, parent);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, null, null, parent); }
-
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
 		public static void Destroy(Object obj, float t)
@@ -76,9 +67,6 @@ namespace UnityEngine
 
 		[Obsolete("use Object.Destroy instead.")]
 		public static void DestroyObject(Object obj) { Destroy(obj); }
-
-		[Obsolete("use Object.Destroy instead.")]
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -114,13 +102,6 @@ namespace UnityEngine
 	public enum HideFlags
 	{
 		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
 		HideAndDontSave = 61
 	}
 }

@@ -8,10 +8,6 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 
-		public bool isTrigger { get; set; }
-
-		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
-
 		internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.one); } }
 
 		public Bounds bounds
@@ -50,30 +46,19 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-
-		public bool isKinematic { get; set; }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
 
-		public Vector3 normal { get; set; }
-
 		public float distance { get; set; }
 
 		public Collider collider { get; set; }
-
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public struct LayerMask
 	{
-		public int value { get; set; }
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 	}
 
 	public static class Physics
@@ -81,8 +66,6 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~4;
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{

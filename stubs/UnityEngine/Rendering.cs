@@ -11,15 +11,11 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
-		public int sortingOrder { get; set; }
-
 		public Material sharedMaterial
 		{
 			get { return sharedMaterialsValue.Length > 0 ? sharedMaterialsValue[0] : null; }
 			set { sharedMaterialsValue = new[] { value }; }
 		}
-
-		public Material[] sharedMaterials { get { return sharedMaterialsValue; } set { sharedMaterialsValue = value; } }
 
 		// As in Unity, reading material gives this renderer its own copy of the shared material.
 		public Material material
@@ -45,16 +41,6 @@ namespace UnityEngine
 			set { sharedMaterialsValue = value; }
 		}
 
-		public Bounds bounds
-		{
-			get
-			{
-				var filter = GetComponent<MeshFilter>();
-				Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
-				return new Bounds(transform.TransformPoint(local.center), Vector3.Scale(local.size, transform.lossyScale));
-			}
-		}
-
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
 
 		public bool receiveShadows { get; set; }
@@ -69,8 +55,6 @@ namespace UnityEngine
 		public Mesh sharedMesh { get; set; }
 
 		public Transform rootBone { get; set; }
-
-		public Transform[] bones { get; set; } = new Transform[0];
 
 		public SkinQuality quality { get; set; }
 
@@ -87,16 +71,11 @@ namespace UnityEngine
 	public enum SkinQuality
 	{
 		Auto,
-		Bone1,
-		Bone2,
 		Bone4
 	}
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite { get; set; }
-
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class TrailRenderer : Renderer
@@ -106,8 +85,6 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-
 		public static void WarmupAllShaders() { }
 	}
 
@@ -133,11 +110,7 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-
-		public bool HasProperty(string propertyName) { return properties.ContainsKey(propertyName); }
 
 		T Get<T>(string key, T fallback)
 		{
@@ -148,14 +121,6 @@ namespace UnityEngine
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 
 		public void SetColor(string propertyName, Color color) { properties[propertyName] = color; }
-
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-
-		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
-
-		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
-
-		public void SetTexture(string propertyName, Texture texture) { properties[propertyName] = texture; }
 
 		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST", Vector2.zero); }
 
@@ -178,13 +143,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; set; }
-
-		public Rect rect { get; set; }
-	}
-
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
@@ -199,15 +157,6 @@ namespace UnityEngine
 
 		public Bounds bounds { get; set; }
 
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			normals = new Vector3[0];
-			uv = new Vector2[0];
-			colors = new Color[0];
-			triangles = new int[0];
-		}
-
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0)
@@ -219,20 +168,6 @@ namespace UnityEngine
 			foreach (Vector3 v in vertices)
 				b.Encapsulate(v);
 			bounds = b;
-		}
-
-		public void RecalculateNormals()
-		{
-			var n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				Vector3 face = Vector3.Cross(vertices[triangles[i + 1]] - vertices[triangles[i]], vertices[triangles[i + 2]] - vertices[triangles[i]]);
-				for (int k = 0; k < 3; k++)
-					n[triangles[i + k]] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			normals = n;
 		}
 
 		[Obsolete("This method is no longer necessary.")]
@@ -331,9 +266,6 @@ namespace UnityEngine.Rendering
 {
 	public enum ShadowCastingMode
 	{
-		Off,
-		On,
-		TwoSided,
-		ShadowsOnly
+		Off
 	}
 }
