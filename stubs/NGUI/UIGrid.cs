@@ -64,9 +64,7 @@ public class UIGrid : MonoBehaviour
 			int along = maxPerLine > 0 ? i % maxPerLine : i;
 			int line = maxPerLine > 0 ? i / maxPerLine : 0;
 			float z = list[i].localPosition.z;
-			list[i].localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * along, -cellHeight * line, z)
-				: new Vector3(cellWidth * line, -cellHeight * along, z);
+			list[i].localPosition = new Vector3(cellWidth * along, -cellHeight * line, z);
 		}
 	}
 

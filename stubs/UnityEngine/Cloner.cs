@@ -14,7 +14,7 @@ namespace UnityEngine
 	{
 		static readonly Type[] bookkeeping = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(GameObject), typeof(ScriptableObject) };
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (Object.IsNull(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -38,8 +38,6 @@ namespace UnityEngine
 				foreach (KeyValuePair<object, object> pair in map.ToList())
 					if (pair.Key is Component && !(pair.Key is Transform))
 						CopyObject(pair.Key, pair.Value, map, 0);
-				if (parent != null)
-					clone.transform.SetParent(parent, false);
 				if (position.HasValue)
 					clone.transform.position = position.Value;
 				if (rotation.HasValue)

@@ -12,18 +12,16 @@ namespace UnityEngine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator root;
-		internal readonly string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float resumeTime;
 		internal int lastFrame;
 		internal bool done;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator root)
 		{
 			this.owner = owner;
 			this.root = root;
-			this.methodName = methodName;
 			stack.Push(root);
 		}
 	}

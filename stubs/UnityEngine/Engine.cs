@@ -32,7 +32,7 @@ namespace UnityEngine
 		{
 			public MonoBehaviour target;
 			public string method;
-			public float time, repeat;
+			public float time;
 		}
 
 		class LoadRequest
@@ -218,11 +218,11 @@ namespace UnityEngine
 			c.destroyed = true;
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 				return null;
-			var co = new Coroutine(owner, routine, methodName);
+			var co = new Coroutine(owner, routine);
 			if (!owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -304,9 +304,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour target, string method, float delay)
 		{
-			invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + delay, repeat = repeat });
+			invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + delay });
 		}
 
 		static void RunInvokes()
@@ -315,10 +315,7 @@ namespace UnityEngine
 			{
 				if (entry.time > Time.time || !invokes.Contains(entry))
 					continue;
-				if (entry.repeat > 0f)
-					entry.time += entry.repeat;
-				else
-					invokes.Remove(entry);
+				invokes.Remove(entry);
 				if (entry.target.gameObject.activeInHierarchy)
 					Messages.Call(entry.target, entry.method, null);
 			}
@@ -359,7 +356,7 @@ namespace UnityEngine
 					mb.started = true;
 					var routine = Messages.Call(mb, "Start", null) as IEnumerator;
 					if (routine != null)
-						StartCoroutine(mb, routine, "Start");
+						StartCoroutine(mb, routine);
 				}
 			}
 		}
