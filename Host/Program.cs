@@ -2,6 +2,7 @@
 // only the objects a scene must hold that the game cannot create itself (with their inspector values; views come
 // from the prefab files under the Resources root), loads the first scene, steps frames and prints the game's log.
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public static class Program
@@ -116,12 +117,12 @@ public static class Program
 		Add<GlobalLoader>("GlobalLoader", null);
 	}
 
-	public static int Main(string[] args)
+	// Steps that much game time, printing the scene changes and the boot's status texts.
+	static string scene = "", status = "";
+
+	static void Wait(float seconds)
 	{
-		RegisterScenes();
-		Application.LoadLevel(FirstScene);
-		string scene = "", status = "";
-		for (int frame = 0; frame < 3000 && !EngineHost.Quit && scene != "WorldMap"; frame++)
+		for (int frame = 0; frame < seconds * 50 && !EngineHost.Quit; frame++)
 		{
 			EngineHost.Step(1);
 			if (Application.loadedLevelName != scene)
@@ -135,6 +136,97 @@ public static class Program
 				status = boot.statusLabel.text;
 				Console.WriteLine("[Host] frame " + Time.frameCount + ": boot status \"" + status.Replace("\n", " ") + "\"");
 			}
+		}
+	}
+
+	static string Path(Transform t)
+	{
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	}
+
+	// The active object of that name, or the one whose path ends with it ("A/B" where names repeat).
+	static GameObject Named(string name)
+	{
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (("/" + Path(t)).EndsWith("/" + name))
+				return t.gameObject;
+		return null;
+	}
+
+	// A click as the player gives it: NGUI's for a UI object, the engine's mouse messages for a world collider.
+	static void Click(string name)
+	{
+		GameObject go = Named(name);
+		if (go == null)
+			Console.WriteLine("[Host] no active object " + name);
+		else if (go.GetComponent<Collider>() != null && !InUI(go.transform))
+		{
+			go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnMouseUpAsButton", null, SendMessageOptions.DontRequireReceiver);
+		}
+		else
+			UICamera.Notify(go, "OnClick", null);
+	}
+
+	static bool InUI(Transform t)
+	{
+		return t != null && (t.GetComponent<UIRoot>() != null || InUI(t.parent));
+	}
+
+	// What the player sees: the scene, each state machine's shown states, the active labels, buttons and colliders.
+	static void Screen()
+	{
+		Console.WriteLine("[Screen] scene " + Application.loadedLevelName);
+		foreach (StateMachine machine in UnityEngine.Object.FindObjectsOfType<StateMachine>())
+			foreach (State state in machine.GetComponentsInChildren<State>(true))
+				if (state.SpawnInstance != null && state.SpawnInstance.activeInHierarchy)
+					Console.WriteLine("[Screen] " + machine.name + ": " + state.StateName);
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (t.parent == null)
+				Show(t);
+	}
+
+	static void Show(Transform t)
+	{
+		if (!t.gameObject.activeInHierarchy)
+			return;
+		UILabel label = t.GetComponent<UILabel>();
+		if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
+			Console.WriteLine("[Screen]   \"" + label.text.Replace("\n", " ") + "\"");
+		if (t.GetComponent<UIButton>() != null || (t.GetComponent<Collider>() != null && t.GetComponent<Collider>().enabled))
+			Console.WriteLine("[Screen]   [" + t.name + "]");
+		for (int i = 0; i < t.childCount; i++)
+			Show(t.GetChild(i));
+	}
+
+	// Boots to the world map, then takes the player's commands from standard input, one a line.
+	public static int Main(string[] args)
+	{
+		RegisterScenes();
+		Application.LoadLevel(FirstScene);
+		for (int second = 0; second < 60 && !EngineHost.Quit && scene != "WorldMap"; second++)
+			Wait(1f);
+		string line;
+		while (!EngineHost.Quit && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 2);
+			Console.WriteLine("> " + line.Trim());
+			string arg = words.Length > 1 ? words[1].Trim() : "";
+			float seconds = 1f;
+			KeyCode key;
+			if (words[0] == "click")
+				Click(arg);
+			else if (words[0] == "key" && Enum.TryParse(arg, true, out key))
+				EngineHost.PressKey(key);
+			else if (words[0] == "wait" && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) { }
+			else if (words[0] == "screen")
+				seconds = 0f;
+			else
+				Console.WriteLine("[Host] commands: click NAME, key NAME, wait SECONDS, screen");
+			if (words[0] == "screen")
+				Screen();
+			Wait(seconds);
 		}
 		Console.WriteLine("[Host] stopped after " + Time.frameCount + " frames in scene " + Application.loadedLevelName);
 		return 0;
