@@ -87,6 +87,7 @@ public static class Program
 		Add<VolumeControl>("VolumeControl", global);
 		Add<ObjectPool>("ObjectPool", global);
 		Add<IT_Gesture>("IT_Gesture", global);
+		Add<WorldMapTutorialProcessor>("WorldMapTutorialProcessor", global);
 
 		var manager = Add<StateMachineManager>("StateMachineManager", null);
 		Transform root = Add<UIRoot>("UI Root", manager.transform).transform;
@@ -101,6 +102,8 @@ public static class Program
 		UIMessage message = Add<UIMessage>("UIMessage", root);
 		message.prefab = Resources.Load<GameObject>("Prefabs/GUI/UIMessage");
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
+		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
+		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
 	}
 
 	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.
@@ -111,10 +114,26 @@ public static class Program
 			Add<State>(state, machine).prefabToSpawn = "Prefabs/GUI/Screens/" + state;
 	}
 
-	// The world map scene: until the world map joins, the scene the boot ends in.
+	// The world map scene: the globe with its orbiting camera (added first: it takes the controller's camera moves), and
+	// the controller with the level buttons' positions, their prefab and the links between levels.
 	static void WorldMap()
 	{
 		Add<GlobalLoader>("GlobalLoader", null);
+		Make(Const.TAG_WORLDMAP, null);
+		var orbit = Add<CameraOrbit>("Main Camera", null);
+		orbit.gameObject.AddComponent<Camera>();
+		orbit.radius = 25f;
+		orbit.zoomRadAdjust = 5f;
+		orbit.dragMoveSpeed = new Vector2(20f, 20f);
+		orbit.poleConeRadius = 5f;
+		orbit.transform.position = new Vector3(0f, 0f, -25f);
+		var map = Add<WorldMapController>("WorldMapController", null);
+		map.worldMapButtonsLocation = Resources.Load<TextAsset>("WorldMap/WorldMapButtons");
+		map.levelButtonPrefab = Resources.Load<GameObject>("WorldMap/LevelButton");
+		map.levelButtonsParent = Make("LevelButtons", null).transform;
+		map.worldMapConnections = Make("WorldMapConnections", null).transform;
+		Make("Link_0_15", map.worldMapConnections);
+		map.upgradeTutorialPrefabPath = "Content/Cutscenes/UpgradeTutorial";
 	}
 
 	// Steps that much game time, printing the scene changes and the boot's status texts.
@@ -200,12 +219,18 @@ public static class Program
 			Show(t.GetChild(i));
 	}
 
-	// Boots to the world map, then takes the player's commands from standard input, one a line.
+	// The boot asks the player (a dialog is up).
+	static bool Asks()
+	{
+		return StateMachineManager.Exists && StateMachineManager.Instance.getStateDepth() > 0;
+	}
+
+	// Boots to the world map (or to a question of the boot's), then takes the player's commands from standard input, one a line.
 	public static int Main(string[] args)
 	{
 		RegisterScenes();
 		Application.LoadLevel(FirstScene);
-		for (int second = 0; second < 60 && !EngineHost.Quit && scene != "WorldMap"; second++)
+		for (int second = 0; second < 60 && !EngineHost.Quit && scene != "WorldMap" && !Asks(); second++)
 			Wait(1f);
 		string line;
 		while (!EngineHost.Quit && (line = Console.ReadLine()) != null)

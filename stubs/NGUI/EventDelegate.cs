@@ -30,6 +30,9 @@ public class EventDelegate
 	Callback mCallback;
 	MethodInfo mMethod;
 
+	// As a view's serialized onClick list makes it.
+	public EventDelegate() { }
+
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
