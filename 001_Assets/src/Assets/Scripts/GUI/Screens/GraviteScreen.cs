@@ -5,7 +5,7 @@ using Soomla.Store;
 using DarkTonic.MasterAudio;
 public class GraviteScreen : UIScreen
 {
-	public static string StateName = "DialogScreen";
+	public static string StateName = "GraviteScreen";
 
 	const int NUM_PURCHASES = 5;
 
