@@ -207,8 +207,8 @@ namespace PlayFab
 			return item;
 		}
 
-		// A bundle is opened: its currencies and items go to the player. A consumable adds its uses to the instance the
-		// player has; any other item is a new instance.
+		// A bundle is opened: its currencies and items go to the player, and the bundle itself stays in the inventory
+		// as any item does. A consumable adds its uses to the instance the player has; any other item is a new instance.
 		static void Grant(Account account, CatalogItem item, int count, List<ItemInstance> granted)
 		{
 			if (item.Bundle != null)
@@ -222,7 +222,6 @@ namespace PlayFab
 						int quantity = item.Bundle.BundledItemsQuantity != null && i < item.Bundle.BundledItemsQuantity.Count ? (int)item.Bundle.BundledItemsQuantity[i] : 1;
 						Grant(account, FindItem(item.Bundle.BundledItems[i]), quantity * count, granted);
 					}
-				return;
 			}
 			if (item.Consumable != null && item.Consumable.UsageCount != null)
 			{

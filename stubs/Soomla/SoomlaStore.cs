@@ -63,7 +63,9 @@ namespace Soomla.Store
 				{ "receipt", receipt.Key },
 				{ "token", receipt.Value },
 				{ "com.android.vending.purchase.data", receipt.Key },
-				{ "com.android.vending.purchase.data.signature", receipt.Value }
+				{ "com.android.vending.purchase.data.signature", receipt.Value },
+				{ "developerPayload", receipt.Key },
+				{ "googleSignature", receipt.Value }
 			};
 			StoreService.Current.Raise(() => StoreEvents.OnMarketPurchase?.Invoke(item, payload, extra));
 		}

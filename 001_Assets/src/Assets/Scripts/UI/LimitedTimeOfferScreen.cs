@@ -33,6 +33,20 @@ public class LimitedTimeOfferScreen : UIScreen
 	{
 	}
 
+	protected void Start()
+	{
+		StoreEvents.OnMarketPurchase += this.SubmitPurchase;
+		StoreEvents.OnMarketPurchaseCancelled += this.OnMarketPurchaseFailed;
+		StoreEvents.OnUnexpectedStoreError += this.ShowReceiptError;
+	}
+
+	public void OnDestroy()
+	{
+		StoreEvents.OnMarketPurchase -= this.SubmitPurchase;
+		StoreEvents.OnMarketPurchaseCancelled -= this.OnMarketPurchaseFailed;
+		StoreEvents.OnUnexpectedStoreError -= this.ShowReceiptError;
+	}
+
 	public override void OnCreate(object contextData)
 	{
 		if (GoogleAnalyticsV3.instance != null)
