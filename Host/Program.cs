@@ -101,6 +101,7 @@ public static class Program
 		UIMessage message = Add<UIMessage>("UIMessage", root);
 		message.prefab = Resources.Load<GameObject>("Prefabs/GUI/UIMessage");
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
+		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
 	}
 
 	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.
