@@ -65,9 +65,12 @@ public class StoreTests
 
 		// 500 gold for 25 gems, locally and on the server after the sync
 		GoldScreen goldScreen = Enter<GoldScreen>(GoldScreen.StateName);
-		Click(goldScreen.buttons[0]);
+		UICamera.Notify(goldScreen.buttons[0].gameObject, "OnClick", null);
 		Assert.Equal(25u, player.Gems.amount);
 		Assert.Equal(gold + 500, player.Gold.amount);
+		Assert.Single(player.PendingPurchases);
+		EngineHost.Step(20);
+		Assert.Equal(25u, player.Gems.amount);
 		Assert.Empty(player.PendingPurchases);
 		Assert.Equal(25, Server("GE"));
 		Assert.Equal((int)gold + 500, Server("GO"));
