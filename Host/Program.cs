@@ -104,6 +104,7 @@ public static class Program
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
+		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
 	}
 
 	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.

@@ -14,4 +14,23 @@ static class World
 		Program.RegisterScenes();
 		return EngineHost.PersistentDataPath;
 	}
+
+	// Boots to the world map, as a player who has seen the title screen or not, and waits for its first screen.
+	public static State Boot(bool titleSeen)
+	{
+		Reset();
+		if (titleSeen)
+			PlayerPrefs.SetInt("TitleScreenShown", 1);
+		Application.LoadLevel(Program.FirstScene);
+		return Settle();
+	}
+
+	// The state on top once the world map's UI settles.
+	public static State Settle()
+	{
+		for (int frame = 0; frame < 500 && (Application.loadedLevelName != "WorldMap" || StateMachineManager.Instance.CurrentStateNode == null || StateMachineManager.Instance.CurrentStateNode.State.IsTweening); frame++)
+			EngineHost.Step(1);
+		EngineHost.Step(10);
+		return StateMachineManager.Instance.CurrentStateNode.State;
+	}
 }

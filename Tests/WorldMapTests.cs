@@ -6,29 +6,11 @@ using Xunit;
 // the parcels, the daily bonus and the limited-time offers, and the back key.
 public class WorldMapTests
 {
-	// Boots and waits until the world map shows its first screen.
-	static State BootToTheWorldMap()
-	{
-		World.Reset();
-		Program.RegisterScenes();
-		Application.LoadLevel(Program.FirstScene);
-		return Top();
-	}
-
-	// The state on top once the UI settles.
-	static State Top()
-	{
-		for (int frame = 0; frame < 500 && (Application.loadedLevelName != "WorldMap" || StateMachineManager.Instance.CurrentStateNode == null || StateMachineManager.Instance.CurrentStateNode.State.IsTweening); frame++)
-			EngineHost.Step(1);
-		EngineHost.Step(10);
-		return StateMachineManager.Instance.CurrentStateNode.State;
-	}
-
 	static State Reload()
 	{
 		Application.LoadLevel("WorldMap");
 		EngineHost.Step(5);
-		return Top();
+		return World.Settle();
 	}
 
 	static void Click(GameObject go)
@@ -45,7 +27,7 @@ public class WorldMapTests
 	[Fact]
 	public void TheTitleStartsTheTutorialOnceThenTheMapOpens()
 	{
-		State title = BootToTheWorldMap();
+		State title = World.Boot(false);
 		Assert.Equal("Titlescreen_Main", title.StateName);
 		Click(title.SpawnInstance.GetComponent<TitleScreen>().startButton.gameObject);
 		for (int frame = 0; frame < 300 && LevelManager.Instance.SceneToLoadInto == null; frame++)
@@ -71,9 +53,7 @@ public class WorldMapTests
 	[Fact]
 	public void LevelButtonsFollowTheProgressAndOpenStageSelect()
 	{
-		BootToTheWorldMap();
-		PlayerPrefs.SetInt("TitleScreenShown", 1);
-		Reload();
+		World.Boot(true);
 		Assert.True(Level(0).worldMapButton.activeSelf);
 		Assert.True(Level(15).worldMapLock.activeSelf);
 
@@ -81,7 +61,7 @@ public class WorldMapTests
 		EngineHost.Step(10);
 		Assert.Equal(1, StateMachineManager.Instance.getStateDepth());
 		Level(0).gameObject.SendMessage("OnMouseUpAsButton", null, SendMessageOptions.DontRequireReceiver);
-		Assert.Equal("MainScreen_StageSelect", Top().StateName);
+		Assert.Equal("MainScreen_StageSelect", World.Settle().StateName);
 		Assert.Equal(0, LevelManager.Instance.currentLevelNumber);
 
 		PlayerDataManager.Instance.LevelProgress.StageCompletedToNewHighScore(2, 0, 0);
@@ -101,8 +81,7 @@ public class WorldMapTests
 	[Fact]
 	public void TheDailyBonusAndItsParcelComeOnceAndExpiredOffersGo()
 	{
-		BootToTheWorldMap();
-		PlayerPrefs.SetInt("TitleScreenShown", 1);
+		World.Boot(true);
 		var offers = new LimitedTimeOffersController();
 		offers.Start();
 		offers.AddTimedOffer("firstTime", -1);
@@ -113,11 +92,11 @@ public class WorldMapTests
 		for (int open = 0; open < 2; open++)
 		{
 			Click(screen.transform.Find("Btn_DailyBonus").gameObject);
-			State bonus = Top();
+			State bonus = World.Settle();
 			Assert.Equal("DailyBonus", bonus.StateName);
 			Click(bonus.SpawnInstance.transform.Find("Days/Day1").gameObject);
 			StateMachineManager.Instance.Pop();
-			Top();
+			World.Settle();
 			EngineHost.Step(150);
 			Assert.Equal(PlayerData.Instance.Gold.amount.ToString("n0"), screen.GoldLabel.text);
 			Assert.Equal(PlayerData.Instance.Gems.amount.ToString("n0"), screen.GraviteLabel.text);
