@@ -15,6 +15,9 @@ public static class Program
 		EngineHost.RegisterScene("sqnbjet", Boot);
 		EngineHost.RegisterScene("Global", Global);
 		EngineHost.RegisterScene("WorldMap", WorldMap);
+		EngineHost.RegisterScene("MainMenuScene", Loading);
+		EngineHost.RegisterScene("Tutorial", Stage);
+		EngineHost.RegisterScene("Level1", Stage);
 	}
 
 	static GameObject Make(string name, Transform parent)
@@ -103,7 +106,10 @@ public static class Program
 		message.prefab = Resources.Load<GameObject>("Prefabs/GUI/UIMessage");
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
+		StateMachine(root, "Loadout", "UnitSelectScreen", "Spell Select Dialog", "BuySavior");
+		Add<State>(StateMachineId.BattleControl, Add<StateMachine>(StateMachineId.BattleControl, root).transform);
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
+		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
 		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
 	}
 
@@ -137,6 +143,21 @@ public static class Program
 		map.upgradeTutorialPrefabPath = "Content/Cutscenes/UpgradeTutorial";
 	}
 
+	// The loading scene between the world map and a stage: its loading screen and the scene loader.
+	static void Loading()
+	{
+		var loading = Add<LoadingScreen>("LoadingScreen", null);
+		loading.progressBar = Add<UISprite>("ProgressBar", loading.transform);
+		loading.splashScreen = Add<UITexture>("Splash", loading.transform);
+		Add<SceneLoader>("SceneLoader", null);
+	}
+
+	// A stage's scene (each level's scene name): what the battle needs comes with the battle.
+	static void Stage()
+	{
+		Add<GlobalLoader>("GlobalLoader", null);
+	}
+
 	// Steps that much game time, printing the scene changes and the boot's status texts.
 	static string scene = "", status = "";
 
@@ -164,11 +185,14 @@ public static class Program
 		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 	}
 
-	// The active object of that name, or the one whose path ends with it ("A/B" where names repeat).
+	// The active object of that name, or the one whose path ends with it ("A/B" where names repeat); "NAME#2" is the
+	// second of them.
 	static GameObject Named(string name)
 	{
+		string[] parts = name.Split('#');
+		int skip = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-			if (("/" + Path(t)).EndsWith("/" + name))
+			if (("/" + Path(t)).EndsWith("/" + parts[0]) && skip-- == 0)
 				return t.gameObject;
 		return null;
 	}

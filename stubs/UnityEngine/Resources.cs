@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources and TextAsset: Load reads files under the Resources root by path without
-// extension; an art path with no file gives a blank placeholder and a warning.
+// extension; an art path with no file gives a blank placeholder of the asked type (nothing if untyped) and a warning.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +41,13 @@ namespace UnityEngine
 				return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(full) };
 			if (file != null || type == typeof(TextAsset))
 				return null;
-			return Placeholder(path, type == typeof(Object) ? typeof(GameObject) : type);
+			if (type == typeof(Object))
+			{
+				// Untyped, the art's type is unknown: nothing, as for a path with no asset.
+				Debug.LogWarning("Resources: no file for '" + path + "'.");
+				return null;
+			}
+			return Placeholder(path, type);
 		}
 
 		// Missing art: a blank object of the asked type.

@@ -1,10 +1,15 @@
 using UnityEngine;
 
 // Loads the scene that LevelManager is to load into, in the background; the loading screen shows the progress
-// and lets the scene in when the bar is full.
+// and lets the scene in when the bar is full. The loading scene's loader hands itself to LevelManager.
 public class SceneLoader : MonoBehaviour
 {
 	AsyncOperation asyncLoader;
+
+	void Awake()
+	{
+		SingletonMonobehavior<LevelManager>.Instance.localSceneLoader = this;
+	}
 
 	public AsyncOperation AsyncLoader
 	{

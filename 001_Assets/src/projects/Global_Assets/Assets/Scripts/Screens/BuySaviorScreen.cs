@@ -101,7 +101,7 @@ public class BuySaviorScreen : UIScreen
         return result;
     }
 
-    public virtual void OnStateResult(object result)
+    public override void OnStateResult(object result)
     {
         if (result is GraviteScreen.PurchaseResult)
         {
