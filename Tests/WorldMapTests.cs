@@ -30,11 +30,12 @@ public class WorldMapTests
 		State title = World.Boot(false);
 		Assert.Equal("Titlescreen_Main", title.StateName);
 		Click(title.SpawnInstance.GetComponent<TitleScreen>().startButton.gameObject);
-		for (int frame = 0; frame < 300 && LevelManager.Instance.SceneToLoadInto == null; frame++)
+		for (int frame = 0; frame < 500 && Application.loadedLevelName != "Tutorial"; frame++)
 			EngineHost.Step(1);
 		Assert.Equal(1, PlayerPrefs.GetInt("TitleScreenShown"));
 		Assert.Equal("Tutorial", LevelManager.Instance.SceneToLoadInto);
 		Assert.Equal("Battle/Stages/Tutorial_Stage0", LevelManager.Instance.GetCurrentPrefabLocation());
+		Assert.Equal("Tutorial", Application.loadedLevelName);
 
 		State map = Reload();
 		Assert.Equal("MainScreen_WorldMap", map.StateName);
@@ -61,7 +62,8 @@ public class WorldMapTests
 		EngineHost.Step(10);
 		Assert.Equal(1, StateMachineManager.Instance.getStateDepth());
 		Level(0).gameObject.SendMessage("OnMouseUpAsButton", null, SendMessageOptions.DontRequireReceiver);
-		Assert.Equal("MainScreen_StageSelect", World.Settle().StateName);
+		World.Settle();
+		Assert.True(Object.FindObjectOfType<StageSelectScreen>().gameObject.activeInHierarchy);
 		Assert.Equal(0, LevelManager.Instance.currentLevelNumber);
 
 		PlayerDataManager.Instance.LevelProgress.StageCompletedToNewHighScore(2, 0, 0);
