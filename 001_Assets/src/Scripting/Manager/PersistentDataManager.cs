@@ -422,7 +422,7 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
             }
 
             // basic level filter criteria
-            if (levelNotMatch)
+            if (!levelNotMatch)
             {
                 continue;
             }

@@ -52,7 +52,8 @@ public class UpgradeDataProvider : TextStaticDataLoader<UpgradeInformationContai
 	
 	public EntityType GetBaseType(EntityType type)
 	{
-		if(type == EntityType.HumanCastle ||
+		if(unitUpgradeMap.ContainsKey(type) ||
+		   type == EntityType.HumanCastle ||
 		   type == EntityType.HumanCatapultTower ||
 		   type == EntityType.HumanCannonTower ||
 		   type == EntityType.HumanCastleCannon ||
