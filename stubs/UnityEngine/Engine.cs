@@ -228,9 +228,11 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return co;
 			}
+			// Listed before its first step, as Unity does, so that a StopAllCoroutines in that step stops it.
+			coroutines.Add(co);
 			Advance(co);
-			if (!co.done)
-				coroutines.Add(co);
+			if (co.done)
+				coroutines.Remove(co);
 			return co;
 		}
 
