@@ -12,7 +12,7 @@ public class WorkshopCard : SelectCard<UnitCardData>
 		workshopLabel.text = Localization.Get(cardData.baseEntityType.ToString());
 		leveLabel.text = newCardData.Level.ToString();
 
-		unitTexture.mainTexture = (Texture)Resources.Load(Const.TEXTUREFILELOCATION_UNITS + cardData.portraitTexture);
+		unitTexture.mainTexture = (Texture)Resources.Load(Const.TEXTUREFILELOCATION_UNITS + cardData.portraitTexture, typeof(Texture));
 
 		// Set timed upgrades
 		if (upgradeWidget != null)

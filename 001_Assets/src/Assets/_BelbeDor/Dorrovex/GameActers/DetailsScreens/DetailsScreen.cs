@@ -230,7 +230,7 @@ public class TimedUpgradeUnit : TimedUpgradeItem
         if (view != null)
         {
             string icon = PersistentDataManager.Instance.GetEntityEntry(unitType+(level-1), "IconName");
-            view.unitPortrait.mainTexture = (Texture)Resources.Load("Images/OrthoBlobs62Deg/" + icon);
+            view.unitPortrait.mainTexture = (Texture)Resources.Load("Images/OrthoBlobs62Deg/" + icon, typeof(Texture));
             view.Level.text = level.ToString();
         }
 
@@ -250,7 +250,7 @@ public class TimedUpgradeUnit : TimedUpgradeItem
         UnitCardData cardData = PlayerDataManager.Instance.UpgradeProgress.GetPlayerUnit(unitType);
         cardData.result = upgradeResult;
 
-        StateMachineManager.Instance.EnterState("ShowUnitCard", cardData);
+        StateMachineManager.Instance.EnterState(Const.S_UnitUpgradeScreen, cardData);
     }
 }
 
@@ -317,7 +317,7 @@ public class TimedUpgradeUnitAbility : TimedUpgradeItem
         UnitCardData cardData = PlayerDataManager.Instance.UpgradeProgress.GetPlayerUnit(unitType);
         cardData.result = upgradeResult;
 
-        StateMachineManager.Instance.EnterState("ShowUnitCard", cardData);
+        StateMachineManager.Instance.EnterState(Const.S_UnitUpgradeScreen, cardData);
     }
 }
 
