@@ -101,6 +101,8 @@ public static class Program
 		UIMessage message = Add<UIMessage>("UIMessage", root);
 		message.prefab = Resources.Load<GameObject>("Prefabs/GUI/UIMessage");
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
+		StateMachine(root, "Upgrade_Menu", "Workshop", "UnitUpgradeState", "Upgrade", "Popup_TimedUpgrade");
+		StateMachine(root, "Currency", "Popup_Currency");
 	}
 
 	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.
