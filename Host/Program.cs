@@ -111,6 +111,8 @@ public static class Program
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
 		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
 		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
+		StateMachine(root, "Upgrade_Menu", "Workshop", "UnitUpgradeState", "Upgrade", "Popup_TimedUpgrade");
+		StateMachine(root, "Currency", "Popup_Currency");
 	}
 
 	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.

@@ -250,7 +250,7 @@ public class TimedUpgradeUnit : TimedUpgradeItem
         UnitCardData cardData = PlayerDataManager.Instance.UpgradeProgress.GetPlayerUnit(unitType);
         cardData.result = upgradeResult;
 
-        StateMachineManager.Instance.EnterState("ShowUnitCard", cardData);
+        StateMachineManager.Instance.EnterState(Const.S_UnitUpgradeScreen, cardData);
     }
 }
 
@@ -317,7 +317,7 @@ public class TimedUpgradeUnitAbility : TimedUpgradeItem
         UnitCardData cardData = PlayerDataManager.Instance.UpgradeProgress.GetPlayerUnit(unitType);
         cardData.result = upgradeResult;
 
-        StateMachineManager.Instance.EnterState("ShowUnitCard", cardData);
+        StateMachineManager.Instance.EnterState(Const.S_UnitUpgradeScreen, cardData);
     }
 }
 
