@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games (GooglePlayGames, GooglePlayGames.BasicApi): the sign-in service of a device where no
-// player ever signs in, so the platform is never authenticated and its events go nowhere.
+// player signs in (only a test does, through UnityEngine.Social.SignedIn), so the platform is not authenticated and its
+// events go nowhere.
 using GooglePlayGames.BasicApi;
 
 namespace GooglePlayGames.BasicApi
@@ -47,11 +48,12 @@ namespace GooglePlayGames
 
 		public IEventsClient Events { get { return events; } }
 
-		// Nobody signs in on this device.
-		public bool IsAuthenticated() { return false; }
+		// Nobody signs in on this device, unless a test signs a player in (UnityEngine.Social.SignedIn).
+		public bool IsAuthenticated() { return UnityEngine.Social.SignedIn; }
 
 		public void SignOut()
 		{
+			UnityEngine.Social.SignedIn = false;
 		}
 
 		// Events count only for a signed-in player: with nobody signed in they are dropped.

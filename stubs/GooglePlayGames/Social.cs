@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms: the social platform of a device where nobody signs
-// in, so authenticating and reporting achievement progress both call back false.
+// in, so authenticating and reporting achievement progress both call back false. Only a test's own call (SignedIn)
+// signs a player in; the achievements reported for that player are kept in Reported.
 using System;
+using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -17,11 +19,18 @@ namespace UnityEngine
 	{
 		static readonly ILocalUser user = new SignedOutUser();
 
+		// Set only by a test: a player is signed in.
+		public static bool SignedIn { get; set; }
+
+		public static readonly List<string> Reported = new List<string>();
+
 		public static ILocalUser localUser { get { return user; } }
 
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
-			callback(false);
+			if (SignedIn)
+				Reported.Add(achievementID);
+			callback(SignedIn);
 		}
 
 		sealed class SignedOutUser : ILocalUser

@@ -25,6 +25,9 @@ namespace UTNotifications
 
 		public static Manager Instance { get { return instance; } }
 
+		// The notifications waiting to be shown, by id, with the time each is due; read by a test.
+		public IReadOnlyDictionary<int, DateTime> ScheduledNotifications { get { return scheduled; } }
+
 		// Nobody taps a notification here, so the handlers are never called.
 		public event Action<ReceivedNotification> OnNotificationClicked { add { } remove { } }
 

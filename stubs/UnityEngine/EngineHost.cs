@@ -36,6 +36,9 @@ namespace UnityEngine
 		// Input for the next frame: a key pressed.
 		public static void PressKey(KeyCode key) { Input.keysDown.Add(key); }
 
+		// The player leaves the game (true) or comes back to it (false): the scripts get OnApplicationPause, as on a phone.
+		public static void ApplicationPause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
+
 		public static bool Quit { get { return Application.quitRequested; } }
 
 		public static void Reset()
