@@ -75,6 +75,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 			CancelFutureNotifications();
 			notificationDataController.RegisterSession(sessionLaunchTime, System.DateTime.Now - sessionLaunchTime);
 		} else {
+			UTNotifications.Manager.Instance.CancelAllNotifications();
 			sessionLaunchTime = System.DateTime.Now;
 		}
 	}
