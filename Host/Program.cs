@@ -15,6 +15,7 @@ public static class Program
 		EngineHost.RegisterScene("sqnbjet", Boot);
 		EngineHost.RegisterScene("Global", Global);
 		EngineHost.RegisterScene("WorldMap", WorldMap);
+		EngineHost.RegisterScene("Restart", Restart);
 	}
 
 	static GameObject Make(string name, Transform parent)
@@ -101,6 +102,7 @@ public static class Program
 		UIMessage message = Add<UIMessage>("UIMessage", root);
 		message.prefab = Resources.Load<GameObject>("Prefabs/GUI/UIMessage");
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
+		StateMachine(root, "Settings", "SettingsScreen", "ReviewScreen", "ShareScreen", "QuitConfirmationDialog");
 	}
 
 	// A state machine with its states, each named as the game enters it and spawning its screen's prefab file.
@@ -115,6 +117,14 @@ public static class Program
 	static void WorldMap()
 	{
 		Add<GlobalLoader>("GlobalLoader", null);
+	}
+
+	// The scene that NetworkManager.RestartClient loads: the client starts over from its first scene, as a new process.
+	static void Restart()
+	{
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			UnityEngine.Object.Destroy(go);
+		Application.LoadLevel(FirstScene);
 	}
 
 	// Steps that much game time, printing the scene changes and the boot's status texts.
@@ -196,8 +206,22 @@ public static class Program
 			Console.WriteLine("[Screen]   \"" + label.text.Replace("\n", " ") + "\"");
 		if (t.GetComponent<UIButton>() != null || (t.GetComponent<Collider>() != null && t.GetComponent<Collider>().enabled))
 			Console.WriteLine("[Screen]   [" + t.name + "]");
+		if (t.GetComponent<UISlider>() != null)
+			Console.WriteLine("[Screen]   [" + t.name + " " + t.GetComponent<UISlider>().value.ToString("0.00", CultureInfo.InvariantCulture) + "]");
 		for (int i = 0; i < t.childCount; i++)
 			Show(t.GetChild(i));
+	}
+
+	// The player drags the slider of that name to a value from 0 to 1 ("NAME VALUE").
+	static void Slide(string arg)
+	{
+		int space = arg.LastIndexOf(' ');
+		GameObject go = space < 0 ? null : Named(arg.Substring(0, space));
+		float value;
+		if (go == null || go.GetComponent<UISlider>() == null || !float.TryParse(arg.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			Console.WriteLine("[Host] no active slider " + arg);
+		else
+			go.GetComponent<UISlider>().value = value;
 	}
 
 	// Boots to the world map, then takes the player's commands from standard input, one a line.
@@ -220,10 +244,14 @@ public static class Program
 			else if (words[0] == "key" && Enum.TryParse(arg, true, out key))
 				EngineHost.PressKey(key);
 			else if (words[0] == "wait" && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) { }
+			else if (words[0] == "slide")
+				Slide(arg);
+			else if (words[0] == "leave" || words[0] == "return")
+				EngineHost.ApplicationPause(words[0] == "leave");
 			else if (words[0] == "screen")
 				seconds = 0f;
 			else
-				Console.WriteLine("[Host] commands: click NAME, key NAME, wait SECONDS, screen");
+				Console.WriteLine("[Host] commands: click NAME, slide NAME VALUE, key NAME, wait SECONDS, screen, leave, return");
 			if (words[0] == "screen")
 				Screen();
 			Wait(seconds);
