@@ -7,7 +7,7 @@ using Xunit;
 // player's sync; a second boot on the same device finds the account again.
 public class BootTests
 {
-	static void Boot()
+	internal static void Boot()
 	{
 		Program.RegisterScenes();
 		Application.LoadLevel(Program.FirstScene);
@@ -21,7 +21,7 @@ public class BootTests
 	}
 
 	// A new process: the engine starts over on the same device.
-	static void Restart(string path)
+	internal static void Restart(string path)
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = path;
@@ -49,9 +49,10 @@ public class BootTests
 		Assert.Equal(id, PlayerData.Instance.PlayFabId);
 	}
 
-	// A session the server no longer knows: the sync is refused, the boot stops on the game's dialog.
+	// A session the server no longer knows: the sync is refused, the boot stops on the game's dialog, whose OK forgets
+	// the credentials and restarts the client: the "Restart" scene starts the game over from its first scene.
 	[Fact]
-	public void LostSessionStopsOnItsDialog()
+	public void LostSessionStopsOnItsDialogWhoseOkRestartsTheGame()
 	{
 		string path = World.Reset();
 		Boot();
@@ -61,5 +62,16 @@ public class BootTests
 		Assert.Equal("sqnbjet", Application.loadedLevelName);
 		DialogScreen dialog = DialogScreen.GetCurrentState().SpawnInstance.GetComponent<DialogScreen>();
 		Assert.Equal("_offline_service_unavailable_error", dialog.DialogMessage.text);
+
+		CommandController global = CommandController.Instance;
+		UICamera.Notify(dialog.positiveButton.gameObject, "OnClick", null);
+		var scenes = new System.Collections.Generic.List<string>();
+		for (int frame = 0; frame < 100; frame++, EngineHost.Step(1))
+			if (scenes.Count == 0 || scenes[scenes.Count - 1] != Application.loadedLevelName)
+				scenes.Add(Application.loadedLevelName);
+		Assert.Equal(new[] { "sqnbjet", "Restart", "Startup", "sqnbjet" }, scenes);
+		Assert.False(PlayerPrefs.HasKey("PFSession"));
+		Assert.True(global == null);
+		Assert.NotNull(CommandController.Instance);
 	}
 }
