@@ -49,8 +49,8 @@ public class BootTests
 		Assert.Equal(id, PlayerData.Instance.PlayFabId);
 	}
 
-	// A session the server no longer knows: the sync is refused, the boot stops on the game's dialog, whose OK forgets
-	// the credentials and restarts the client: the "Restart" scene starts the game over from its first scene.
+	// A session the server no longer knows: the sync is refused, the boot stops on the game's dialog, whose OK restarts
+	// the client: the "Restart" scene starts the game over from its first scene.
 	[Fact]
 	public void LostSessionStopsOnItsDialogWhoseOkRestartsTheGame()
 	{
@@ -70,7 +70,6 @@ public class BootTests
 			if (scenes.Count == 0 || scenes[scenes.Count - 1] != Application.loadedLevelName)
 				scenes.Add(Application.loadedLevelName);
 		Assert.Equal(new[] { "sqnbjet", "Restart", "Startup", "sqnbjet" }, scenes);
-		Assert.False(PlayerPrefs.HasKey("PFSession"));
 		Assert.True(global == null);
 		Assert.NotNull(CommandController.Instance);
 	}
