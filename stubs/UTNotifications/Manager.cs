@@ -1,8 +1,9 @@
 // Stand-in for UTNotifications' Manager and ReceivedNotification: the device's local notifications. It keeps the
 // notifications scheduled (by id, with the time each is due; scheduling an id again replaces it) until they are
-// cancelled.
+// cancelled, and logs both.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace UTNotifications
@@ -44,10 +45,13 @@ namespace UTNotifications
 				return;
 			}
 			scheduled[id] = triggerDateTime;
+			Debug.Log("UTNotifications: " + id + " \"" + text + "\" at " + triggerDateTime.ToString("ddd yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture));
 		}
 
 		public void CancelAllNotifications()
 		{
+			if (scheduled.Count > 0)
+				Debug.Log("UTNotifications: " + scheduled.Count + " cancelled");
 			scheduled.Clear();
 		}
 	}
