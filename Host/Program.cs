@@ -119,7 +119,7 @@ public static class Program
 		Add<GlobalLoader>("GlobalLoader", null);
 	}
 
-	// The scene that NetworkManager.RestartClient loads: the client starts over from its first scene, as a new process does.
+	// The scene NetworkManager.RestartClient loads: the client starts over from its first scene, as a new process does.
 	static void Restart()
 	{
 		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
