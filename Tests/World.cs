@@ -21,15 +21,26 @@ static class World
 		Reset();
 		if (titleSeen)
 			PlayerPrefs.SetInt("TitleScreenShown", 1);
+		return Start();
+	}
+
+	// Starts the game from its first scene and waits for the world map's first screen.
+	public static State Start()
+	{
+		Program.RegisterScenes();
 		Application.LoadLevel(Program.FirstScene);
 		return Settle();
 	}
 
-	// The state on top once the world map's UI settles.
+	// The state on top once the world map's UI settles; the boot's "Ready" dialog (a second start on a day) is answered.
 	public static State Settle()
 	{
 		for (int frame = 0; frame < 500 && (Application.loadedLevelName != "WorldMap" || StateMachineManager.Instance.CurrentStateNode == null || StateMachineManager.Instance.CurrentStateNode.State.IsTweening); frame++)
+		{
+			if (Application.loadedLevelName == "sqnbjet" && DialogScreen.GetCurrentState() != null)
+				UICamera.Notify(DialogScreen.GetCurrentState().SpawnInstance.GetComponent<DialogScreen>().positiveButton.gameObject, "OnClick", null);
 			EngineHost.Step(1);
+		}
 		EngineHost.Step(10);
 		return StateMachineManager.Instance.CurrentStateNode.State;
 	}
