@@ -173,7 +173,7 @@ public class ObjectPool : SingletonMonobehavior<ObjectPool>
 				tracer.localPosition = position;
 				tracer.localRotation = rotation;
 				tracer.localScale = Vector3.one;
-				recycledObject.layer &= ~RecycleLayerFlag;
+				recycledObject.layer = prefab.layer;
 
 				spawnedObjects.Add(recycledObject, prefab);
 				recycledObject.SetActive(true);
@@ -196,7 +196,7 @@ public class ObjectPool : SingletonMonobehavior<ObjectPool>
 			gameObject.gameObject.SetActive(false);
 			spawnedObjects.Remove(gameObject);
 			ResetObjectState(gameObject);
-			gameObject.layer |= RecycleLayerFlag;
+			gameObject.layer = RecycleLayerFlag;
 			
 			List<GameObject> recycledList = null;
 			if(objectRegistry.TryGetValue(prefab, out recycledList))
@@ -206,7 +206,7 @@ public class ObjectPool : SingletonMonobehavior<ObjectPool>
 			return true;
 		}
 		
-		if((gameObject.layer & RecycleLayerFlag) != 0)
+		if(gameObject.layer == RecycleLayerFlag)
 		{
 			//Already recycled
 			return true;

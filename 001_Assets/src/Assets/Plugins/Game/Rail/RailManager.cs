@@ -350,7 +350,7 @@ public class RailManager : InitializationSingleton< RailManager >
             {
                 if ( ConvertToRail( entity, i, tempRailPosData ) && Vector3.Distance( tempRailPosData.closestPosOnRail, entity.transform.position ) < range )
                 {
-                    resultIndex = Utils.OverlapRail( rail.RailId, entity.railPosition.percentageOnRail, range, results, resultLayerMask, resultIndex );
+                    resultIndex = Utils.OverlapRail( rail.RailId, tempRailPosData.percentageOnRail, range, results, resultLayerMask, resultIndex );
                 }
             }
         }

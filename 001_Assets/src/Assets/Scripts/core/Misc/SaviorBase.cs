@@ -80,8 +80,8 @@ public abstract class SaviorBase : MonoBehaviour
 
 	public SaviorBaseData BaseData
 	{
-		get{ return this._baseData; }
-		protected set { this._baseData = value; }
+		get{ return this.baseData; }
+		protected set { this.baseData = value; }
 	}
 
 	#endregion

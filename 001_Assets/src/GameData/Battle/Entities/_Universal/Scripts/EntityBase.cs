@@ -197,6 +197,7 @@ public class EntityBase : MonoBehaviour
         }
 
         MakeAggroable();
+        currBuffs = SingletonMonobehavior<BuffManager>.Instance.GetBuffHolder();
 
         type = intializeInfo.type;
         damageType = intializeInfo.damageType;
@@ -241,7 +242,7 @@ public class EntityBase : MonoBehaviour
             }
         }
 
-        SendMessage("OnInitialize");
+        SendMessage("OnTeamSelected");
 
         //update current position
         TransformUpdated();
