@@ -152,6 +152,7 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
             };
 
             spreadSheet.FillObject(rowID, persistentLevelData, false);
+            spreadSheet.FillObject(rowID, persistentLevelData.stageRecord, false);
 
             // Parse the level/stage number from the internalName
             var rowIDParse = rowID.Split(new[] { "_STAGE_", "_DIFF_" }, StringSplitOptions.None);

@@ -123,6 +123,7 @@ public class LevelManager : SingletonMonobehavior<LevelManager>
 	public void OnLevelLoadRequest(string sceneName, int levelID, int stageOrder)
 	{
 		currentLevelNumber = levelID;
+		currentStageNumber = stageOrder;
 		allStagesForLevel = SingletonMonobehavior<DataProvider>.Instance.LevelData.GetAllStageInformationsForCurrentLevel(currentLevelNumber);
 		SceneToLoadInto = sceneName;
 		stagePrefabLocation = allStagesForLevel[stageOrder].stagePrefabLocation;

@@ -252,7 +252,7 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
       var levelData = overrideSettings.overrideLevelData;
       SingletonMonobehavior<LevelManager>.Instance.AssignLevelData(levelData);
     }
-    persistentLevelData = overrideSettings.overridePersLevelData;
+    persistentLevelData = overrideSettings.overridePersLevelDataLoad ? overrideSettings.overridePersLevelData : SingletonMonobehavior<PersistentDataManager>.Instance.GetLevelData(SingletonMonobehavior<LevelManager>.Instance.currentLevelNumber, SingletonMonobehavior<LevelManager>.Instance.currentStageNumber);
     persistentLevelData.player1AvailableEntities.SetupActualPlayableEntities();
 
     levelResults = new LevelResultsData();
