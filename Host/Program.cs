@@ -15,6 +15,8 @@ public static class Program
 		EngineHost.RegisterScene("sqnbjet", Boot);
 		EngineHost.RegisterScene("Global", Global);
 		EngineHost.RegisterScene("WorldMap", WorldMap);
+		EngineHost.RegisterScene("Tutorial", Battle);
+		EngineHost.RegisterScene("Level1", Battle);
 	}
 
 	static GameObject Make(string name, Transform parent)
@@ -115,6 +117,55 @@ public static class Program
 	static void WorldMap()
 	{
 		Add<GlobalLoader>("GlobalLoader", null);
+	}
+
+	// A stage scene: the battle camera, the battle's managers with their inspector values, the collision grid over the
+	// battlefield, and each player's spawner and castle spawner (player 1 on the left); BattleManager loads the stage
+	// prefab that LevelManager names.
+	static void Battle()
+	{
+		Add<GlobalLoader>("GlobalLoader", null);
+		var camera = Add<CameraRailMovement>("BatMgr_ManualSetupReqd", null);
+		camera.cameraData = camera.gameObject.AddComponent<CameraRailMovementData>();
+		camera.camTrans = Add<Camera>("Camera", camera.transform).transform;
+		camera.camTrans.gameObject.tag = "MainCamera";
+		camera.wayPoints = new[] { new Vector3(-4f, 6f, -7f), new Vector3(4f, 6f, -7f) };
+		camera.lookPoints = new[] { Quaternion.Euler(40f, 0f, 0f), Quaternion.Euler(40f, 0f, 0f) };
+		camera.zoomPoints = new[] { Vector3.zero, new Vector3(0f, -3f, 3f) };
+		var battle = Add<BattleManager>("BattleManager", null);
+		battle.skipIntroSequence = true;
+		battle.stagePrefab = "Battle/Stages/Tutorial_Stage0";
+		battle.battleTuningAsset = Data("BattleTuning");
+		battle.changeIncomeRate = 30f;
+		battle.changeIncomeAmount = 1;
+		battle.battlePrefabs = new BattlePrefabs
+		{
+			aiBrainPrefab = Resources.Load<GameObject>("Battle/AiBrain"),
+			saviorTargetReticle = Resources.Load<GameObject>("Battle/SaviorTargetReticle")
+		};
+		battle.battleResources = new BattleResources { humanCastleLeft = "Battle/Castles/HumanCastleLeft", elfCastleRight = "Battle/Castles/ElfCastleRight" };
+		Add<InputManager>("InputManager", null);
+		var buffs = Add<BuffManager>("BuffManager", null);
+		buffs.buffRailPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffRail");
+		buffs.buffAreaPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffArea");
+		buffs.buffSinglePrefab = Resources.Load<GameObject>("Battle/Buffs/BuffSingle");
+		var grid = Add<CollisionManager>("CollisionManager", null);
+		grid.numTilesX = 16;
+		grid.numTilesZ = 4;
+		grid.btmLeft = new Vector2(-8f * CollisionManager.TileSize, -2f * CollisionManager.TileSize);
+		grid.tiles = new CollisionTile[grid.numTilesX * grid.numTilesZ];
+		for (int i = 0; i < grid.tiles.Length; i++)
+			grid.tiles[i] = new CollisionTile { circleCollisions = new CircleCollision[grid.maxCircleCollisionsInTile] };
+		for (int player = 1; player <= 2; player++)
+		{
+			GameObject spawner = Make("Player" + player + "_Spawner", null);
+			spawner.layer = (int)(player == 1 ? Layer.TeamZeroUnits : Layer.TeamOneUnits);
+			spawner.AddComponent<SpawnController>();
+			Transform side = Make("Player" + player, null).transform;
+			side.position = new Vector3(player == 1 ? -5f : 5f, 0f, 0f);
+			side.rotation = Quaternion.Euler(0f, player == 1 ? 0f : 180f, 0f);
+			Add<CastleSpawner>("CastleSpawner", side).isRight = player == 2;
+		}
 	}
 
 	// Steps that much game time, printing the scene changes and the boot's status texts.
