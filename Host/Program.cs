@@ -3,6 +3,7 @@
 // from the prefab files under the Resources root), loads the first scene, steps frames and prints the game's log.
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -169,7 +170,7 @@ public static class Program
 	}
 
 	// Steps that much game time, printing the scene changes and the boot's status texts.
-	static string scene = "", status = "";
+	static string scene = "", status = "", fight = "";
 
 	static void Wait(float seconds)
 	{
@@ -187,7 +188,25 @@ public static class Program
 				status = boot.statusLabel.text;
 				Console.WriteLine("[Host] frame " + Time.frameCount + ": boot status \"" + status.Replace("\n", " ") + "\"");
 			}
+			if (Fight() != fight)
+			{
+				fight = Fight();
+				Console.WriteLine("[Host] frame " + Time.frameCount + ": battle " + (fight == "" ? "over" : fight));
+			}
 		}
+	}
+
+	// The fight as each team stands (player 1's team first): its units on the field, its gold and its castle's health.
+	static string Fight()
+	{
+		if (!BattleManager.battleGoing || !BattleManager.Exists)
+			return "";
+		BattleManager battle = BattleManager.Instance;
+		string text = "";
+		for (int team = 0; team < 2; team++)
+			text += (team == 0 ? "" : " | ") + "[" + string.Join(" ", battle.GetTeamUnits(team).Select(unit => unit.name)) + "] gold "
+				+ battle.GetTeamData(team).gold + " castle " + battle.GetCastleCurrentHealth(team);
+		return text;
 	}
 
 	static string Path(Transform t)
