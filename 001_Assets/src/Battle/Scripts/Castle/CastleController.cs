@@ -36,7 +36,7 @@ public class CastleController : CastleDamageState {
 		SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.IntroStart, OnStartIntroCommand);
 		SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.PlayerDefeated, OnPlayerDefeatedCommand);
 		SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.IntroSkip, OnSkipIntroCommand);
-		damageStates.Initialize();
+		base.Initialize();
 		lastState = damageStates.Length - 1;
 		CreateEntity(-1);
 		CreateCastleCannons();
