@@ -169,7 +169,7 @@ public static class Program
 		}
 	}
 
-	// Steps that much game time, printing the scene changes and the boot's status texts.
+	// Steps that much game time, printing the scene changes, the boot's status texts and how the fight stands.
 	static string scene = "", status = "", fight = "";
 
 	static void Wait(float seconds)
