@@ -3,6 +3,7 @@
 // from the prefab files under the Resources root), loads the first scene, steps frames and prints the game's log.
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -16,8 +17,8 @@ public static class Program
 		EngineHost.RegisterScene("Global", Global);
 		EngineHost.RegisterScene("WorldMap", WorldMap);
 		EngineHost.RegisterScene("MainMenuScene", Loading);
-		EngineHost.RegisterScene("Tutorial", Stage);
-		EngineHost.RegisterScene("Level1", Stage);
+		EngineHost.RegisterScene("Tutorial", Battle);
+		EngineHost.RegisterScene("Level1", Battle);
 		EngineHost.RegisterScene("Restart", Restart);
 	}
 
@@ -156,12 +157,6 @@ public static class Program
 		Add<SceneLoader>("SceneLoader", null);
 	}
 
-	// A stage's scene (each level's scene name): what the battle needs comes with the battle.
-	static void Stage()
-	{
-		Add<GlobalLoader>("GlobalLoader", null);
-	}
-
 	// The scene NetworkManager.RestartClient loads: the client starts over from its first scene, as a new process does.
 	static void Restart()
 	{
@@ -170,8 +165,57 @@ public static class Program
 		Application.LoadLevel(FirstScene);
 	}
 
-	// Steps that much game time, printing the scene changes and the boot's status texts.
-	static string scene = "", status = "";
+	// A stage scene: the battle camera, the battle's managers with their inspector values, the collision grid over the
+	// battlefield, and each player's spawner and castle spawner (player 1 on the left); BattleManager loads the stage
+	// prefab that LevelManager names.
+	static void Battle()
+	{
+		Add<GlobalLoader>("GlobalLoader", null);
+		var camera = Add<CameraRailMovement>("BatMgr_ManualSetupReqd", null);
+		camera.cameraData = camera.gameObject.AddComponent<CameraRailMovementData>();
+		camera.camTrans = Add<Camera>("Camera", camera.transform).transform;
+		camera.camTrans.gameObject.tag = "MainCamera";
+		camera.wayPoints = new[] { new Vector3(-4f, 6f, -7f), new Vector3(4f, 6f, -7f) };
+		camera.lookPoints = new[] { Quaternion.Euler(40f, 0f, 0f), Quaternion.Euler(40f, 0f, 0f) };
+		camera.zoomPoints = new[] { Vector3.zero, new Vector3(0f, -3f, 3f) };
+		var battle = Add<BattleManager>("BattleManager", null);
+		battle.skipIntroSequence = true;
+		battle.stagePrefab = "Battle/Stages/Tutorial_Stage0";
+		battle.battleTuningAsset = Data("BattleTuning");
+		battle.changeIncomeRate = 30f;
+		battle.changeIncomeAmount = 1;
+		battle.battlePrefabs = new BattlePrefabs
+		{
+			aiBrainPrefab = Resources.Load<GameObject>("Battle/AiBrain"),
+			saviorTargetReticle = Resources.Load<GameObject>("Battle/SaviorTargetReticle")
+		};
+		battle.battleResources = new BattleResources { humanCastleLeft = "Battle/Castles/HumanCastleLeft", elfCastleRight = "Battle/Castles/ElfCastleRight" };
+		Add<InputManager>("InputManager", null);
+		var buffs = Add<BuffManager>("BuffManager", null);
+		buffs.buffRailPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffRail");
+		buffs.buffAreaPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffArea");
+		buffs.buffSinglePrefab = Resources.Load<GameObject>("Battle/Buffs/BuffSingle");
+		var grid = Add<CollisionManager>("CollisionManager", null);
+		grid.numTilesX = 16;
+		grid.numTilesZ = 4;
+		grid.btmLeft = new Vector2(-8f * CollisionManager.TileSize, -2f * CollisionManager.TileSize);
+		grid.tiles = new CollisionTile[grid.numTilesX * grid.numTilesZ];
+		for (int i = 0; i < grid.tiles.Length; i++)
+			grid.tiles[i] = new CollisionTile { circleCollisions = new CircleCollision[grid.maxCircleCollisionsInTile] };
+		for (int player = 1; player <= 2; player++)
+		{
+			GameObject spawner = Make("Player" + player + "_Spawner", null);
+			spawner.layer = (int)(player == 1 ? Layer.TeamZeroUnits : Layer.TeamOneUnits);
+			spawner.AddComponent<SpawnController>();
+			Transform side = Make("Player" + player, null).transform;
+			side.position = new Vector3(player == 1 ? -5f : 5f, 0f, 0f);
+			side.rotation = Quaternion.Euler(0f, player == 1 ? 0f : 180f, 0f);
+			Add<CastleSpawner>("CastleSpawner", side).isRight = player == 2;
+		}
+	}
+
+	// Steps that much game time, printing the scene changes, the boot's status texts and how the fight stands.
+	static string scene = "", status = "", fight = "";
 
 	static void Wait(float seconds)
 	{
@@ -189,7 +233,25 @@ public static class Program
 				status = boot.statusLabel.text;
 				Console.WriteLine("[Host] frame " + Time.frameCount + ": boot status \"" + status.Replace("\n", " ") + "\"");
 			}
+			if (Fight() != fight)
+			{
+				fight = Fight();
+				Console.WriteLine("[Host] frame " + Time.frameCount + ": battle " + (fight == "" ? "over" : fight));
+			}
 		}
+	}
+
+	// The fight as each team stands (player 1's team first): its units on the field, its gold and its castle's health.
+	static string Fight()
+	{
+		if (!BattleManager.battleGoing || !BattleManager.Exists)
+			return "";
+		BattleManager battle = BattleManager.Instance;
+		string text = "";
+		for (int team = 0; team < 2; team++)
+			text += (team == 0 ? "" : " | ") + "[" + string.Join(" ", battle.GetTeamUnits(team).Select(unit => unit.name)) + "] gold "
+				+ battle.GetTeamData(team).gold + " castle " + battle.GetCastleCurrentHealth(team);
+		return text;
 	}
 
 	static string Path(Transform t)
