@@ -102,6 +102,7 @@ public class AiSpawnUnitTypeDecision : AiDecisionBase<SpawnUnitDecision> {
 		TeamRailData data = selectedRail.GetTeamRailData( enemyTeamData.teamId );
 
         List<EntityBase> towers = data.entities;
+        System.Array.Clear(attackTypeCounts, 0, attackTypeCounts.Length);
 
         for (int i = 0; i < towers.Count; i++) {
             DamageType t = towers[i].damageType;
@@ -127,7 +128,7 @@ public class AiSpawnUnitTypeDecision : AiDecisionBase<SpawnUnitDecision> {
                 DamageType enemyUnit = (DamageType)j;
                 float multiplier = PersistentDataManager.Instance.GetWeaknessValue(enemyUnit, optionType);
 
-                table[i] = multiplier * attackTypeCounts[j];
+                table[i] += multiplier * attackTypeCounts[j];
                 max = Mathf.Max(table[i], max);
             }//End enemy unit type loop
 		}//End Option loop

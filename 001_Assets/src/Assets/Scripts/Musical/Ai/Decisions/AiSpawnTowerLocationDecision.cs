@@ -17,6 +17,21 @@ public class AiSpawnTowerLocationDecision : AiDecisionBase<SpawnTowerDecision>
 	
 		decisionRankings = new float[map.NumberOfFoundations];
 		tempDecisionRankings = new float[map.NumberOfFoundations];
+		
+		AddHeuristic(1, GetBuildableFoundationValues, true);
+	}
+	
+	// The foundations the brain's player holds with no tower on them.
+	private float GetBuildableFoundationValues(float[] rankings)
+	{
+		for(int i = 0; i < rankings.Length; i++)
+		{
+			TowerFoundation foundation = map.GetFoundation(i);
+			
+			rankings[i] = foundation != null && foundation.CanSpawnTower(brain.playerId) ? 1 : 0;
+		}
+		
+		return 1;
 	}
 	
 	protected override void ModifyByDifficulty(float[] rankings)
@@ -27,9 +42,6 @@ public class AiSpawnTowerLocationDecision : AiDecisionBase<SpawnTowerDecision>
 	{
 		int randomFoundationId = UtilsMath.RandomFrequencyTable(decisionRankings);
 		
-		if(randomFoundationId != -1)
-		{
-			decision.foundationId = randomFoundationId;
-		}
+		decision.foundationId = randomFoundationId;
 	}
 }
