@@ -110,6 +110,7 @@ public static class Program
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
 		StateMachine(root, "Loadout", "UnitSelectScreen", "Spell Select Dialog", "BuySavior");
 		Add<State>(StateMachineId.BattleControl, Add<StateMachine>(StateMachineId.BattleControl, root).transform);
+		StateMachine(root, "Battle", "FightState");
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
 		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
 		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
@@ -165,9 +166,9 @@ public static class Program
 		Application.LoadLevel(FirstScene);
 	}
 
-	// A stage scene: the battle camera, the battle's managers with their inspector values, the collision grid over the
-	// battlefield, and each player's spawner and castle spawner (player 1 on the left); BattleManager loads the stage
-	// prefab that LevelManager names.
+	// A stage scene: the battle camera, the battle's managers with their inspector values (the waves' override holds the
+	// AI's waves for the HUD), the collision grid over the battlefield, and each player's spawner and castle spawner
+	// (player 1 on the left); BattleManager loads the stage prefab that LevelManager names.
 	static void Battle()
 	{
 		Add<GlobalLoader>("GlobalLoader", null);
@@ -190,6 +191,7 @@ public static class Program
 			saviorTargetReticle = Resources.Load<GameObject>("Battle/SaviorTargetReticle")
 		};
 		battle.battleResources = new BattleResources { humanCastleLeft = "Battle/Castles/HumanCastleLeft", elfCastleRight = "Battle/Castles/ElfCastleRight" };
+		Add<WavesControllerOverride>("WavesControllerOverride", null);
 		Add<InputManager>("InputManager", null);
 		var buffs = Add<BuffManager>("BuffManager", null);
 		buffs.buffRailPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffRail");

@@ -9,7 +9,7 @@ public class WaveController {
     public int numberOfWaves;
     public List<Wave> waves;
     private Wave currentWave;
-    public Wave CurrentWave { get { return currentWave; } private set { currentWave = CurrentWave; } }
+    public Wave CurrentWave { get { return currentWave; } private set { currentWave = value; } }
     public int waveNumber;
     public int waveMult = 3; //if by some chance we have a wave which spawns and dies and respawns and dies, this will keep the wave going
     public bool moveToNextWave;

@@ -91,14 +91,16 @@ public class AiBrain : MonoBehaviour
 		spawnSaviorAction.Act();
 	}
 	
-	// The scripted waves: those of the scene's override, else those of the level data, else none.
+	// The scripted waves: those set on the scene's override, else those of the level data (loaded into the override's
+	// controller, where the HUD's wave callouts read them), else none.
 	WaveController LoadWaves()
 	{
 		BattleManager battleManager = SingletonMonobehavior<BattleManager>.Instance;
+		WaveController controller = battleManager.useOverrideWaves ? battleManager.GetWaveControllerFromOverride() : new WaveController();
 		
-		if(battleManager.useOverrideWaves)
+		if(controller.waves != null && controller.waves.Count > 0)
 		{
-			return battleManager.GetWaveControllerFromOverride();
+			return controller;
 		}
 		
 		string wavesData = battleManager.GetWaves();
@@ -108,7 +110,6 @@ public class AiBrain : MonoBehaviour
 			return null;
 		}
 		
-		WaveController controller = new WaveController();
 		controller.Inititialize();
 		
 		// The waves are written one json after the other (WaveController.Save).
