@@ -1697,10 +1697,10 @@ public class EntityRail : MonoBehaviour {
         }
 
         if (result == 0f) {
-            return segLength;
+            return 1.0f;
         }
 
-        return (1.0f - result) * segLength;
+        return 1.0f - result;
     }
 
     private float GetFarthestUnitProgress(List<EntityBase> entities, ref EntityBase unit) {

@@ -67,7 +67,7 @@ public class SpawnController : MonoBehaviour
         {
             SpawnUnitData data = unitDataList[index];
 
-            CommandChangePlayerGold cgold = new CommandChangePlayerGold(playerId, -data.spawnCost, data.spawnTickInc);
+            CommandChangePlayerGold cgold = new CommandChangePlayerGold(playerId, useMoney ? -data.spawnCost : 0, data.spawnTickInc);
             CommandController.Instance.BroadcastCommand(cgold);
         }
         else // Can't spawn
