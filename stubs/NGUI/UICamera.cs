@@ -1,7 +1,8 @@
 // Stand-in for NGUI's UICamera: the event system of the UI. Notify delivers an NGUI message (OnClick, OnPress, OnDrag,
 // ...) to an object as the camera does, which is also how a host or a test clicks. A UICamera on a camera reads
 // UnityEngine.Input each frame, finds the collider under the pointer through its camera and sends OnPress(true),
-// OnDrag(delta), OnPress(false) and, when released over the pressed object without dragging away, OnClick.
+// OnDragStart once the pointer has moved a few pixels, then OnDrag(delta), OnDragEnd, OnPress(false) and, when released
+// over the pressed object without dragging away, OnClick.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -13,9 +14,11 @@ public class UICamera : MonoBehaviour
 		public Vector2 pos;
 		internal Vector2 totalDelta;
 		internal GameObject pressed;
+		internal bool dragStarted;
 	}
 
 	const float ClickThreshold = 10f;
+	const float DragThreshold = 4f;
 	const int MouseId = -1;
 
 	public static MouseOrTouch currentTouch;
@@ -108,7 +111,14 @@ public class UICamera : MonoBehaviour
 		else if (touch.pressed != null && delta != Vector2.zero)
 		{
 			touch.totalDelta += delta;
-			Notify(touch.pressed, "OnDrag", delta);
+			if (!touch.dragStarted && touch.totalDelta.magnitude >= DragThreshold)
+			{
+				touch.dragStarted = true;
+				delta = touch.totalDelta;
+				Notify(touch.pressed, "OnDragStart", null);
+			}
+			if (touch.dragStarted)
+				Notify(touch.pressed, "OnDrag", delta);
 		}
 		if (up)
 		{
@@ -116,6 +126,8 @@ public class UICamera : MonoBehaviour
 			touches.Remove(id);
 			if (pressed != null)
 			{
+				if (touch.dragStarted)
+					Notify(pressed, "OnDragEnd", null);
 				Notify(pressed, "OnPress", false);
 				if (touch.totalDelta.magnitude < ClickThreshold && Raycast(pos) == pressed)
 					Notify(pressed, "OnClick", null);

@@ -213,6 +213,8 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys = new Keyframe[0];
 
+		public AnimationCurve() { }
+
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Camera, Screen and Input: a perspective or orthographic projection onto a screen of a
-// set size; a host or a test presses keys through EngineHost; the mouse never moves or clicks and there are no touches.
+// set size; a host or a test presses keys, moves and presses the mouse and puts fingers on the screen through EngineHost.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,6 +149,7 @@ namespace UnityEngine
 	public enum TouchPhase
 	{
 		Began,
+		Moved,
 		Stationary,
 		Ended,
 		Canceled
@@ -177,7 +178,7 @@ namespace UnityEngine
 		internal static readonly bool[] buttonsHeld = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
 		internal static List<Touch> touchList = new List<Touch>();
 
-		public static Vector3 mousePosition { get; }
+		public static Vector3 mousePosition { get; private set; }
 
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
@@ -190,6 +191,35 @@ namespace UnityEngine
 		public static int touchCount { get { return touchList.Count; } }
 
 		public static Touch GetTouch(int index) { return touchList[index]; }
+
+		// The mouse at a screen point with its left button held or not: a change of the button is seen this frame as down or up.
+		internal static void SetMouse(Vector2 position, bool held)
+		{
+			mousePosition = position;
+			if (held != buttonsHeld[0])
+				(held ? buttonsDown : buttonsUp)[0] = true;
+			buttonsHeld[0] = held;
+		}
+
+		// A finger at a screen point in a phase (Began, Moved, Stationary, Ended or Canceled) for this frame.
+		internal static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
+		{
+			int i = touchList.FindIndex(t => t.fingerId == fingerId);
+			Vector2 last = i < 0 ? position : touchList[i].position;
+			var touch = new Touch { fingerId = fingerId, position = position, deltaPosition = position - last, phase = phase };
+			if (i < 0)
+				touchList.Add(touch);
+			else
+				touchList[i] = touch;
+		}
+
+		internal static void Reset()
+		{
+			mousePosition = Vector3.zero;
+			Array.Clear(buttonsHeld, 0, 3);
+			touchList.Clear();
+			EndFrame();
+		}
 
 		internal static void EndFrame()
 		{

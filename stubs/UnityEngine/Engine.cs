@@ -65,6 +65,8 @@ namespace UnityEngine
 			loadedLevelName = "";
 			loadedLevel = -1;
 			Time.Reset();
+			Input.Reset();
+			mouseDownOn = null;
 			Random.InitState(0);
 			PlayerPrefs.Reload();
 			Resources.ClearCache();
@@ -372,6 +374,7 @@ namespace UnityEngine
 				Time.fixedTime += Time.fixedDeltaTime;
 				Dispatch("FixedUpdate");
 			}
+			SendMouseEvents();
 			Dispatch("Update");
 			RunCoroutines(w => !(w is WaitForEndOfFrame));
 			RunInvokes();
@@ -385,6 +388,40 @@ namespace UnityEngine
 			}
 			RunLoads();
 			Input.EndFrame();
+		}
+
+		static GameObject mouseDownOn;
+
+		// Unity's mouse messages: OnMouseDown to the collider's object under a press, OnMouseUp to it at the release, and
+		// OnMouseUpAsButton when released over it still.
+		static void SendMouseEvents()
+		{
+			if (Input.GetMouseButtonDown(0))
+			{
+				mouseDownOn = ObjectUnderMouse();
+				if (mouseDownOn != null)
+					mouseDownOn.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+			}
+			if (Input.GetMouseButtonUp(0) && mouseDownOn != null)
+			{
+				GameObject down = mouseDownOn;
+				mouseDownOn = null;
+				down.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+				if (down != null && ObjectUnderMouse() == down)
+					down.SendMessage("OnMouseUpAsButton", null, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		// The nearest collider's object under the mouse through the enabled cameras, the front camera first.
+		static GameObject ObjectUnderMouse()
+		{
+			foreach (Camera cam in Object.FindObjectsOfType<Camera>().Where(c => c.enabled).OrderByDescending(c => c.depth))
+			{
+				RaycastHit hit;
+				if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask & Physics.DefaultRaycastLayers))
+					return hit.collider.gameObject;
+			}
+			return null;
 		}
 
 		internal static AsyncOperation RequestLoad(string scene, bool additive, bool async)

@@ -36,6 +36,12 @@ namespace UnityEngine
 		// Input for the next frame: a key pressed.
 		public static void PressKey(KeyCode key) { Input.keysDown.Add(key); }
 
+		// Input from the next frame on: the mouse at a screen point (pixels from the bottom left), its left button held or not.
+		public static void Mouse(Vector2 position, bool held) { Input.SetMouse(position, held); }
+
+		// Input for the next frame: a finger on the screen (Began, then Moved or Stationary, then Ended).
+		public static void Touch(int fingerId, Vector2 position, TouchPhase phase) { Input.SetTouch(fingerId, position, phase); }
+
 		// The player leaves the game (true) or comes back to it (false): the scripts get OnApplicationPause, as on a phone.
 		public static void ApplicationPause(bool paused) { Engine.SendToAll("OnApplicationPause", paused); }
 
