@@ -96,9 +96,12 @@ public static class Program
 
 		var manager = Add<StateMachineManager>("StateMachineManager", null);
 		Transform root = Add<UIRoot>("UI Root", manager.transform).transform;
+		root.gameObject.AddComponent<UIPanel>();
 		var camera = Add<Camera>("Camera", root);
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
+		camera.nearClipPlane = -10f;
+		camera.farClipPlane = 10f;
 		camera.cullingMask = 1 << 10;
 		camera.gameObject.layer = 10;
 		camera.gameObject.AddComponent<UICamera>();
@@ -110,6 +113,7 @@ public static class Program
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
 		StateMachine(root, "Loadout", "UnitSelectScreen", "Spell Select Dialog", "BuySavior");
 		Add<State>(StateMachineId.BattleControl, Add<StateMachine>(StateMachineId.BattleControl, root).transform);
+		StateMachine(root, "Battle", "FightState");
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
 		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
 		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
@@ -165,9 +169,9 @@ public static class Program
 		Application.LoadLevel(FirstScene);
 	}
 
-	// A stage scene: the battle camera, the battle's managers with their inspector values, the collision grid over the
-	// battlefield, and each player's spawner and castle spawner (player 1 on the left); BattleManager loads the stage
-	// prefab that LevelManager names.
+	// A stage scene: the battle camera (which leaves the UI's layer to the UI camera), the battle's managers with their
+	// inspector values, the resource clickers' manager, the collision grid over the battlefield, and each player's
+	// spawner and castle spawner (player 1 on the left); BattleManager loads the stage prefab that LevelManager names.
 	static void Battle()
 	{
 		Add<GlobalLoader>("GlobalLoader", null);
@@ -175,6 +179,7 @@ public static class Program
 		camera.cameraData = camera.gameObject.AddComponent<CameraRailMovementData>();
 		camera.camTrans = Add<Camera>("Camera", camera.transform).transform;
 		camera.camTrans.gameObject.tag = "MainCamera";
+		camera.camTrans.GetComponent<Camera>().cullingMask = ~(1 << 10);
 		camera.wayPoints = new[] { new Vector3(-4f, 6f, -7f), new Vector3(4f, 6f, -7f) };
 		camera.lookPoints = new[] { Quaternion.Euler(40f, 0f, 0f), Quaternion.Euler(40f, 0f, 0f) };
 		camera.zoomPoints = new[] { Vector3.zero, new Vector3(0f, -3f, 3f) };
@@ -195,6 +200,17 @@ public static class Program
 		buffs.buffRailPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffRail");
 		buffs.buffAreaPrefab = Resources.Load<GameObject>("Battle/Buffs/BuffArea");
 		buffs.buffSinglePrefab = Resources.Load<GameObject>("Battle/Buffs/BuffSingle");
+		var clickers = Add<ResourceClickerManager>("Clickers", null);
+		clickers.minPathOffset = -0.3f;
+		clickers.maxPathOffset = 0.3f;
+		clickers.maxLevel = 3;
+		clickers.stateResources = new[]
+		{
+			new ResourceClickerInfo { minGoldPerClick = 5, maxGoldPerClick = 15, clicksPerState = 1 },
+			new ResourceClickerInfo { minGoldPerClick = 10, maxGoldPerClick = 20, clicksPerState = 2 },
+			new ResourceClickerInfo { minGoldPerClick = 15, maxGoldPerClick = 25, clicksPerState = 2 },
+			new ResourceClickerInfo { minGoldPerClick = 20, maxGoldPerClick = 30, clicksPerState = 3 }
+		};
 		var grid = Add<CollisionManager>("CollisionManager", null);
 		grid.numTilesX = 16;
 		grid.numTilesZ = 4;
@@ -219,7 +235,7 @@ public static class Program
 
 	static void Wait(float seconds)
 	{
-		for (int frame = 0; frame < seconds * 50 && !EngineHost.Quit; frame++)
+		for (int frame = 0; frame < Mathf.CeilToInt(seconds * 50) && !EngineHost.Quit; frame++)
 		{
 			EngineHost.Step(1);
 			if (Application.loadedLevelName != scene)
@@ -292,6 +308,38 @@ public static class Program
 		return t != null && (t.GetComponent<UIRoot>() != null || InUI(t.parent));
 	}
 
+	// Where an object is on the screen, in pixels from the bottom left (for tap and drag): seen by the UI's camera, or by
+	// the camera that draws its layer.
+	static string At(Transform t)
+	{
+		Camera cam = InUI(t) ? t.gameObject.GetComponentsInParent<UIRoot>()[0].GetComponentInChildren<Camera>() : NGUITools.FindCameraForLayer(t.gameObject.layer);
+		if (cam == null)
+			return "";
+		Vector3 p = cam.WorldToViewportPoint(t.position);
+		return " " + Mathf.RoundToInt(p.x * UnityEngine.Screen.width) + "," + Mathf.RoundToInt(p.y * UnityEngine.Screen.height);
+	}
+
+	// The player's finger: pressed at a point and lifted in the next frame, or dragged from one point to another over
+	// 15 frames ("X Y" or "X1 Y1 X2 Y2", screen pixels from the bottom left).
+	static void Touch(string arg, int points)
+	{
+		float[] p = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+		if (p.Length != points || p.Any(float.IsNaN))
+		{
+			Console.WriteLine("[Host] give " + (points == 2 ? "tap X Y" : "drag X1 Y1 X2 Y2"));
+			return;
+		}
+		Vector2 from = new Vector2(p[0], p[1]), to = points == 2 ? from : new Vector2(p[2], p[3]);
+		EngineHost.Mouse(from, true);
+		Wait(0.02f);
+		for (int i = 1; points == 4 && i <= 15; i++)
+		{
+			EngineHost.Mouse(Vector2.Lerp(from, to, i / 15f), true);
+			Wait(0.02f);
+		}
+		EngineHost.Mouse(to, false);
+	}
+
 	// What the player sees: the scene, each state machine's shown states, the active labels, buttons and colliders.
 	static void Screen()
 	{
@@ -313,7 +361,7 @@ public static class Program
 		if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 			Console.WriteLine("[Screen]   \"" + label.text.Replace("\n", " ") + "\"");
 		if (t.GetComponent<UIButton>() != null || (t.GetComponent<Collider>() != null && t.GetComponent<Collider>().enabled))
-			Console.WriteLine("[Screen]   [" + t.name + "]");
+			Console.WriteLine("[Screen]   [" + t.name + At(t) + "]");
 		if (t.GetComponent<UISlider>() != null)
 			Console.WriteLine("[Screen]   [" + t.name + " " + t.GetComponent<UISlider>().value.ToString("0.00", CultureInfo.InvariantCulture) + "]");
 		for (int i = 0; i < t.childCount; i++)
@@ -355,6 +403,8 @@ public static class Program
 			KeyCode key;
 			if (words[0] == "click")
 				Click(arg);
+			else if (words[0] == "tap" || words[0] == "drag")
+				Touch(arg, words[0] == "tap" ? 2 : 4);
 			else if (words[0] == "key" && Enum.TryParse(arg, true, out key))
 				EngineHost.PressKey(key);
 			else if (words[0] == "wait" && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) { }
@@ -365,7 +415,7 @@ public static class Program
 			else if (words[0] == "screen")
 				seconds = 0f;
 			else
-				Console.WriteLine("[Host] commands: click NAME, slide NAME VALUE, key NAME, wait SECONDS, screen, leave, return");
+				Console.WriteLine("[Host] commands: click NAME, tap X Y, drag X1 Y1 X2 Y2, slide NAME VALUE, key NAME, wait SECONDS, screen, leave, return");
 			if (words[0] == "screen")
 				Screen();
 			Wait(seconds);
