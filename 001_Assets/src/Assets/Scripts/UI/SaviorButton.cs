@@ -185,9 +185,9 @@ public abstract class SaviorButton : DragDeployButton
     /// </summary>
     protected override void OnDeploy()
     {
-        if (uses <= 0 && saviorInfo.cost > 0)
+        if (uses <= 0 && saviorInfo.cost > 0 && !PayWithGems())
         {
-            PayWithGems();
+            return;
         }
 
         shouldBeTweening = false;
@@ -215,17 +215,19 @@ public abstract class SaviorButton : DragDeployButton
     /// <summary>
     /// Shows the gem cost, or opens the gem shop and cancels when the player has too few gems.
     /// </summary>
-    void PayWithGems()
+    bool PayWithGems()
     {
         if (SingletonMonobehavior<PlayerData>.Instance.Gems.CanAfford((uint)saviorInfo.cost))
         {
             TextCallout.ShowText(-saviorInfo.cost, Color.white, button.gameObject, TextCallout.TextStyle.GraviteText);
+            return true;
         }
         else
         {
             BuyMoreGemsScreen.GetGems(null);
 
             Cancel();
+            return false;
         }
     }
 

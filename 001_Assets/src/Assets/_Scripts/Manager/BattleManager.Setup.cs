@@ -361,13 +361,13 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
 
   TeamSaviorInfo[] CreateOverrideSaviorInfos(int playerId)
   {
-    var count = overrideSettings.overridePersLevelData.NumSpawnableSaviors(playerId);
+    var count = persistentLevelData.NumSpawnableSaviors(playerId);
     var index = 0;
     var saviors = new TeamSaviorInfo[count];
     for (var i = 0; i < 11; ++i)
     {
       var saviorType = (SaviorType)i;
-      if (!overrideSettings.overridePersLevelData.CanPlayerSpawnSavior(playerId, saviorType))
+      if (!persistentLevelData.CanPlayerSpawnSavior(playerId, saviorType))
       {
         continue;
       }

@@ -19,8 +19,8 @@ public class SaviorTrollTruck : SaviorAlongRailBase
 		this.truckEntity = truckPrefab.GetComponent<EntityBase>();
 		PathPointInfo pathPointInfo = SingletonMonobehavior<RailManager>.Instance.ClosestPointInfoOnRail(deployRailId, deployLocation);
 		base.transform.position = pathPointInfo.closestPointOnPath;
-		this.truckEntity.transform.LookAt(pathPointInfo.closestPointOnPath + pathPointInfo.pathDirection);
 		this.truckEntity.transform.SetParent(base.transform, false);
+		this.truckEntity.transform.LookAt(pathPointInfo.closestPointOnPath + pathPointInfo.pathDirection);
 		EntityIntializeInfo entityIntializeInfo = new EntityIntializeInfo()
 		{
 			enableCollision = false,
