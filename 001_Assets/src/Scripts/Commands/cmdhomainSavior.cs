@@ -7,6 +7,10 @@ public enum SaviorType
 	Oaf,
 	Mistweaver,
 	TrollTruck,
+	Heal,
+	MeteoriteStorm,
+	Nuke,
+	Metamorphiser,
 
 	Count,
 	None
