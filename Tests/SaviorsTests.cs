@@ -117,4 +117,54 @@ public class SaviorsTests
 		Seconds(1f);
 		Assert.Equal(0, changed.unitCount);
 	}
+
+	[Fact]
+	public void SaviorButtonsDropWaitAndArePaidForWithGems()
+	{
+		World.Boot(true);
+		PlayerData player = PlayerData.Instance;
+		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
+		Application.LoadLevel("Tutorial");
+		EngineHost.Step(10);
+		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
+		var dropped = new List<SaviorType>();
+		CommandController.Instance.RegisterAction(CommandId.SpawnSavior, c => dropped.Add(((CommandSpawnSavior)c).saviorInfo.saviorType));
+		TeamData elves = BattleManager.Instance.GetTeamData(1);
+		Spawn(1, EntityType.ElfMelee, 2);
+		Seconds(1f);
+		Vector2 target = ControlsTests.OnScreen(elves.units[0].transform.position);
+		GameObject nuke = GameObject.Find("SaviorButton_Nuke"), flamebane = GameObject.Find("SaviorButton_Flamebane");
+		Assert.NotNull(nuke.GetComponent<SaviorUsageButton>());
+		Assert.NotNull(flamebane.GetComponent<SaviorCostButton>());
+
+		// The free Nuke drops where it is dragged, then waits out its reuse time (30 s) before it drops again.
+		ControlsTests.Drag(ControlsTests.OnScreen(nuke), target);
+		Assert.Equal(new[] { SaviorType.Nuke }, dropped);
+		Seconds(1f);
+		Assert.All(Health(elves), h => Assert.True(h < 100f));
+		ControlsTests.Drag(ControlsTests.OnScreen(nuke), target);
+		Assert.Single(dropped);
+		Seconds(30f);
+		ControlsTests.Drag(ControlsTests.OnScreen(nuke), target);
+		Assert.Equal(2, dropped.Count);
+
+		// Flamebane costs 150 gems: with 50 it is refused and the player is offered more gems.
+		Assert.Equal(50u, player.Gems.amount);
+		ControlsTests.Drag(ControlsTests.OnScreen(flamebane), target);
+		Assert.Equal(2, dropped.Count);
+		Assert.Equal("Popup_BuyMoreGems", StateMachineManager.Instance.CurrentStateNode.State.StateName);
+		StateMachineManager.Instance.Pop();
+		EngineHost.Step(20);
+
+		// With 200 gems it drops and is paid for: taken from the player now and from the server at the next sync.
+		player.AddPendingGems(150, "test");
+		ControlsTests.Drag(ControlsTests.OnScreen(flamebane), target);
+		Seconds(1f);
+		Assert.Equal(SaviorType.Flamebane, dropped.Last());
+		Assert.Equal(50u, player.Gems.amount);
+		player.SyncWithServer(null, null);
+		EngineHost.Step(20);
+		JsonElement account = JsonDocument.Parse(File.ReadAllText(Path.Combine(EngineHost.PersistentDataPath, "PlayFabServer.json"))).RootElement.GetProperty("Accounts")[0];
+		Assert.Equal(50, account.GetProperty("VirtualCurrency").GetProperty("GE").GetInt32());
+	}
 }
