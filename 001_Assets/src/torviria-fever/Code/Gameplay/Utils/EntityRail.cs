@@ -1696,11 +1696,7 @@ public class EntityRail : MonoBehaviour {
             }
         }
 
-        if (result == 0f) {
-            return segLength;
-        }
-
-        return (1.0f - result) * segLength;
+        return 1.0f - result;
     }
 
     private float GetFarthestUnitProgress(List<EntityBase> entities, ref EntityBase unit) {
