@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 // Keeps a UI object over a 3D object: each frame the target's place seen by the game camera is taken to the UI camera.
-// The UI object's children are shown only while the target is on screen; onChange is told when that changes.
+// The UI object's children are shown only while the target is on screen; onChange is told when that changes (not of
+// the hiding it starts with).
 public class UIFollowTarget : MonoBehaviour
 {
 	public Transform target;
@@ -57,12 +58,13 @@ public class UIFollowTarget : MonoBehaviour
 
 	void SetVisible(bool val)
 	{
+		bool changed = mIsVisible != val;
 		mIsVisible = val;
 		for (int i = 0, imax = mTrans.childCount; i < imax; ++i)
 		{
 			mTrans.GetChild(i).gameObject.SetActive(val);
 		}
-		if (onChange != null)
+		if (changed && onChange != null)
 		{
 			onChange(val);
 		}
