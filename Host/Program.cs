@@ -109,7 +109,10 @@ public static class Program
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
 		StateMachine(root, "Loadout", "UnitSelectScreen", "Spell Select Dialog", "BuySavior");
-		Add<State>(StateMachineId.BattleControl, Add<StateMachine>(StateMachineId.BattleControl, root).transform);
+		StateMachine(root, StateMachineId.BattleControl, "ReadySetGoState", "FightState", "Popup_Pause", "UnitUnlockState", "VictoryOutroState", "DefeatOutroState",
+			"LossDialogState", "Mainscreen_NewPlayerUnitCallout", "Mainscreen_NewSaviorCallout");
+		Add<State>(StateMachineId.BattleControl, root.Find(StateMachineId.BattleControl));
+		StateMachine(root, "VictoryScreen", "VictoryDialogState"); // LevelWinTutorial finds the win screen under "VictoryScreen"
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
 		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
 		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
@@ -179,7 +182,6 @@ public static class Program
 		camera.lookPoints = new[] { Quaternion.Euler(40f, 0f, 0f), Quaternion.Euler(40f, 0f, 0f) };
 		camera.zoomPoints = new[] { Vector3.zero, new Vector3(0f, -3f, 3f) };
 		var battle = Add<BattleManager>("BattleManager", null);
-		battle.skipIntroSequence = true;
 		battle.stagePrefab = "Battle/Stages/Tutorial_Stage0";
 		battle.battleTuningAsset = Data("BattleTuning");
 		battle.changeIncomeRate = 30f;
