@@ -9,15 +9,7 @@ public class BattleTests
 {
 	static BattleManager LoadStage(int stageOrder)
 	{
-		World.Reset();
-		Application.LoadLevel("Global");
-		EngineHost.Step(2);
-		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, stageOrder);
-		Application.LoadLevel("Tutorial");
-		EngineHost.Step(10);
-		BattleManager battle = BattleManager.Instance;
-		battle.GetPlayerBrain(1).isSleeping = true;
-		return battle;
+		return BattleFlowTests.Fight("Tutorial", 0, stageOrder);
 	}
 
 	// The player spawns the level of the unit that UpgradeProgress holds, as the unit buttons do.

@@ -10,6 +10,7 @@ static class World
 	public static string Reset()
 	{
 		EngineHost.Reset();
+		BattleManager.battleGoing = false; // a static that a battle torn down mid-fight leaves set
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Program.RegisterScenes();
 		return EngineHost.PersistentDataPath;
