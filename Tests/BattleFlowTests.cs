@@ -105,16 +105,16 @@ public class BattleFlowTests
 	[Fact]
 	public void ALostBattleShowsItsReasonRecordsNothingAndRetries()
 	{
-		BattleManager battle = Fight("Tutorial", 0, 1);
+		BattleManager battle = Fight("Tutorial", 0, 0);
 		LevelProgress progress = PlayerDataManager.Instance.LevelProgress;
 		uint gold = PlayerData.Instance.Gold.amount, xp = PlayerData.Instance.xp;
 		battle.GetPlayerCastle(0).CastleEntity.SetHealth(0f, false);
 		State dialog = Until("LossDialogState");
 		LevelLoseScreen lose = dialog.SpawnInstance.GetComponent<LevelLoseScreen>();
 		Assert.Equal(lose.lostByDestructionMessage, lose.loseReasonLabel.text);
-		Assert.Equal(0, progress.IsStageBeaten(0, 1));
-		Assert.Equal(0, progress.GetStarCountForStage(0, 1));
-		Assert.Equal(0f, progress.GetStageClearTime(0, 1));
+		Assert.Equal(0, progress.IsStageBeaten(0, 0));
+		Assert.Equal(0, progress.GetStarCountForStage(0, 0));
+		Assert.Equal(0f, progress.GetStageClearTime(0, 0));
 		Assert.Equal(gold, PlayerData.Instance.Gold.amount);
 		Assert.Equal(xp, PlayerData.Instance.xp);
 
@@ -132,13 +132,13 @@ public class BattleFlowTests
 		for (int frame = 0; frame < 500 && Application.loadedLevelName != "WorldMap"; frame++)
 			EngineHost.Step(1);
 		Assert.Equal("WorldMap", Application.loadedLevelName);
-		Assert.Equal(0, progress.IsStageBeaten(0, 1));
+		Assert.Equal(0, progress.IsStageBeaten(0, 0));
 	}
 
 	[Fact]
 	public void PauseStopsTheBattleItsCheatNeedsTheFlagAndLeavingAsksToQuit()
 	{
-		BattleManager battle = Fight("Tutorial", 0, 0);
+		BattleManager battle = Fight("Tutorial", 0, 1);
 		Click(Child("FastForward"));
 		Assert.Equal(2f, Time.timeScale);
 
@@ -176,7 +176,9 @@ public class BattleFlowTests
 		{
 			Cheats.cheat = false;
 		}
+		// The level's last stage won, the next level opens.
 		Assert.False(BattleManager.battleGoing);
-		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 0));
+		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 1));
+		Assert.True(PlayerDataManager.Instance.LevelProgress.LevelUnlocked(15));
 	}
 }
