@@ -36,7 +36,7 @@ public class AnimationBaker : MonoBehaviour
     public string unitAnimaitonPrefix;
     private int currentFrame;
     private string currentAnimation;
-    private string animKeyName;
+    private string animKeyName = string.Empty;
     private string animKeyNameVariant;
     private bool eventAlreadyExecuted;
     private KeyFrameEvent eventToProcess;
