@@ -16,9 +16,10 @@ public class AiTests
 		EngineHost.Step(2);
 		if (waves != null)
 			PersistentDataManager.Instance.GetLevelData(0, stageOrder).wavesData = waves;
+		BattleFlowTests.MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, stageOrder);
 		Application.LoadLevel("Tutorial");
-		EngineHost.Step(10);
+		BattleFlowTests.Until("FightState");
 		return BattleManager.Instance;
 	}
 

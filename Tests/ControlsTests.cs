@@ -10,14 +10,7 @@ public class ControlsTests
 {
 	public static BattleManager LoadStage(string scene, int level)
 	{
-		World.Reset();
-		Application.LoadLevel("Global");
-		EngineHost.Step(2);
-		LevelManager.Instance.OnLevelLoadRequest(scene, level, 0);
-		Application.LoadLevel(scene);
-		EngineHost.Step(10);
-		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
-		return BattleManager.Instance;
+		return BattleFlowTests.Fight(scene, level, 0);
 	}
 
 	// Where the player sees a point of the battlefield, or a button of the UI.

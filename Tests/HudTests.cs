@@ -13,9 +13,10 @@ public class HudTests
 		World.Reset();
 		Application.LoadLevel("Global");
 		EngineHost.Step(2);
+		BattleFlowTests.MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
 		Application.LoadLevel("Tutorial");
-		EngineHost.Step(10);
+		BattleFlowTests.Until("FightState");
 		BattleManager battle = BattleManager.Instance;
 		Transform hud = StateMachineManager.Instance.CurrentStateNode.State.SpawnInstance.transform;
 		Assert.Equal("FightState", StateMachineManager.Instance.CurrentStateNode.State.StateName);

@@ -123,15 +123,16 @@ public class SaviorsTests
 	{
 		World.Boot(true);
 		PlayerData player = PlayerData.Instance;
+		BattleFlowTests.MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
 		Application.LoadLevel("Tutorial");
-		EngineHost.Step(10);
+		BattleFlowTests.Until("FightState");
 		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
 		var dropped = new List<SaviorType>();
 		CommandController.Instance.RegisterAction(CommandId.SpawnSavior, c => dropped.Add(((CommandSpawnSavior)c).saviorInfo.saviorType));
 		TeamData elves = BattleManager.Instance.GetTeamData(1);
 		Spawn(1, EntityType.ElfMelee, 2);
-		Seconds(1f);
+		Seconds(2f);
 		Vector2 target = ControlsTests.OnScreen(elves.units[0].transform.position);
 		GameObject nuke = GameObject.Find("SaviorButton_Nuke"), flamebane = GameObject.Find("SaviorButton_Flamebane");
 		Assert.NotNull(nuke.GetComponent<SaviorUsageButton>());
