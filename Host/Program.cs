@@ -365,6 +365,8 @@ public static class Program
 			Console.WriteLine("[Screen]   \"" + label.text.Replace("\n", " ") + "\"");
 		if (t.GetComponent<UIButton>() != null || (t.GetComponent<Collider>() != null && t.GetComponent<Collider>().enabled))
 			Console.WriteLine("[Screen]   [" + t.name + At(t) + "]");
+		if (t.GetComponent<SpriteRenderer>() != null)
+			Console.WriteLine("[Screen]   (" + t.name + ")");
 		if (t.GetComponent<UISlider>() != null)
 			Console.WriteLine("[Screen]   [" + t.name + " " + t.GetComponent<UISlider>().value.ToString("0.00", CultureInfo.InvariantCulture) + "]");
 		for (int i = 0; i < t.childCount; i++)
