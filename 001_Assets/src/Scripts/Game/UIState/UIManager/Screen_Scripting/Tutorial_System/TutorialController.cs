@@ -10,8 +10,8 @@ public class TutorialController : InitializationBehavior
 		//set up state controller
 		stateControl.Setup(this, transform);	//as parent it to this
 
-		//register intro start command
-		CommandController.Instance.RegisterAction(CommandId.IntroStart, OnIntroStart);
+		//register battle start command (BattleManager resets the UI's states as the fight starts, dropping a guide entered at the intro)
+		CommandController.Instance.RegisterAction(CommandId.BattleStart, OnIntroStart);
 	}
 
 	override protected void OnDestroy()
@@ -20,7 +20,7 @@ public class TutorialController : InitializationBehavior
 
 		//if valid, unregister from intro start
 		if(SingletonMonobehavior<CommandController>.Exists)
-			CommandController.Instance.UnregisterAction(CommandId.IntroStart, OnIntroStart);
+			CommandController.Instance.UnregisterAction(CommandId.BattleStart, OnIntroStart);
 	}
 
 	//intro has started, do TUX

@@ -33,7 +33,7 @@ public class TutorialStateAutoMoveBattleCamera : TutorialState
 				button.gameObject.SetActive(true);
 
 				//move
-				camera.AutoMoveToPercent(cameraPercent, null);
+				camera.AutoMoveToPercent(cameraPercent, NextState);
 			}
 			else
 			{

@@ -16,7 +16,7 @@ public class TutorialStateChangeBattleGold : TutorialState
 		CommandController.Instance.BroadcastCommand(broadcastCmd);
 
 		//broadcast command for change in gold, -1 spawn point because we are force initializig them at start
-		broadcastCmd = new CommandChangeTeamGold(-1, 0, team2GoldInBankInc, team2GoldPerTickInc);
+		broadcastCmd = new CommandChangeTeamGold(-1, 1, team2GoldInBankInc, team2GoldPerTickInc);
 		CommandController.Instance.BroadcastCommand(broadcastCmd);
 		MoveToNextState();
 	}

@@ -108,11 +108,11 @@ public class TutorialStateControl
 		if(currStateIndex >= states.Count)
 			return true;
 
+		//enable (first: a state may start a coroutine or move on as it enters)
+		states[currStateIndex].gameObject.SetActive(true);
+
 		//enter
 		states[currStateIndex].OnEnterState();
-
-		//enable
-		states[currStateIndex].gameObject.SetActive(true);
 		return false;
 	}
 }
