@@ -103,7 +103,7 @@ public static class CustomTriggerFunctions {
       }
       EntityType newType = PlayerDataManager.Instance.UpgradeProgress.GetCurrentUnitLevel(type);
 
-      GameObject uButtonTemp = GameObject.Find("UnitButtonPanel_" + newType.ToString());
+      GameObject uButtonTemp = GameObject.Find("UnitButton_" + newType.ToString());
       if (uButtonTemp == null)
       {
         return null;
@@ -199,7 +199,7 @@ public static class CustomTriggerFunctions {
         "Highlight [0:SaviorType] with message [1:string]")]
     public static void HighlightSaviorButton(SaviorType type, string message)
     {
-      GameObject obj = GameObject.Find("SaviorButtonPanel_" + type.ToString());
+      GameObject obj = GameObject.Find("SaviorButton_" + type.ToString());
       if (obj == null)
       {
         return;
