@@ -17,7 +17,7 @@ public static class Program
 		EngineHost.RegisterScene("Global", Global);
 		EngineHost.RegisterScene("WorldMap", WorldMap);
 		EngineHost.RegisterScene("MainMenuScene", Loading);
-		EngineHost.RegisterScene("Tutorial", Battle);
+		EngineHost.RegisterScene("Tutorial", Tutorial);
 		EngineHost.RegisterScene("Level1", Battle);
 		EngineHost.RegisterScene("Restart", Restart);
 	}
@@ -116,8 +116,9 @@ public static class Program
 			"LossDialogState", "Mainscreen_NewPlayerUnitCallout", "Mainscreen_NewSaviorCallout");
 		Add<State>(StateMachineId.BattleControl, root.Find(StateMachineId.BattleControl));
 		StateMachine(root, "VictoryScreen", "VictoryDialogState"); // LevelWinTutorial finds the win screen under "VictoryScreen"
-		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout");
+		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout", "TutorialGuideScreen");
 		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
+		root.Find("Tutorial/TutorialGuideScreen").GetComponent<State>().Overlay = true; // over the fight's screen, whose buttons it points at
 		StateMachine(root, "Store", "GoldScreen", "GraviteScreen", "SaviorStoreScreen", "Popup_BuyMoreGems", "MainScreen_LimitedTimeOffer");
 		StateMachine(root, "Upgrade_Menu", "Workshop", "UnitUpgradeState", "Upgrade", "Popup_TimedUpgrade");
 		StateMachine(root, "Currency", "Popup_Currency");
@@ -231,6 +232,17 @@ public static class Program
 			side.rotation = Quaternion.Euler(0f, player == 1 ? 0f : 180f, 0f);
 			Add<CastleSpawner>("CastleSpawner", side).isRight = player == 2;
 		}
+	}
+
+	// The first battle's scene: a stage scene with the tutorial's controller and its states (added after BattleManager, so
+	// that it starts on the battle's start after the fight's screen is up).
+	static void Tutorial()
+	{
+		Battle();
+		Add<TutorialController>("TutorialController", null).stateControl = new TutorialStateControl
+		{
+			tutorialStatePrefabs = new[] { Resources.Load<GameObject>("Battle/Tutorial/FirstBattle") }
+		};
 	}
 
 	// Steps that much game time, printing the scene changes, the boot's status texts and how the fight stands.
