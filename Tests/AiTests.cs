@@ -19,6 +19,7 @@ public class AiTests
 		BattleFlowTests.MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, stageOrder);
 		Application.LoadLevel("Tutorial");
+		BattleFlowTests.NoTutorial();
 		BattleFlowTests.Until("FightState");
 		return BattleManager.Instance;
 	}

@@ -48,6 +48,14 @@ public class BattleFlowTests
 			PlayerPrefs.SetInt(elf.ToString(), 1);
 	}
 
+	// The Tutorial scene's first-battle tutorial (TutorialTests plays it) taken out as the scene loads.
+	public static void NoTutorial()
+	{
+		for (int frame = 0; frame < 500 && Object.FindObjectOfType<TutorialController>() == null; frame++)
+			EngineHost.Step(1);
+		Object.Destroy(Object.FindObjectOfType<TutorialController>().gameObject);
+	}
+
 	public static BattleManager Fight(string scene, int level, int stage)
 	{
 		World.Reset();
@@ -56,6 +64,8 @@ public class BattleFlowTests
 		MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest(scene, level, stage);
 		Application.LoadLevel(scene);
+		if (scene == "Tutorial")
+			NoTutorial();
 		Until("FightState");
 		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
 		return BattleManager.Instance;
@@ -69,6 +79,7 @@ public class BattleFlowTests
 		PlayerData.Instance.xp = 300;
 		uint gold = PlayerData.Instance.Gold.amount, gems = PlayerData.Instance.Gems.amount;
 		Click(title.SpawnInstance.GetComponent<TitleScreen>().startButton.gameObject);
+		NoTutorial();
 		var seen = new List<string>();
 		Until("FightState", seen);
 		Assert.True(seen.IndexOf("ReadySetGoState") >= 0 && seen.IndexOf("ReadySetGoState") < seen.IndexOf("FightState"));
@@ -127,6 +138,7 @@ public class BattleFlowTests
 
 		// Retry reloads the stage; there the time runs out.
 		Click(Child("Retry"));
+		NoTutorial();
 		Until("FightState");
 		Assert.NotSame(battle, BattleManager.Instance);
 		Assert.Equal("Tutorial", Application.loadedLevelName);

@@ -16,6 +16,7 @@ public class HudTests
 		BattleFlowTests.MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
 		Application.LoadLevel("Tutorial");
+		BattleFlowTests.NoTutorial();
 		BattleFlowTests.Until("FightState");
 		BattleManager battle = BattleManager.Instance;
 		Transform hud = StateMachineManager.Instance.CurrentStateNode.State.SpawnInstance.transform;

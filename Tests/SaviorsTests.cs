@@ -126,6 +126,7 @@ public class SaviorsTests
 		BattleFlowTests.MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
 		Application.LoadLevel("Tutorial");
+		BattleFlowTests.NoTutorial();
 		BattleFlowTests.Until("FightState");
 		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
 		var dropped = new List<SaviorType>();
