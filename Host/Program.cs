@@ -18,6 +18,7 @@ public static class Program
 		EngineHost.RegisterScene("WorldMap", WorldMap);
 		EngineHost.RegisterScene("MainMenuScene", Loading);
 		EngineHost.RegisterScene("Tutorial", Tutorial);
+		EngineHost.RegisterScene("Level0", Battle);
 		EngineHost.RegisterScene("Level1", Battle);
 		EngineHost.RegisterScene("Restart", Restart);
 	}

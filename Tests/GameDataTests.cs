@@ -21,7 +21,7 @@ public class GameDataTests
 		Assert.Equal(250, stage.player1StartingGold);
 		Assert.Equal(RaceType.Elf, stage.player2Race);
 		Assert.True(stage.player1AvailableSaviors.CanSpawn(SaviorType.TrollTruck));
-		Assert.Contains("Tutorial wave 1", stage.wavesData);
+		Assert.Contains("Level0 wave 1", stage.wavesData);
 		Assert.Equal(2, data.GetAllStagesInLevel(0).Length);
 
 		Assert.Equal(1.5f, data.GetWeaknessValue(DamageType.Melee, DamageType.Magic));
