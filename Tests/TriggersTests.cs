@@ -7,31 +7,36 @@ using Xunit;
 // conditions and runs its actions.
 public class TriggersTests
 {
-	static Trigger Build(bool match)
+	// A trigger built through the engine's factories whose event is a second's time, with empty conditions and actions.
+	internal static Trigger AfterASecond()
 	{
-		World.Reset();
 		ElementFactory.RegisterDefaults();
 		var trigger = ScriptableObject.CreateInstance<Trigger>();
-		trigger.name = "Tutorial";
 		trigger.Initialize();
-		trigger.DefineVariable(0, "counter");
-
 		trigger.events = ScriptableObject.CreateInstance<Events>();
 		trigger.events.Initialize(trigger);
 		var elapsed = (TimeElapsedEvent)ElementFactory.CreateEvent(trigger, "Time", "Time Elapsed", trigger.events);
 		elapsed.secondsEntry.value = 1f;
 		trigger.events.Add(elapsed);
-
 		trigger.conditions = (AndCondition)ElementFactory.CreateCondition(trigger, "Logic", "And");
 		trigger.conditions.conditions = ScriptableObject.CreateInstance<Conditions>();
 		trigger.conditions.conditions.Initialize(trigger, trigger.conditions);
+		trigger.actions = ScriptableObject.CreateInstance<Actions>();
+		trigger.actions.Initialize(trigger);
+		return trigger;
+	}
+
+	static Trigger Build(bool match)
+	{
+		World.Reset();
+		Trigger trigger = AfterASecond();
+		trigger.name = "Tutorial";
+		trigger.DefineVariable(0, "counter");
 		var check = ElementFactory.Create(new InvokerCreator<InvokerCondition>(typeof(CustomTriggerFunctions).GetMethod("EntityTypeEquals")), trigger, trigger.conditions.conditions);
 		check.descriptor.entries[0].value = EntityType.HumanPikeman;
 		check.descriptor.entries[1].value = match ? EntityType.HumanPikeman : EntityType.ElfMelee;
 		trigger.conditions.conditions.Add((Condition)check);
 
-		trigger.actions = ScriptableObject.CreateInstance<Actions>();
-		trigger.actions.Initialize(trigger);
 		var pause = ElementFactory.Create(new InvokerCreator<InvokerAction>(typeof(CustomTriggerFunctions).GetMethod("EnableTime")), trigger, trigger.actions);
 		pause.descriptor.entries[0].value = false;
 		trigger.actions.Add((Triggers.Action)pause);

@@ -109,19 +109,7 @@ public class TutorialTests
 	public void TriggerActionsHighlightAUnitButtonAndSpawnADialogue()
 	{
 		BattleFlowTests.Fight("Level1", 15, 0);
-		ElementFactory.RegisterDefaults();
-		var trigger = ScriptableObject.CreateInstance<Trigger>();
-		trigger.Initialize();
-		trigger.events = ScriptableObject.CreateInstance<Events>();
-		trigger.events.Initialize(trigger);
-		var elapsed = (TimeElapsedEvent)ElementFactory.CreateEvent(trigger, "Time", "Time Elapsed", trigger.events);
-		elapsed.secondsEntry.value = 1f;
-		trigger.events.Add(elapsed);
-		trigger.conditions = (AndCondition)ElementFactory.CreateCondition(trigger, "Logic", "And");
-		trigger.conditions.conditions = ScriptableObject.CreateInstance<Conditions>();
-		trigger.conditions.conditions.Initialize(trigger, trigger.conditions);
-		trigger.actions = ScriptableObject.CreateInstance<Actions>();
-		trigger.actions.Initialize(trigger);
+		Trigger trigger = TriggersTests.AfterASecond();
 		Element Action(string function)
 		{
 			var action = ElementFactory.Create(new InvokerCreator<InvokerAction>(typeof(CustomTriggerFunctions).GetMethod(function)), trigger, trigger.actions);
