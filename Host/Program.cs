@@ -265,9 +265,10 @@ public static class Program
 				status = boot.statusLabel.text;
 				Console.WriteLine("[Host] frame " + Time.frameCount + ": boot status \"" + status.Replace("\n", " ") + "\"");
 			}
-			if (Fight() != fight)
+			string now = Fight();
+			if (now != fight)
 			{
-				fight = Fight();
+				fight = now;
 				Console.WriteLine("[Host] frame " + Time.frameCount + ": battle " + (fight == "" ? "over" : fight));
 			}
 		}

@@ -16,12 +16,7 @@ public class AiTests
 		EngineHost.Step(2);
 		if (waves != null)
 			PersistentDataManager.Instance.GetLevelData(0, stageOrder).wavesData = waves;
-		BattleFlowTests.MeetTheElves();
-		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, stageOrder);
-		Application.LoadLevel("Tutorial");
-		BattleFlowTests.NoTutorial();
-		BattleFlowTests.Until("FightState");
-		return BattleManager.Instance;
+		return BattleFlowTests.PlayStage("Tutorial", 0, stageOrder);
 	}
 
 	// The commands of that kind that player 2 (the AI) gives.

@@ -39,8 +39,6 @@ public class BattleFlowTests
 		return Top();
 	}
 
-	// A stage loaded as the stage select leaves LevelManager, played up to the fight with the AI asleep; the player has met
-	// the elves (a new enemy pauses the battle to show it).
 	// The elves' units have been seen (the first sight of each pauses the battle to show it).
 	public static void MeetTheElves()
 	{
@@ -56,18 +54,25 @@ public class BattleFlowTests
 		Object.Destroy(Object.FindObjectOfType<TutorialController>().gameObject);
 	}
 
-	public static BattleManager Fight(string scene, int level, int stage)
+	// A stage loaded as the stage select leaves LevelManager and played up to the fight; the player has met the elves.
+	public static BattleManager PlayStage(string scene, int level, int stage)
 	{
-		World.Reset();
-		Application.LoadLevel("Global");
-		EngineHost.Step(2);
 		MeetTheElves();
 		LevelManager.Instance.OnLevelLoadRequest(scene, level, stage);
 		Application.LoadLevel(scene);
 		if (scene == "Tutorial")
 			NoTutorial();
 		Until("FightState");
-		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
+		return BattleManager.Instance;
+	}
+
+	// A stage played up to the fight from a fresh Global scene, with the AI asleep.
+	public static BattleManager Fight(string scene, int level, int stage)
+	{
+		World.Reset();
+		Application.LoadLevel("Global");
+		EngineHost.Step(2);
+		PlayStage(scene, level, stage).GetPlayerBrain(1).isSleeping = true;
 		return BattleManager.Instance;
 	}
 

@@ -13,12 +13,7 @@ public class HudTests
 		World.Reset();
 		Application.LoadLevel("Global");
 		EngineHost.Step(2);
-		BattleFlowTests.MeetTheElves();
-		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
-		Application.LoadLevel("Tutorial");
-		BattleFlowTests.NoTutorial();
-		BattleFlowTests.Until("FightState");
-		BattleManager battle = BattleManager.Instance;
+		BattleManager battle = BattleFlowTests.PlayStage("Tutorial", 0, 0);
 		Transform hud = StateMachineManager.Instance.CurrentStateNode.State.SpawnInstance.transform;
 		Assert.Equal("FightState", StateMachineManager.Instance.CurrentStateNode.State.StateName);
 		string Icon(EntityType type) { return PersistentDataManager.Instance.GetDamageTypeIconFromEntityType(type); }

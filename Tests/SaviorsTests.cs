@@ -123,12 +123,7 @@ public class SaviorsTests
 	{
 		World.Boot(true);
 		PlayerData player = PlayerData.Instance;
-		BattleFlowTests.MeetTheElves();
-		LevelManager.Instance.OnLevelLoadRequest("Tutorial", 0, 0);
-		Application.LoadLevel("Tutorial");
-		BattleFlowTests.NoTutorial();
-		BattleFlowTests.Until("FightState");
-		BattleManager.Instance.GetPlayerBrain(1).isSleeping = true;
+		BattleFlowTests.PlayStage("Tutorial", 0, 0).GetPlayerBrain(1).isSleeping = true;
 		var dropped = new List<SaviorType>();
 		CommandController.Instance.RegisterAction(CommandId.SpawnSavior, c => dropped.Add(((CommandSpawnSavior)c).saviorInfo.saviorType));
 		TeamData elves = BattleManager.Instance.GetTeamData(1);
