@@ -466,11 +466,12 @@ public class RailManager : InitializationSingleton< RailManager >
         return 0;
     }
 
+    // Whether a savior is at work on the rail.
     public bool RailActive( int railId )
     {
         EntityRail rail = GetRailFromId( railId );
 
-        return rail;
+        return rail && System.Array.Exists( FindObjectsOfType< SaviorAlongRailBase >(), savior => savior.RailId == railId );
     }
     
     public int[] GetAllSpawnPoints( int teamId )

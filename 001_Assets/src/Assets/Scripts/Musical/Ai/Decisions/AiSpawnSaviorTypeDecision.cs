@@ -63,6 +63,8 @@ public class AiSpawnSaviorTypeDecision : AiDecisionBase<SpawnSaviorDecision>
 		
 		SpawnSaviorDecision decisionSoFar = GetDecisionSoFar();
 		
+		bailOut = false;
+		
 		// See if the rail can support an (additional) savior, or if one is active at all.
 		int railId = decisionSoFar.railId;
 		
