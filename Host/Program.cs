@@ -274,7 +274,7 @@ public static class Program
 		}
 	}
 
-	// The fight as each team stands (player 1's team first): its units on the field, its gold and its castle's health.
+	// The fight as each team stands (player 1's team first): its units and towers on the field, its gold and its castle's health.
 	static string Fight()
 	{
 		if (!BattleManager.battleGoing || !BattleManager.Exists)
@@ -282,7 +282,7 @@ public static class Program
 		BattleManager battle = BattleManager.Instance;
 		string text = "";
 		for (int team = 0; team < 2; team++)
-			text += (team == 0 ? "" : " | ") + "[" + string.Join(" ", battle.GetTeamUnits(team).Select(unit => unit.name)) + "] gold "
+			text += (team == 0 ? "" : " | ") + "[" + string.Join(" ", battle.GetTeamUnits(team).Select(unit => unit.name).Concat(battle.GetTeamTowers(team).Select(tower => tower.name))) + "] gold "
 				+ battle.GetTeamData(team).gold + " castle " + battle.GetCastleCurrentHealth(team);
 		return text;
 	}
