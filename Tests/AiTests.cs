@@ -3,20 +3,18 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 11: the AI brain that BattleManager gives player 2 spawns the units its decisions rank first on the rail they
-// pick; it builds towers only on the foundations its player holds; asleep it does nothing; a stage's waves spawn
-// their units in order, without gold.
+// Job 11: the AI brain that BattleManager gives player 2 plays Level1, which keeps no waves, on its own: it spends its
+// gold on the units its decisions rank first, builds its tower only on a foundation it holds, and drops its savior on
+// the rail where the enemy stands, one at a time; asleep it does nothing; a stage's waves spawn their units in order,
+// without gold.
 public class AiTests
 {
-	// A Tutorial stage as the stage select leaves LevelManager, the level row's waves first set as given.
-	static BattleManager LoadStage(int stageOrder, string waves)
+	static BattleManager LoadStage(string scene, int level)
 	{
 		World.Reset();
 		Application.LoadLevel("Global");
 		EngineHost.Step(2);
-		if (waves != null)
-			PersistentDataManager.Instance.GetLevelData(0, stageOrder).wavesData = waves;
-		return BattleFlowTests.PlayStage("Tutorial", 0, stageOrder);
+		return BattleFlowTests.PlayStage(scene, level, 0);
 	}
 
 	// The commands of that kind that player 2 (the AI) gives.
@@ -27,15 +25,22 @@ public class AiTests
 		return heard;
 	}
 
-	[Fact]
-	public void TheAiSpawnsTheUnitsItRanksFirstOnItsRail()
+	static void Until(System.Func<bool> done)
 	{
-		BattleManager battle = LoadStage(1, "");
+		for (int frame = 0; frame < 3000 && !done(); frame++)
+			EngineHost.Step(1);
+		Assert.True(done());
+	}
+
+	[Fact]
+	public void TheAiSpendsItsGoldOnTheUnitsItRanksFirst()
+	{
+		BattleManager battle = LoadStage("Level1", 15);
 		TeamData elves = battle.GetTeamData(1);
 		var spawns = Listen<CommandSpawnUnit>(CommandId.SpawnUnit);
 		EngineHost.Step(150);
 		Assert.NotEmpty(elves.units);
-		Assert.All(spawns, s => Assert.Equal(0, s.railToSpawnOn));
+		Assert.True(elves.gold < 150);
 		Assert.Contains(spawns, s => s.useMoney && s._unitToSpawn == elves.units[0].myEntity.type);
 
 		// With gold for the melee elf alone, and no room to spawn, the affordable unit comes first by far.
@@ -46,47 +51,48 @@ public class AiTests
 		battle.GetPlayerBrain(1).personality.timeBetweenActions = 0f;
 		EngineHost.Step(400);
 		var counts = spawns.GroupBy(s => s._unitToSpawn).ToDictionary(g => g.Key, g => g.Count());
-		Assert.Equal(new[] { EntityType.ElfMelee, EntityType.ElfRanged, EntityType.ElfMage, EntityType.ElfBear }, counts.Keys.OrderBy(t => t));
-		Assert.Equal(EntityType.ElfMelee, counts.OrderByDescending(p => p.Value).First().Key);
+		Assert.Equal(new[] { EntityType.ElfMelee, EntityType.ElfRanged }, counts.Keys.OrderBy(t => t));
+		Assert.True(counts[EntityType.ElfMelee] > 2 * counts[EntityType.ElfRanged]);
 		Assert.Equal(60, elves.gold);
 	}
 
-	// The stages' foundation maps hold no foundations yet (the towers' work brings them): the test gives the map one
-	// foundation of each player and the AI a tower type, then assigns the brain again, as the battle's setup does after
-	// the map is initialized.
+	// The elves' units take the far foundation; with the gold, the brain builds its tower there, never on the near one,
+	// which it does not hold.
 	[Fact]
-	public void TheAiBuildsOnlyOnAFoundationItHolds()
+	public void TheAiBuildsItsTowerOnAFoundationItHolds()
 	{
-		BattleManager battle = LoadStage(0, null);
+		BattleManager battle = LoadStage("Level1", 15);
 		TowerFoundationMap map = battle.GetTowerMap();
-		TowerFoundation Foundation(int player)
-		{
-			var foundation = new GameObject("Foundation" + player).AddComponent<TowerFoundation>();
-			foundation.enabled = false;
-			foundation.controllingPlayerId = player;
-			return foundation;
-		}
-		map.towerFoundations = new[] { Foundation(0), Foundation(1), Foundation(0) };
-		map.GetSpawningData(1).Add(new SpawnTowerData { type = EntityType.HumanArcherTower, spawnCost = 100 });
-		AiBrain brain = battle.GetPlayerBrain(1);
-		brain.AssignPlayer(1, DifficultyType.Easy, "default");
-		brain.personality.timeBetweenActions = 0f;
-		battle.GetTeamData(1).gold = 0;
+		TowerFoundation near = map.GetFoundation(0), far = map.GetFoundation(1);
 		var towers = Listen<CommandSpawnTower>(CommandId.SpawnTower);
-		EngineHost.Step(120);
-		Assert.NotEmpty(towers);
-		Assert.All(towers, t => Assert.Equal((1, EntityType.HumanArcherTower), (t.towerId, t.towerType)));
-
-		towers.Clear();
-		map.towerFoundations[1].controllingPlayerId = 0;
-		EngineHost.Step(20);
+		Until(() => far.controllingPlayerId == 1);
 		Assert.Empty(towers);
+		battle.GetTeamData(1).gold = 1000;
+		Until(() => far.HasTower());
+		Assert.Equal(new[] { far.GetTowerEntity() }, battle.GetTeamTowers(1));
+		Assert.NotEqual(1, near.controllingPlayerId);
+		Assert.All(towers, t => Assert.Equal((1, EntityType.HumanArcherTower), (t.towerId, t.towerType)));
+	}
+
+	// A pikeman walks rail 0: the brain drops its wall (Oaf) on that rail, and no other while it stands.
+	[Fact]
+	public void TheAiDropsItsSaviorOnTheEnemysRail()
+	{
+		BattleManager battle = LoadStage("Level1", 15);
+		var saviors = Listen<CommandSpawnSavior>(CommandId.SpawnSavior);
+		CommandController.Instance.BroadcastCommand(new CommandSpawnUnit(0, PlayerDataManager.Instance.UpgradeProgress.GetCurrentUnitLevel(EntityType.HumanPikeman), 0));
+		Until(() => saviors.Count > 0);
+		var drop = Assert.IsType<CommandSpawnRailSavior>(Assert.Single(saviors));
+		Assert.Equal((SaviorType.Oaf, 0), (drop.saviorInfo.saviorType, drop.spawnRailId));
+		EngineHost.Step(300);
+		Assert.Single(saviors);
+		Assert.Equal(0, Object.FindObjectOfType<SaviorBlockade>().RailId);
 	}
 
 	[Fact]
 	public void ASleepingBrainWaitsAndTheWavesSpawnInOrderWithoutGold()
 	{
-		BattleManager battle = LoadStage(0, null);
+		BattleManager battle = LoadStage("Tutorial", 0);
 		TeamData elves = battle.GetTeamData(1);
 		AiBrain brain = battle.GetPlayerBrain(1);
 		brain.isSleeping = true;
