@@ -74,7 +74,7 @@ public class AiTests
 		Assert.All(towers, t => Assert.Equal((1, EntityType.HumanArcherTower), (t.towerId, t.towerType)));
 	}
 
-	// A pikeman walks rail 0: the brain drops its wall (Oaf) on that rail, and no other while it stands.
+	// A pikeman walks rail 0: the brain drops its wall (Oaf) on that rail, and the next one only once it is gone.
 	[Fact]
 	public void TheAiDropsItsSaviorOnTheEnemysRail()
 	{
@@ -87,6 +87,8 @@ public class AiTests
 		EngineHost.Step(300);
 		Assert.Single(saviors);
 		Assert.Equal(0, Object.FindObjectOfType<SaviorBlockade>().RailId);
+		Until(() => Object.FindObjectOfType<SaviorBlockade>() == null);
+		Until(() => saviors.Count == 2);
 	}
 
 	[Fact]
