@@ -274,7 +274,8 @@ public static class Program
 		}
 	}
 
-	// The fight as each team stands (player 1's team first): its units and towers on the field, its gold and its castle's health.
+	// The fight as each team stands (player 1's team first): its units and towers on the field, its gold and its castle's
+	// health.
 	static string Fight()
 	{
 		if (!BattleManager.battleGoing || !BattleManager.Exists)
