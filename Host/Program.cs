@@ -4,6 +4,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using Triggers;
 using UnityEngine;
 
 public static class Program
@@ -19,7 +20,7 @@ public static class Program
 		EngineHost.RegisterScene("MainMenuScene", Loading);
 		EngineHost.RegisterScene("Tutorial", Tutorial);
 		EngineHost.RegisterScene("Level0", Battle);
-		EngineHost.RegisterScene("Level1", Battle);
+		EngineHost.RegisterScene("Level1", Level1);
 		EngineHost.RegisterScene("Restart", Restart);
 	}
 
@@ -244,6 +245,59 @@ public static class Program
 		{
 			tutorialStatePrefabs = new[] { Resources.Load<GameObject>("Battle/Tutorial/FirstBattle") }
 		};
+	}
+
+	// The first stage after the first level: a stage scene whose TriggerController holds a battle tutorial's triggers, made
+	// as the trigger editor makes them from CustomTriggerFunctions: the battle's start spawns a dialogue; its Continue
+	// highlights the minimap; a unit's spawn shows a battle message if the unit is an elf archer.
+	static void Level1()
+	{
+		Battle();
+		ElementFactory.RegisterDefaults();
+		Trigger start = NewTrigger("Welcome", CommandId.BattleStart, typeof(CommandBattleStart));
+		Call<InvokerAction>(start, start.actions, "SpawnTextDialogue", "Here the elves come down two rails: watch both.", 1);
+		Trigger minimap = NewTrigger("MiniMap", CommandId.DisableTutorialDialog, typeof(CommandTutorialDialogDisabled));
+		Call<InvokerAction>(minimap, minimap.actions, "HighlightMiniMap", "The minimap shows every rail and the units on it.");
+		Trigger archer = NewTrigger("ElfArcher", CommandId.SpawnUnit, typeof(CommandSpawnUnit));
+		Entry spawned = Call<InvokerCondition>(archer, archer.conditions.conditions, "EntityTypeEquals", null, EntityType.ElfRanged).descriptor.entries[0];
+		spawned.type = EntryType.Variable;
+		spawned.variableName = "_unitToSpawn";
+		Call<InvokerAction>(archer, archer.actions, "SpawnTransparentBattleMessage", "Elf archers shoot from afar: meet them with pikemen.", 1);
+		Add<TriggerController>("TriggerController", null).triggers.AddRange(new[] { start, minimap, archer });
+	}
+
+	// A trigger on a command (the command's fields are its variables), with an And of conditions and a list of actions.
+	static Trigger NewTrigger(string name, CommandId id, Type command)
+	{
+		var trigger = ScriptableObject.CreateInstance<Trigger>();
+		trigger.name = name;
+		trigger.Initialize();
+		trigger.events = ScriptableObject.CreateInstance<Events>();
+		trigger.events.Initialize(trigger);
+		var on = (CommandEvent)ElementFactory.Create(new ElementCreator<CommandEvent>("Command", id.ToString(), "On " + id), trigger, trigger.events);
+		on.eventId = id;
+		on.dataType = command;
+		on.DefineTriggerVariables();
+		trigger.events.Add(on);
+		trigger.conditions = (AndCondition)ElementFactory.CreateCondition(trigger, "Logic", "And");
+		trigger.conditions.conditions = ScriptableObject.CreateInstance<Conditions>();
+		trigger.conditions.conditions.Initialize(trigger, trigger.conditions);
+		trigger.actions = ScriptableObject.CreateInstance<Actions>();
+		trigger.actions.Initialize(trigger);
+		return trigger;
+	}
+
+	// One of CustomTriggerFunctions' conditions or actions added to a trigger's list, with the values of its first entries.
+	static T Call<T>(Trigger trigger, Element list, string function, params object[] values) where T : Element, IInvokerElement
+	{
+		var element = (T)ElementFactory.Create(new InvokerCreator<T>(typeof(CustomTriggerFunctions).GetMethod(function)), trigger, list);
+		for (int i = 0; i < values.Length; i++)
+			element.descriptor.entries[i].value = values[i];
+		if (list is Actions)
+			((Actions)list).Add(element as Triggers.Action);
+		else
+			((Conditions)list).Add(element as Condition);
+		return element;
 	}
 
 	// Steps that much game time, printing the scene changes, the boot's status texts and how the fight stands.

@@ -1,12 +1,10 @@
-using System.Collections.Generic;
-using Triggers;
 using UnityEngine;
 using Xunit;
 
 // Job 15: the title screen's start plays the first battle's tutorial: its controller steps through its states over the
 // fight's screen (the battle set up, a welcome popup, the camera shown around, a unit button highlighted and waited for,
 // a wait, a foe, an item explained, a click or drag) and leaves the battle to go on; its skip button wins the stage.
-// A trigger's actions call the trigger-driven tutorial's functions (a highlighted unit button, a dialogue).
+// Level1's triggers call the trigger-driven tutorial's functions (a dialogue, a highlighted minimap).
 public class TutorialTests
 {
 	static void Click(GameObject go)
@@ -104,49 +102,22 @@ public class TutorialTests
 		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 0));
 	}
 
-	// A trigger that after a second highlights the pikeman's button (found by its type) and spawns a dialogue.
+	// Level1's triggers: the battle's start spawns a dialogue, whose Continue highlights the minimap until the player taps.
 	[Fact]
-	public void TriggerActionsHighlightAUnitButtonAndSpawnADialogue()
+	public void Level1sTriggersSpawnADialogueThenHighlightTheMiniMap()
 	{
 		BattleFlowTests.Fight("Level1", 15, 0);
-		Trigger trigger = TriggersTests.AfterASecond();
-		Element Action(string function)
-		{
-			var action = ElementFactory.Create(new InvokerCreator<InvokerAction>(typeof(CustomTriggerFunctions).GetMethod(function)), trigger, trigger.actions);
-			trigger.actions.Add((Triggers.Action)action);
-			return action;
-		}
-		Element highlight = Action("HighlightUnitButton");
-		Entry button = highlight.descriptor.entries[0];
-		button.type = EntryType.Invoke;
-		button.invoker = new Invoker(typeof(CustomTriggerFunctions).GetMethod("GetUnitButtonComponentByType"), button.descriptor);
-		button.invoker.Initialize(trigger);
-		button.descriptor.entries[0].value = EntityType.HumanPikeman;
-		highlight.descriptor.entries[1].value = "TUT_TAP_PIKEMAN";
-		Element dialogue = Action("SpawnTextDialogue");
-		dialogue.descriptor.entries[0].value = "TUT_WELCOME";
-		dialogue.descriptor.entries[1].value = 4;
-		var heard = new List<CommandId>();
-		CommandController.Instance.RegisterAction(CommandId.HighlightEnded, c => heard.Add(c.CommandType));
-		CommandController.Instance.RegisterAction(CommandId.DisableTutorialDialog, c => heard.Add(c.CommandType));
-		new GameObject("Triggers").AddComponent<TriggerController>().triggers.Add(trigger);
-		EngineHost.Step(60);
+		GuidePopupExplaination dialogue = Object.FindObjectOfType<GuidePopupExplaination>();
+		Assert.Equal("Here the elves come down two rails: watch both.", dialogue.explainLabel.text);
+		Click(dialogue.continueButton.gameObject);
+		Assert.Null(Object.FindObjectOfType<GuidePopupExplaination>());
 
 		State top = StateMachineManager.Instance.CurrentStateNode.State;
 		Assert.Equal("MainScreen_TutorialCallout", top.StateName);
 		var callout = top.SpawnInstance.GetComponent<TutorialCallout>();
-		GameObject pikeman = GameObject.Find("UnitButton_HumanPikeman2");
-		Assert.Equal("TUT_TAP_PIKEMAN", callout.MessageLabel.text);
-		Assert.Equal(pikeman.transform.Find("Weapon").position, callout.MaskPanel.transform.position);
-		GuidePopupExplaination popup = Object.FindObjectOfType<GuidePopupExplaination>();
-		Assert.Equal("TUT_WELCOME", popup.explainLabel.text);
-
-		// The highlighted button still spawns, and closes the callout; the dialogue's Continue closes it.
-		Click(pikeman);
+		Assert.Equal("The minimap shows every rail and the units on it.", callout.MessageLabel.text);
+		Assert.Equal(GameObject.Find("MiniMap").GetComponent<UIWidget>().worldCenter, callout.MaskPanel.transform.position);
+		Click(callout.intermediaryButton.gameObject);
 		Assert.Equal("FightState", StateMachineManager.Instance.CurrentStateNode.State.StateName);
-		Assert.Equal(1, BattleManager.Instance.GetTeamData(0).unitCount);
-		Click(popup.continueButton.gameObject);
-		Assert.Null(Object.FindObjectOfType<GuidePopupExplaination>());
-		Assert.Equal(new[] { CommandId.HighlightEnded, CommandId.DisableTutorialDialog }, heard);
 	}
 }
