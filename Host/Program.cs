@@ -247,8 +247,8 @@ public static class Program
 		};
 	}
 
-	// The first stage after the first level: a stage scene whose TriggerController holds a battle tutorial's triggers, made
-	// as the trigger editor makes them from CustomTriggerFunctions: the battle's start spawns a dialogue; its Continue
+	// The scene of the level after the first: a stage scene whose TriggerController holds a battle tutorial's triggers, built
+	// from CustomTriggerFunctions as ElementFactory builds them: the battle's start spawns a dialogue; its Continue
 	// highlights the minimap; a unit's spawn shows a battle message if the unit is an elf archer.
 	static void Level1()
 	{
