@@ -70,6 +70,10 @@ public class LevelWinScreen : UIScreen {
         if (worldMapTutorial == 0) // The level win tutorial has not been shown yet
         {
             upgradeIsUnlocked = true;
+            if (PlayerPrefs.GetInt(SingletonMonobehavior<WorldMapTutorialProcessor>.Instance.upgradeTutorialCompletedKey, 0) == 0)
+            {
+                PlayerPrefs.SetInt(SingletonMonobehavior<WorldMapTutorialProcessor>.Instance.upgradeTutorialKey, 1);
+            }
         }
 
     }
