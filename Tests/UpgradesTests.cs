@@ -90,8 +90,8 @@ public class UpgradesTests
 		Assert.Equal(2, PikemanLevel());
 	}
 
-	// A running upgrade shows on its workshop card; it cannot be collected before its time, and is collected after.
-	// Finishing the next one without the gems is refused.
+	// A running upgrade shows on its workshop card and in the list of running upgrades (the workshop's way in); it cannot
+	// be collected before its time, and is collected after. Finishing the next one without the gems is refused.
 	[Fact]
 	public void TimedUpgradeIsCollectedAfterItsTime()
 	{
@@ -100,6 +100,10 @@ public class UpgradesTests
 		Click(OpenUnit(EntityType.HumanPikeman).levelUpButton.UpgradeButton);
 		Assert.Equal(900u, player.Gold.amount);
 		Click(Shown<TimedUpgradeScreen>("Popup_TimedUpgrade").backButton);
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Step(60);
+		Click(Shown<WorkshopScreen>("Workshop").transform.Find("UpgradeScreenButton"));
+		Assert.Equal("HumanPikeman Unit 2", Shown<UpgradeScreen>("Upgrade").GetComponentInChildren<TimedUpgradeWidget>().Description.text);
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Step(60);
 		TimedUpgradeWidget badge = Shown<WorkshopScreen>("Workshop").GetComponentsInChildren<WorkshopCard>()
