@@ -79,6 +79,41 @@ public class WorldMapTests
 		Assert.False(Level(15).worldMapLock.activeSelf);
 	}
 
+	// Clicks through the tutorial callouts shown one after another (a button's or the screen's), checking each message.
+	static void Callouts(params string[] messages)
+	{
+		foreach (string message in messages)
+		{
+			EngineHost.Step(75);
+			TutorialCallout callout = Object.FindObjectOfType<TutorialCallout>();
+			Assert.Equal(message, callout.MessageLabel.text);
+			Click((callout.targetButton != null ? callout.targetButton : callout.intermediaryButton).gameObject);
+		}
+	}
+
+	// The first win unlocks the upgrade tutorial: on the map its callouts lead through the workshop to a unit's upgrade.
+	// At player level 5, with level 14 reached, the map opens its stage select, whose tutorial shows the challenge stages.
+	[Fact]
+	public void TheFirstWinTeachesUpgradesAndLevelFiveShowsTheChallengeStages()
+	{
+		World.Boot(true);
+		PlayerPrefs.SetInt("LoadoutTutorialOne", 1);
+		BattleFlowTests.PlayStage("Tutorial", 0, 0).GetPlayerCastle(1).CastleEntity.SetHealth(0f, false);
+		BattleFlowTests.Until("VictoryDialogState");
+		Reload();
+		Callouts("Assassin_BUupgrade_desc", "Assassin_BUupgrade_desc2", "Assassin_BUupgrade_desc3", "Assassin_BUupgrade_desc4",
+			"Assassin_BUupgrade_desc5", "Assassin_BUupgrade_desc6", "Dizzy_BUupgrade_desc");
+		Assert.Equal((1, 0), (PlayerPrefs.GetInt("UpgradeTutorialCompleted", 0), PlayerPrefs.GetInt("UpgradeTutorial", 0)));
+
+		PlayerData.Instance.addXP(PlayerData.Instance.xpForLevel(5));
+		PlayerDataManager.Instance.LevelProgress.UnlockLevel(14);
+		PlayerDataManager.Instance.LevelProgress.RemoveNewlyUnlockedStatus(14);
+		Reload();
+		Callouts("TUT_CHALLENGE_UNLOCKED_STAGES", "TUT_CHALLENGE_ARENA", "TUT_CHALLENGE_EVENT");
+		Assert.Equal(14, Object.FindObjectOfType<StageSelectScreen>().GetComponentInChildren<StageCard>().CardData.levelId);
+		Assert.Equal(0, PlayerPrefs.GetInt("ShowChallengeLevels", 0));
+	}
+
 	// The daily bonus grants the day's reward once; its parcel shows the new amount on the map once.
 	[Fact]
 	public void TheDailyBonusAndItsParcelComeOnceAndExpiredOffersGo()
