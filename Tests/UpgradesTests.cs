@@ -12,9 +12,6 @@ public class UpgradesTests
 	{
 		World.Boot(true);
 		manager = StateMachineManager.Instance;
-		// The pool of running upgrades is static: a new player has none.
-		foreach (TimedUpgradeItem item in TimedUpgradePool.GetItems())
-			TimedUpgradePool.Remove(item);
 	}
 
 	static T Shown<T>(string state) where T : Component

@@ -12,6 +12,8 @@ static class World
 		EngineHost.Reset();
 		BattleManager.battleGoing = false; // a static that a battle torn down mid-fight leaves set
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		foreach (TimedUpgradeItem item in TimedUpgradePool.GetItems()) // the static pool of running upgrades: a new player has none
+			TimedUpgradePool.Remove(item);
 		Program.RegisterScenes();
 		return EngineHost.PersistentDataPath;
 	}
