@@ -23,9 +23,9 @@ public class StoreAssets : IStoreAssets {
     public static VirtualGood TruckPack2 = new SingleUseVG("Truck Transform - 5 Use", "Truck Transform - 5 Use", "22.truck.usd", new PurchaseWithMarket("trolltruck_bundle_2", 150.0));
     public static VirtualGood TruckPack3 = new SingleUseVG("Truck Transform - 25 Use", "Truck Transform - 25 Use", "23.truck.usd", new PurchaseWithMarket("trolltruck_bundle_3", 150.0));
 
-    public static VirtualGood MetamorphiserPack1 = new SingleUseVG("Force Metamorph - 1 Use", "Force Metamorph - 1 Use", "31.metamorph.usd", new PurchaseWithMarket("31.metamorph.usd", 150.0));
-    public static VirtualGood MetamorphiserPack2 = new SingleUseVG("Force Metamorph - 5 Use", "Force Metamorph - 5 Use", "32.metamorph.usd", new PurchaseWithMarket("32.metamorph.usd", 150.0));
-    public static VirtualGood MetamorphiserPack3 = new SingleUseVG("Force Metamorph - 25 Use", "Force Metamorph - 25 Use", "33.metamorph.usd", new PurchaseWithMarket("33.metamorph.usd", 150.0));
+    public static VirtualGood MetamorphiserPack1 = new SingleUseVG("Force Metamorph - 1 Use", "Force Metamorph - 1 Use", "31.metamorph.usd", new PurchaseWithMarket("metamorphiser_bundle_1", 150.0));
+    public static VirtualGood MetamorphiserPack2 = new SingleUseVG("Force Metamorph - 5 Use", "Force Metamorph - 5 Use", "32.metamorph.usd", new PurchaseWithMarket("metamorphiser_bundle_2", 150.0));
+    public static VirtualGood MetamorphiserPack3 = new SingleUseVG("Force Metamorph - 25 Use", "Force Metamorph - 25 Use", "33.metamorph.usd", new PurchaseWithMarket("metamorphiser_bundle_3", 150.0));
 
     public static VirtualGood MistweaverPack1 = new SingleUseVG("Mistweaver Bundle 1", "Mistweaver Bundle 1", "mistweaver_bundle_1", new PurchaseWithMarket("mistweaver_bundle_1", 150.0));
     public static VirtualGood MistweaverPack2 = new SingleUseVG("Mistweaver Bundle 2", "Mistweaver Bundle 2", "mistweaver_bundle_2", new PurchaseWithMarket("mistweaver_bundle_2", 150.0));
