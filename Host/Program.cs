@@ -297,7 +297,7 @@ public static class Program
 	static GameObject Named(string name)
 	{
 		string[] parts = name.Split('#');
-		int skip = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
+		int skip = parts.Length < 2 ? 0 : int.TryParse(parts[1], out int n) ? n - 1 : -1; // a mistyped number finds nothing
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			if (("/" + Path(t)).EndsWith("/" + parts[0]) && skip-- == 0)
 				return t.gameObject;
@@ -439,6 +439,7 @@ public static class Program
 				Screen();
 			Wait(seconds);
 		}
+		Application.Quit(); // the input's end closes the game, as the player does
 		Console.WriteLine("[Host] stopped after " + Time.frameCount + " frames in scene " + Application.loadedLevelName);
 		return 0;
 	}

@@ -1,8 +1,10 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 // Job 3: the player's currencies, unit levels and stage progress are kept on the device and come back in a
-// new Global scene; without a save the player starts a new profile.
+// new Global scene; without a save the player starts a new profile. What the daily bonus gave is kept when the game closes.
 public class SavesTests
 {
 	static void LoadGlobal()
@@ -37,5 +39,22 @@ public class SavesTests
 		Assert.Equal(3, levels.GetStarCountForStage(0, 0));
 		Assert.Equal(1, levels.IsStageBeaten(0, 0));
 		Assert.True(levels.StageNewlyUnlocked(0, 1));
+	}
+
+	// The player collects the daily bonus and closes the game (the Host's input ends): the next start shows the reward.
+	[Fact]
+	public void TheDailyBonusIsKeptWhenTheGameCloses()
+	{
+		string path = World.Reset();
+		PlayerPrefs.SetInt("TitleScreenShown", 1);
+		Console.SetIn(new StringReader("wait 3\nclick Btn_DailyBonus\nclick Day1\n"));
+		Program.Main(new string[0]);
+		uint gold = PlayerData.Instance.Gold.amount, gems = PlayerData.Instance.Gems.amount;
+		Assert.True(gold + gems > 1050);
+
+		BootTests.Restart(path);
+		World.Start();
+		Assert.Equal(gold, PlayerData.Instance.Gold.amount);
+		Assert.Equal(gems, PlayerData.Instance.Gems.amount);
 	}
 }
