@@ -49,15 +49,16 @@ public class BootTests
 		Assert.Equal(id, PlayerData.Instance.PlayFabId);
 	}
 
-	// A session the server no longer knows: the sync is refused, the boot stops on the game's dialog, whose OK restarts
-	// the client: the "Restart" scene starts the game over from its first scene.
+	// A session the server no longer knows: the sync is refused, the boot stops on the game's dialog, whose OK forgets
+	// the session and restarts the client: the "Restart" scene starts the game over from its first scene, which logs in again.
 	[Fact]
-	public void LostSessionStopsOnItsDialogWhoseOkRestartsTheGame()
+	public void LostSessionStopsOnItsDialogWhoseOkLogsInAgain()
 	{
 		string path = World.Reset();
 		Boot();
+		string id = PlayerData.Instance.PlayFabId;
 		Restart(path);
-		PlayerPrefs.DeleteKey("PFSession");
+		PlayerPrefs.SetString("PFSession", "lost");
 		Boot();
 		Assert.Equal("sqnbjet", Application.loadedLevelName);
 		DialogScreen dialog = DialogScreen.GetCurrentState().SpawnInstance.GetComponent<DialogScreen>();
@@ -66,11 +67,11 @@ public class BootTests
 		CommandController global = CommandController.Instance;
 		UICamera.Notify(dialog.positiveButton.gameObject, "OnClick", null);
 		var scenes = new System.Collections.Generic.List<string>();
-		for (int frame = 0; frame < 100; frame++, EngineHost.Step(1))
+		for (int frame = 0; frame < 300; frame++, EngineHost.Step(1))
 			if (scenes.Count == 0 || scenes[scenes.Count - 1] != Application.loadedLevelName)
 				scenes.Add(Application.loadedLevelName);
-		Assert.Equal(new[] { "sqnbjet", "Restart", "Startup", "sqnbjet" }, scenes);
+		Assert.Equal(new[] { "sqnbjet", "Restart", "Startup", "sqnbjet", "WorldMap" }, scenes);
 		Assert.True(global == null);
-		Assert.NotNull(CommandController.Instance);
+		Assert.Equal(id, PlayerData.Instance.PlayFabId);
 	}
 }

@@ -16,17 +16,18 @@ public class CreateAccountResponse
 }
 
 /// <summary>
-/// The boot's account calls on PlayFab: whether this device has a PlayFab id, resetting the account, and creating one.
+/// The boot's account calls on PlayFab: whether this device has a PlayFab id with its session, resetting the account, and creating one.
 /// </summary>
 public static class APIRequestDivider
 {
     private const string PlayFabIdKey = "pfid";
+    private const string SessionKey = "PFSession";
 
     public static Action dialogCallback;
 
     public static bool HasPlayFabId()
     {
-        return PlayerPrefs.HasKey(PlayFabIdKey);
+        return PlayerPrefs.HasKey(PlayFabIdKey) && PlayerPrefs.HasKey(SessionKey);
     }
 
     /// <summary>
