@@ -1,3 +1,4 @@
+// Stand-in for UIFollowTarget of the HUD Text add-on of NGUI, with the members the game calls (setTransform, onChange).
 using System;
 using UnityEngine;
 
