@@ -56,6 +56,8 @@ public class SaviorCostButton : SaviorButton
 
     protected void OnDestroy()
     {
+        base.OnDestroy();
+
         if (SingletonMonobehavior<CommandController>.Exists)
         {
             SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.SaviorCostDeducted, HandleSaviorCost);
