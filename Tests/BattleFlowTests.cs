@@ -123,6 +123,19 @@ public class BattleFlowTests
 		Assert.True(progress.StageNewlyUnlocked(0, 1));
 		LevelButton tutorial = Object.FindObjectsOfType<LevelButton>().Single(b => b.levelId == 0);
 		Assert.Equal(2, tutorial.starLocations.Count(t => t.Cast<Transform>().Any(star => star.name.StartsWith("StarUnlocked"))));
+
+		// The stage select shows the second stage's card unlocking; in its battle, the run's second, a new enemy pauses the
+		// fight until Continue.
+		PlayerPrefs.SetInt("LoadoutTutorialOne", 1);
+		PlayerPrefs.SetInt("WorldMapBattleButtonTutorial", 1);
+		tutorial.gameObject.SendMessage("OnMouseUpAsButton");
+		Until("MainScreen_StageSelect");
+		EngineHost.Step(100);
+		Assert.False(Top().SpawnInstance.GetComponentsInChildren<StageCard>()[1].IsLocked);
+		Click(Child("Btn_Battle"));
+		Until("UnitUnlockState");
+		Click(Child("Continue"));
+		Assert.Equal(("FightState", 1f), (Top().StateName, Time.timeScale));
 	}
 
 	[Fact]
