@@ -97,6 +97,7 @@ public static class Program
 
 		var manager = Add<StateMachineManager>("StateMachineManager", null);
 		Transform root = Add<UIRoot>("UI Root", manager.transform).transform;
+		root.gameObject.layer = 10;
 		root.gameObject.AddComponent<UIPanel>();
 		var camera = Add<Camera>("Camera", root);
 		camera.orthographic = true;
@@ -113,9 +114,10 @@ public static class Program
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
 		StateMachine(root, "Loadout", "UnitSelectScreen", "Spell Select Dialog", "BuySavior");
-		StateMachine(root, StateMachineId.BattleControl, "ReadySetGoState", "FightState", "Popup_Pause", "UnitUnlockState", "VictoryOutroState", "DefeatOutroState",
+		Transform battle = Make("TrackObjectUI", root).transform; // SaviorMetamorphiser finds the fight's screen under "TrackObjectUI"
+		StateMachine(battle, StateMachineId.BattleControl, "ReadySetGoState", "FightState", "Popup_Pause", "UnitUnlockState", "VictoryOutroState", "DefeatOutroState",
 			"LossDialogState", "Mainscreen_NewPlayerUnitCallout", "Mainscreen_NewSaviorCallout");
-		Add<State>(StateMachineId.BattleControl, root.Find(StateMachineId.BattleControl));
+		Add<State>(StateMachineId.BattleControl, battle.Find(StateMachineId.BattleControl));
 		StateMachine(root, "VictoryScreen", "VictoryDialogState"); // LevelWinTutorial finds the win screen under "VictoryScreen"
 		StateMachine(root, "Tutorial", "MainScreen_TutorialCallout", "TutorialGuideScreen");
 		root.Find("Tutorial/MainScreen_TutorialCallout").GetComponent<State>().Overlay = true;
