@@ -53,7 +53,8 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	// The object whose collider is nearest under a screen point, through the enabled UI cameras from the front one back.
+	// The object whose collider is under a screen point, through the enabled UI cameras from the front one back: the one
+	// on top (the highest widget depth, as NGUI's raycast depth), then the nearest.
 	static GameObject Raycast(Vector2 pos)
 	{
 		foreach (UICamera ui in Object.FindObjectsOfType<UICamera>().Where(c => c.enabled).OrderByDescending(c => c.Camera == null ? 0f : c.Camera.depth))
@@ -61,11 +62,35 @@ public class UICamera : MonoBehaviour
 			Camera cam = ui.Camera;
 			if (cam == null || !cam.enabled)
 				continue;
-			RaycastHit hit;
-			if (Physics.Raycast(cam.ScreenPointToRay(pos), out hit, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask))
-				return hit.collider.gameObject;
+			Ray ray = cam.ScreenPointToRay(pos);
+			GameObject best = null;
+			int bestDepth = 0;
+			float bestDistance = 0f;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (cam.cullingMask & (1 << c.gameObject.layer)) != 0))
+			{
+				RaycastHit hit;
+				int depth = Depth(c.gameObject);
+				if (c.Raycast(ray, out hit, cam.farClipPlane - cam.nearClipPlane) && (best == null || depth > bestDepth || (depth == bestDepth && hit.distance < bestDistance)))
+				{
+					best = c.gameObject;
+					bestDepth = depth;
+					bestDistance = hit.distance;
+				}
+			}
+			if (best != null)
+				return best;
 		}
 		return null;
+	}
+
+	// NGUI's raycast depth of an object: its widget's depth, else the lowest of its children's widgets (0 without any).
+	static int Depth(GameObject go)
+	{
+		UIWidget w = go.GetComponent<UIWidget>();
+		if (w != null)
+			return w.depth;
+		UIWidget[] widgets = go.GetComponentsInChildren<UIWidget>();
+		return widgets.Length == 0 ? 0 : widgets.Min(x => x.depth);
 	}
 
 	Camera Camera { get { return GetComponent<Camera>(); } }
