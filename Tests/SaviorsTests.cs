@@ -109,13 +109,18 @@ public class SaviorsTests
 		Assert.Null(Object.FindObjectOfType<TrollTruck>());
 		Assert.Equal(new[] { SaviorType.TrollTruck }, finished);
 
-		// Metamorphiser: the enemies where it drops are done away with (their coins drop as their death animation fades).
+		// Metamorphiser: the enemies where it drops are done away with, each dropping 1 to 3 coins; as it ends the coins
+		// fly to the gold label and the player gets a gold each.
 		TeamData changed = Stage().GetTeamData(1);
 		Spawn(1, EntityType.ElfMelee, 2);
 		Seconds(1f);
+		uint gold = PlayerData.Instance.Gold.amount;
 		Drop(SaviorType.Metamorphiser, changed.units[0].transform.position);
 		Seconds(1f);
 		Assert.Equal(0, changed.unitCount);
+		Seconds(5f);
+		Assert.Equal(new[] { SaviorType.Metamorphiser }, finished);
+		Assert.InRange(PlayerData.Instance.Gold.amount, gold + 2, gold + 6);
 	}
 
 	[Fact]

@@ -59,8 +59,8 @@ public class SaviorMetamorphiser : SaviorBase
 	{
 		UnityEngine.Vector3 vector3 = currTarget.transform.position;
 		this.unitsAffected++;
-		currTarget.OnDeath();
 		currTarget.onFadeAwayAction = () => this.DropCoin(vector3);
+		currTarget.OnDeath();
 	}
 
 	private void DropCoin(UnityEngine.Vector3 spawnLocation)
