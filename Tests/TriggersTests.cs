@@ -10,7 +10,8 @@ public class TriggersTests
 		return GameObject.Find("TransparentBattleMessage1");
 	}
 
-	// The spawn trigger's condition (the spawned unit is an elf archer) is false for a melee elf, true for an archer.
+	// The spawn trigger's condition (the spawned unit is an elf archer) is false for a melee elf, true for an archer, whose
+	// message shows at the fight's screen's message place.
 	[Fact]
 	public void AUnitsSpawnShowsTheBattleMessageOnlyForAnElfArcher()
 	{
@@ -22,5 +23,6 @@ public class TriggersTests
 		CommandController.Instance.BroadcastCommand(new CommandSpawnUnit(1, EntityType.ElfRanged, 0, -1, false));
 		EngineHost.Step(5);
 		Assert.Equal("Elf archers shoot from afar: meet them with pikemen.", Message().GetComponentInChildren<UILabel>().text);
+		Assert.Equal("MessagePos", Message().transform.parent.name); // at the fight's screen's message place
 	}
 }
