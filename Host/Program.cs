@@ -115,7 +115,9 @@ public static class Program
 		StateMachine(root, "Popups", "Popup_Dialog", "Popup_EULA", "CreditsScreen", "ComingSoon");
 		StateMachine(root, "MainScreen", "Titlescreen_Main", "MainScreen_WorldMap", "MainScreen_StageSelect", "DailyBonus", "News", "ReadMessage");
 		StateMachine(root, "Loadout", "UnitSelectScreen", "Spell Select Dialog", "BuySavior");
-		Transform battle = Make("TrackObjectUI", root).transform; // SaviorMetamorphiser finds the fight's screen under "TrackObjectUI"
+		// SaviorMetamorphiser finds the fight's screen under "TrackObjectUI", the battle messages under "OverlayUI", the world
+		// objects' tutorial callouts under "BattleScreen"
+		Transform battle = Make("BattleScreen", Make("TrackObjectUI", Make("OverlayUI", root).transform).transform).transform;
 		StateMachine(battle, StateMachineId.BattleControl, "ReadySetGoState", "FightState", "Popup_Pause", "UnitUnlockState", "VictoryOutroState", "DefeatOutroState",
 			"LossDialogState", "Mainscreen_NewPlayerUnitCallout", "Mainscreen_NewSaviorCallout");
 		Add<State>(StateMachineId.BattleControl, battle.Find(StateMachineId.BattleControl));
