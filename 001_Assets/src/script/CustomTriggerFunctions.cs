@@ -266,7 +266,7 @@ public static class CustomTriggerFunctions {
         "Highlight a resource clicker with message [0:string]")]
 	public static void HighlightResourceClicker(string message)
 	{
-		GameObject obj = GameObject.Find("Clicker_Resource");
+		GameObject obj = GameObject.Find("ResourceClicker_R");
 		if (obj == null)
 		{
 		  return;
