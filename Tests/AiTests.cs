@@ -84,6 +84,9 @@ public class AiTests
 		Until(() => saviors.Count > 0);
 		var drop = Assert.IsType<CommandSpawnRailSavior>(Assert.Single(saviors));
 		Assert.Equal((SaviorType.Oaf, 0), (drop.saviorInfo.saviorType, drop.spawnRailId));
+		// As the wall rises, the battle screen's callouts read the team of each collision on the field (none left of this plane).
+		EngineHost.Step(5);
+		CollisionManager.FindCollisionsRightOfPlane(1, new Plane(Vector3.right, -1000f), new CircleCollision[300]);
 		EngineHost.Step(300);
 		Assert.Single(saviors);
 		Assert.Equal(0, Object.FindObjectOfType<SaviorBlockade>().RailId);

@@ -49,6 +49,9 @@ public class SaviorBlockadeChunk : MonoBehaviour {
 		var healthComponent = attackableEntity.GetComponent<EntitySaviorHealth>();
 		var chunkData = parent.ChunkEntityData;
 		healthComponent.AssignData(chunkData.subEntityHealth, chunkData.subEntityArmor);
+		
+		// Root in once the entity is set up
+		ActivateCollisionWithRail();
 	}
 	
 	void OnChunkDestroyed() {
@@ -105,9 +108,6 @@ public class SaviorBlockadeChunk : MonoBehaviour {
 							
 	// Parent's Enum Calls
 	void ParentEnumMoveUp() {
-		// Start Rooting in
-		ActivateCollisionWithRail();
-		
 		var introLength = GetIntroLength();
 		
 		var currTrans = cachedTransform.position;
