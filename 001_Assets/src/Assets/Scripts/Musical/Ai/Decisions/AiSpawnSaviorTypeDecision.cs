@@ -87,7 +87,7 @@ public class AiSpawnSaviorTypeDecision : AiDecisionBase<SpawnSaviorDecision>
 			bd.clumpDetectUnitCount,
 			bd.clumpDetectPathWidth,
 			clumpArray,
-			enemyUnitLayer);
+			1 << enemyUnitLayer);
 		
 		numNeutralClumpsOnRail = 0;
 		numPlayerClumpsOnRail = 0;
