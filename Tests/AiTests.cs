@@ -25,13 +25,6 @@ public class AiTests
 		return heard;
 	}
 
-	static void Until(System.Func<bool> done)
-	{
-		for (int frame = 0; frame < 3000 && !done(); frame++)
-			EngineHost.Step(1);
-		Assert.True(done());
-	}
-
 	[Fact]
 	public void TheAiSpendsItsGoldOnTheUnitsItRanksFirst()
 	{
@@ -65,10 +58,10 @@ public class AiTests
 		TowerFoundationMap map = battle.GetTowerMap();
 		TowerFoundation near = map.GetFoundation(0), far = map.GetFoundation(1);
 		var towers = Listen<CommandSpawnTower>(CommandId.SpawnTower);
-		Until(() => far.controllingPlayerId == 1);
+		TowerTests.Until(() => far.controllingPlayerId == 1, 3000);
 		Assert.Empty(towers);
 		battle.GetTeamData(1).gold = 1000;
-		Until(() => far.HasTower());
+		TowerTests.Until(() => far.HasTower(), 3000);
 		Assert.Equal(new[] { far.GetTowerEntity() }, battle.GetTeamTowers(1));
 		Assert.NotEqual(1, near.controllingPlayerId);
 		Assert.All(towers, t => Assert.Equal((1, EntityType.HumanArcherTower), (t.towerId, t.towerType)));
@@ -81,7 +74,7 @@ public class AiTests
 		BattleManager battle = LoadStage("Level1", 15);
 		var saviors = Listen<CommandSpawnSavior>(CommandId.SpawnSavior);
 		CommandController.Instance.BroadcastCommand(new CommandSpawnUnit(0, PlayerDataManager.Instance.UpgradeProgress.GetCurrentUnitLevel(EntityType.HumanPikeman), 0));
-		Until(() => saviors.Count > 0);
+		TowerTests.Until(() => saviors.Count > 0, 3000);
 		var drop = Assert.IsType<CommandSpawnRailSavior>(Assert.Single(saviors));
 		Assert.Equal((SaviorType.Oaf, 0), (drop.saviorInfo.saviorType, drop.spawnRailId));
 		// As the wall rises, the battle screen's callouts read the team of each collision on the field (none left of this plane).
@@ -90,8 +83,8 @@ public class AiTests
 		EngineHost.Step(300);
 		Assert.Single(saviors);
 		Assert.Equal(0, Object.FindObjectOfType<SaviorBlockade>().RailId);
-		Until(() => Object.FindObjectOfType<SaviorBlockade>() == null);
-		Until(() => saviors.Count == 2);
+		TowerTests.Until(() => Object.FindObjectOfType<SaviorBlockade>() == null, 3000);
+		TowerTests.Until(() => saviors.Count == 2, 3000);
 	}
 
 	[Fact]

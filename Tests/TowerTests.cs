@@ -15,9 +15,10 @@ public class TowerTests
 		return Object.FindObjectOfType<TowerUiLoader>();
 	}
 
-	static void Until(System.Func<bool> done)
+	// Steps until done, at most that many frames.
+	public static void Until(System.Func<bool> done, int frames = 1500)
 	{
-		for (int frame = 0; frame < 1500 && !done(); frame++)
+		for (int frame = 0; frame < frames && !done(); frame++)
 			EngineHost.Step(1);
 		Assert.True(done());
 	}

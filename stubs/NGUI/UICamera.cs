@@ -62,23 +62,9 @@ public class UICamera : MonoBehaviour
 			Camera cam = ui.Camera;
 			if (cam == null || !cam.enabled)
 				continue;
-			Ray ray = cam.ScreenPointToRay(pos);
-			GameObject best = null;
-			int bestDepth = 0;
-			float bestDistance = 0f;
-			foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (cam.cullingMask & (1 << c.gameObject.layer)) != 0))
-			{
-				RaycastHit hit;
-				int depth = Depth(c.gameObject);
-				if (c.Raycast(ray, out hit, cam.farClipPlane - cam.nearClipPlane) && (best == null || depth > bestDepth || (depth == bestDepth && hit.distance < bestDistance)))
-				{
-					best = c.gameObject;
-					bestDepth = depth;
-					bestDistance = hit.distance;
-				}
-			}
-			if (best != null)
-				return best;
+			RaycastHit[] hits = Physics.RaycastAll(cam.ScreenPointToRay(pos), cam.farClipPlane - cam.nearClipPlane, cam.cullingMask);
+			if (hits.Length > 0)
+				return hits.OrderByDescending(h => Depth(h.collider.gameObject)).ThenBy(h => h.distance).First().collider.gameObject;
 		}
 		return null;
 	}

@@ -69,18 +69,22 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = new RaycastHit();
-			bool hit = false;
+			RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+			hitInfo = hits.Length == 0 ? new RaycastHit() : hits.OrderBy(h => h.distance).First();
+			return hits.Length > 0;
+		}
+
+		// Every enabled collider on the mask's layers that the ray meets within that distance (NGUI's camera picks among them).
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+		{
+			var hits = new System.Collections.Generic.List<RaycastHit>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0))
 			{
 				RaycastHit h;
-				if (c.Raycast(ray, out h, maxDistance) && (!hit || h.distance < hitInfo.distance))
-				{
-					hitInfo = h;
-					hit = true;
-				}
+				if (c.Raycast(ray, out h, maxDistance))
+					hits.Add(h);
 			}
-			return hit;
+			return hits.ToArray();
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
