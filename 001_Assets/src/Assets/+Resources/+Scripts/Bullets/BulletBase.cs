@@ -44,7 +44,7 @@ abstract public class BulletBase : MonoBehaviour {
 		this.target = targetEntity;
 		this.targetPosition = target.impactSpawnPosition.position;
 		this.owner = ownerEntity;
-		this.teamData = owner.teamData;
+		this.teamData = owner == null ? null : owner.teamData;
 		this.damageType = owner == null ? DamageType.Ranged : owner.damageType;
 
 		if (spawnOnFire != null)
@@ -284,7 +284,7 @@ abstract public class BulletBase : MonoBehaviour {
 	protected bool HitTarget(EntityBase targetToHit, float powerMod = 1f) {
 		if (targetToHit) {
 			float outputDamage = powerMod * baseLocalData.bulletPower;
-			bool didCrit = teamData.canCrit ? Utils.RandomChance(baseLocalData.chanceToCritical) : false;
+			bool didCrit = teamData != null && teamData.canCrit ? Utils.RandomChance(baseLocalData.chanceToCritical) : false;
 			if (didCrit)
 				outputDamage *= baseLocalData.criticalModifier;
 
