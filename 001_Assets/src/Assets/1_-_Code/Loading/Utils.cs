@@ -731,6 +731,8 @@ public static class Utils
         {
             Transform child = children[i];
             Transform childTrans = child.transform;
+            if (!bIncludeParent && childTrans == go.transform)
+                continue;
             childTrans.localPosition = Vector3.zero;
             childTrans.localRotation = Quaternion.identity;
             childTrans.localScale = Vector3.one;
@@ -1121,6 +1123,11 @@ public static class Utils
         do
         {
             index = str.IndexOf(delimiter, index + 1);
+            if (and != -1 && index > and)
+            {
+                nextStartIndex = str.IndexOf(ignoreStart, and);
+                and = nextStartIndex == -1 ? -1 : str.IndexOf(ignoreEnd, nextStartIndex + 1);
+            }
         } while (index > nextStartIndex && index < and);
 
         while (index != -1)
