@@ -35,7 +35,7 @@ public class RailTeamThreat {
 			float health = entity.GetCurrentHealth();
 			float treat = health;
 
-			damageTypeTreat[(int)entity.damageType] = treat;
+			damageTypeTreat[(int)entity.damageType] += treat;
 			
 			totalUnitTreat += treat;
 		}
