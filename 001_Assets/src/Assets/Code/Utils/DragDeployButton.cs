@@ -121,7 +121,8 @@ public class DragDeployButton : MonoBehaviour {
   protected virtual void OnDrag(Vector2 delta) {
     var pos = dragSprite.transform.localPosition;
 
-    dragDistance = Vector3.Distance(pos, SpriteStartPosition);
+    dragDistance = Vector3.Distance(pos,
+        dragSprite.transform.parent.InverseTransformPoint(SpriteStartPosition));
 
     if (dragLine) {
       dragLine.transform.position = UtilsMath.Midpoint(SpriteStartPosition,
