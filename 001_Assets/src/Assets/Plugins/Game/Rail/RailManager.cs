@@ -838,7 +838,9 @@ public class RailManager : InitializationSingleton< RailManager >
                 rail.switchToThisRail( true );
 
                 int pathId;
-                RailSpawnPoint p = ClosestSpawnPoint( rail.RailId, 0, worldPos, out pathId );
+                Vector3 touchWorldPos;
+                MouseToRail( worldPos, out touchWorldPos );
+                RailSpawnPoint p = ClosestSpawnPoint( rail.RailId, 0, touchWorldPos, out pathId );
 
                 if ( p == null )
                 {
@@ -926,7 +928,9 @@ public class RailManager : InitializationSingleton< RailManager >
             if ( rail.Selectable() )
             {
                 var oldId = lastRailDeployedToId;
-                SetRallyRail( railId, worldPos );
+                Vector3 tapWorldPos;
+                MouseToRail( worldPos, out tapWorldPos );
+                SetRallyRail( railId, tapWorldPos );
 
                 var newId = lastRailDeployedToId;
                 
