@@ -260,7 +260,7 @@ public static class UtilsMath
         float angle = Vector3.Angle(current, target);
         if (angle <= float.Epsilon) { return current; }
         float percent = maxDegrees / angle;
-        angleChange = Mathf.Clamp01(percent) * maxDegrees;
+        angleChange = Mathf.Clamp01(percent) * angle;
 
         return Vector3.Lerp(current, target, percent);
     }
@@ -453,7 +453,7 @@ public static class UtilsMath
 
         var distToIntersection = distance / androt;
 
-        var lineIntersection = lineDir.normalized * distToIntersection;
+        var lineIntersection = lineDir * distToIntersection;
 
         intersection = linePoint + lineIntersection;
         return true;
@@ -564,7 +564,7 @@ public static class UtilsMath
 
     public static Vector3 ProjectOnToSphere(Vector3 point, Vector3 sphereCenter, float radius)
     {
-        return (point - sphereCenter).normalized * radius;
+        return sphereCenter + (point - sphereCenter).normalized * radius;
     }
 
     public static float EaseInOutQuad01(float value)
@@ -1322,7 +1322,8 @@ public static class UtilsMath
             posOnPath = Vector3.Lerp(closestPoint, nextPoint, segmentPercent);
         }
 
-        return new PathPointInfo() { percentageAlongPath = percent, pathDirection = pathDir, closestPointOnPath = posOnPath, closestSegmentStartIndex = previousIndex };
+        int segmentStartIndex = closestStartIndex == pathWayPoints.Length - 1 ? previousIndex : closestStartIndex;
+        return new PathPointInfo() { percentageAlongPath = percent, pathDirection = pathDir, closestPointOnPath = posOnPath, closestSegmentStartIndex = segmentStartIndex };
     }
 
     public static Vector3[] CreateOffsetPathXz(Vector3[] pathPoints, float perpendicularOffset)
