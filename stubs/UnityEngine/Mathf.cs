@@ -55,6 +55,12 @@ namespace UnityEngine
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (float)Math.IEEERemainder(target - current, 360.0);
+			return delta == -180f ? 180f : delta;
+		}
+
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);

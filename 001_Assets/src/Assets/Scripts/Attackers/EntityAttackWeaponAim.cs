@@ -52,7 +52,7 @@ public class EntityAttackWeaponAim : EntityAttack
 			num = 0f - num;
 		}
 		Vector3 eulerAngles = weaponTrans.rotation.eulerAngles;
-		float x = eulerAngles.x;
+		float x = Mathf.DeltaAngle(0f, eulerAngles.x);
 		float num2 = num - x;
 		float num3 = sharedData.attackMaxTurnDegrees * Time.deltaTime;
 		float num4 = Mathf.Clamp(num2, 0f - num3, num3);
