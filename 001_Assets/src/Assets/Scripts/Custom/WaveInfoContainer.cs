@@ -93,11 +93,10 @@ class WaveInfoContainer : MonoBehaviour
 			_waveContainers[i].ClearOldCallouts();
 			// we need to let all of them know what unit is coming up, which is going to be a time consuming 
 			// task with a really bad algorithm, not sure how to do this any better right now.
-			_waveContainers[i].SummonCallouts(waveArray, cooldown - waveDisplayDelay);
+			_waveContainers[i].SummonCallouts(waveArray, cooldown - (Time.fixedTime - _lastOpenedTime));
 		}
 
 		_needsWaveChange = false;
-		_lastOpenedTime = 0f;
 	}
 
 	private void UpdateSingleCalloutManager()
