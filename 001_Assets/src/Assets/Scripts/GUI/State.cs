@@ -121,8 +121,9 @@ public class State : MonoBehaviour
             }
             if (dontTween || uiMotionParams.dontTween)
             {
-                spawnedScreen.OnEnter();
-                if (result != null)
+                if (spawnedScreen != null)
+                    spawnedScreen.OnEnter();
+                if (result != null && spawnedScreen != null)
                 {
                     spawnedScreen.OnStateResult(result);
                 }
