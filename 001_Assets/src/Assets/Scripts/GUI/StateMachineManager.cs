@@ -141,7 +141,7 @@ public class StateMachineManager : SingletonMonobehavior<StateMachineManager>
 				else{	
 					//currently overlayedState
 					
-					if(CurrentStateNode.Overlay)
+					if(CurrentStateNode.Overlay && stateHistoryStack.Count > 1)
 					{
 						var topNode = stateHistoryStack.Pop();
 						var secondNode = stateHistoryStack.Peek();
