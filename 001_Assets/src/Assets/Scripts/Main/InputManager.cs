@@ -38,6 +38,7 @@ public class InputManager : InitializationSingleton<InputManager>
 
 	public void Reset()
 	{
+		clearDraggingFocus();
 		_dragableStack = new Stack<Dragable>();
 		_gestureWasDragging = false;
 	}
