@@ -87,7 +87,7 @@ public class AiSpawnSaviorTypeDecision : AiDecisionBase<SpawnSaviorDecision>
 			bd.clumpDetectUnitCount,
 			bd.clumpDetectPathWidth,
 			clumpArray,
-			1 << enemyUnitLayer);
+			(1 << enemyUnitLayer) | (1 << playerUnitLayer));
 		
 		numNeutralClumpsOnRail = 0;
 		numPlayerClumpsOnRail = 0;
