@@ -426,7 +426,7 @@ public class TowerFoundation : MonoBehaviour, InputManager.Clickable
 		
 		ChangeState(State.Aquired);
 		
-		if (isAquiredByCapturingPlayer && Mathf.Approximately(captureProgressAmount, 1))
+		if (isAquiredByCapturingPlayer && Mathf.Approximately(GetTowerFoundationCaptureProgress(), 1))
 		{
 			// we just capture the tower 
 			if (SingletonMonobehavior<CommandController>.Exists)
