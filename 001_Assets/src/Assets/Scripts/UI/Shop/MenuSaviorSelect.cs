@@ -27,6 +27,7 @@ public class MenuSaviorSelect : MonoBehaviour {
                 SaviorSprite.gameObject.SetActive(false);
                 return;
             default:
+                SaviorSprite.gameObject.SetActive(true);
                 string saviorSprite = SingletonMonobehavior<PersistentDataManager>.Instance.GetSaviorEntry(type, "spriteName");
                 if (saviorSprite != null) {
                     SaviorSprite.spriteName = saviorSprite;
@@ -37,6 +38,8 @@ public class MenuSaviorSelect : MonoBehaviour {
                         if(saviorUses != null) {
                         saviorUses.text = usesCount.ToString();
                         }
+                    } else {
+                        itemUses.SetActive(false);
                     }
                 }
                 break;
