@@ -525,6 +525,8 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
     {
       throw new System.Exception("Embedded entity data cannot be null");
     }
+    localDataParams.currBuffs = null;
+    localDataParams.difficulty = DifficultyType.None;
     SingletonMonobehavior<PersistentDataManager>.Instance.GetEntityLocalData<T>(type, data, localDataParams);
   }
 
