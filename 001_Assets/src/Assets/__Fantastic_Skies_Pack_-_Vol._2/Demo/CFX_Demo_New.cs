@@ -168,7 +168,10 @@ public class CFX3_Demo : MonoBehaviour
 					                              0, clickedUnit.transform.position.y, 0);
 			}
 
-			yield return new WaitForSeconds(float.Parse(spawnRate));
+			float rate;
+			while (!float.TryParse(spawnRate, out rate))
+				yield return null;
+			yield return new WaitForSeconds(rate);
 		}
 		// ReSharper disable once FunctionNeverReturns
 	}
