@@ -33,9 +33,7 @@ public class BootLoader : InitializationBehavior
     {
         #if !UNITY_EDITOR && UNITY_ANDROID
         AndroidJavaClass javaClass1 = new AndroidJavaClass("android.content.Intent");
-        AndroidJavaObject target = javaClass1.CallStatic<AndroidJavaObject>("forName", "com.google.firebase.MessagingUnityPlayerActivity");
-
-        AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", new object[2] { "FLAG_ACTIVITY_CLEAR_TOP", target });
+        AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.settings.WIRELESS_SETTINGS");
 
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
