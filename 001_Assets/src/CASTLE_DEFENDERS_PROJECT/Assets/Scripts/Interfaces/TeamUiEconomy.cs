@@ -216,7 +216,7 @@ public class TeamUiEconomy : MonoBehaviour
     {
         income.Length = 0;
         int incomeRate = data.goldPerTick;
-        income.Append("ui_text_castle_label_income").Append(incomeRate);
+        income.Append(Localization.Get("ui_text_castle_label_income")).Append(incomeRate);
         incomeLabel.text = income.ToString();
     }
 
