@@ -22,6 +22,8 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
     private bool isAutoMoving;                            // To tell if the camera is automating its movements or not
     private Coroutine autoMoveCoroutine;                     // So we can stop the automated movement if need be
     private Coroutine autoZoomCoroutine;                         // So we can stop the automated movement if need be
+    private bool autoMoveReenableInput;                          // Whether the running automove has to enable input again
+    private System.Action autoMoveCallback;                      // Callback of the running automove
     private bool inputEnabled = false;                           // Tells us if this camera script has inputs enabled
     private Vector3 zoomTouchOrigin;                                // To store the original touch position for zooming
     private uint shakeTimer;                        // To see how often the camera subtly shakes
@@ -123,7 +125,7 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
     void instantZoom(float targetPercent, float time) {
 		// Calculate the zoom progress
         float remaining = zoomPercent - targetPercent;
-        float speed = remaining < 0 ? cameraData.autoZoomPercSpeed : -cameraData.autoZoomPercSpeed;
+        float speed = -remaining / time;
         autoZoomCoroutine = StartCoroutine(zoomOverTime(time, speed)); // Start the coroutine so we can stop it mid way if necessary
     }
     
@@ -355,6 +357,7 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
 
     #region AUTOMATED MOVEMENT
     public void AutoMoveToPercent(float camPercent, System.Action OnCameraMoveComplete = null, bool disableAllInput = false) {
+        bool reenableInput = disableAllInput || autoMoveReenableInput;
 		StopAllCoroutines(); //It's ok to do this here because we do not stop the automated moves elsewhere
         if (disableAllInput) {
             // Disable Input while automoving
@@ -365,13 +368,14 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
         float currentCircleDist = movePercent * moveRailLength;
         float dist = Mathf.Abs(greatCircleDist - currentCircleDist);
         float time = Mathf.Min(dist / cameraData.autoMoveSpeed, cameraData.autoMoveMaxTime);
-        autoMoveCoroutine = StartCoroutine(panOverTime(time, camPercent, OnCameraMoveComplete, disableAllInput));
+        autoMoveCoroutine = StartCoroutine(panOverTime(time, camPercent, OnCameraMoveComplete, reenableInput));
     }
     #endregion
 
 	public void AutoMoveToPercentOverTime(float camPercent, float time, System.Action OnCameraMoveComplete = null) {
+        bool reenableInput = autoMoveReenableInput;
         StopAllCoroutines(); // It's ok to do this here because we do not stop the automated moves elsewhere
-        autoMoveCoroutine = StartCoroutine(panOverTime(time, camPercent, OnCameraMoveComplete, false));
+        autoMoveCoroutine = StartCoroutine(panOverTime(time, camPercent, OnCameraMoveComplete, reenableInput));
     }
 
     public void ShakeCamera(float duration) {
@@ -406,7 +410,7 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
     #region AUTOMOVE COROUTINES
     IEnumerator zoomOverTime(float time, float speed) {
         do {
-            zoomPercent += speed * (Time.deltaTime / time);
+            zoomPercent += speed * Time.deltaTime;
             zoomPercent = Mathf.Clamp01(zoomPercent);
             yield return null;
             time -= Time.deltaTime;
@@ -416,6 +420,8 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
 	// This translates the percent progress along the rail into progress along the motion profile between keypoints
     IEnumerator panOverTime(float time, float finalPercent, System.Action OnCameraMoveComplete = null, bool reenableInput = false) {
         isAutoMoving = true;
+        autoMoveReenableInput = reenableInput;
+        autoMoveCallback = OnCameraMoveComplete;
         float startPercent = movePercent;
         float elapsed = 0.0f;
         while (elapsed < time) {
@@ -426,6 +432,8 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
             yield return null;
         }
 
+        autoMoveReenableInput = false;
+        autoMoveCallback = null;
         // Enable input again after automove
         if (reenableInput) enableInput();
         if (!isAutoMoving) {
@@ -458,6 +466,13 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
         }
         if (autoMoveCoroutine != null) {
             StopCoroutine(autoMoveCoroutine);
+            if (autoMoveReenableInput) enableInput();
+            autoMoveReenableInput = false;
+            if (autoMoveCallback != null) {
+                System.Action callback = autoMoveCallback;
+                autoMoveCallback = null;
+                callback();
+            }
         }
         isAutoMoving = false;
     }
