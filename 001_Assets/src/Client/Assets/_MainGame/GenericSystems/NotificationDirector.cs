@@ -44,7 +44,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 	/// </summary>
 	/// <returns>The total minutes spent touching the game.</returns>
 	public int GetMinutesInAppSinceLaunch() {
-		return (System.DateTime.Now - sessionLaunchTime).Minutes;
+		return (int)(System.DateTime.Now - sessionLaunchTime).TotalMinutes;
 	}
 
 	/// <summary>
@@ -103,7 +103,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 	/// </summary>
 	void CancelFutureNotifications() {
 		List<LocalNotificationEvent> futureNotifications = NotificationWindowUtilities.GetNextNotificationEvents();
-		if (futureNotifications == null || futureNotifications.Count == 0) return;
+		if (futureNotifications != null)
 		foreach(LocalNotificationEvent notificationItem in futureNotifications) {
 			notificationItem.launchTime = notificationDataController.GetNearestAvailableTime(notificationItem.launchTime);
 			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.t(45924));
