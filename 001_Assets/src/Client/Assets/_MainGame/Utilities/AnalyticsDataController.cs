@@ -104,13 +104,13 @@ class AnalyticsDataController : PlayerDataControllerBase {
 	/// <returns>The play time average.</returns>
 	/// <param name="window">Window.</param>
 	double CalculatePlayTimeAverage(NotificationWindow window) {
-		int totalMins = 0;
+		double totalMins = 0;
 		List<double> sessionTimes = new List<double>();
 		foreach (NotificationTimeSpan session in this.sessions) {
 			// get value only if between profered dates.
 			if (IsInWindowRange((int)session.startTime.DayOfWeek, window)) {
-				sessionTimes.Add(session.startTime.TimeOfDay.TotalHours * session.duration.Minutes);
-				totalMins += session.duration.Minutes;
+				sessionTimes.Add(session.startTime.TimeOfDay.TotalHours * session.duration.TotalMinutes);
+				totalMins += session.duration.TotalMinutes;
 			}
 		}
 		double average = 0;
@@ -169,7 +169,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 			}
 			if (!IsInWindowRange(((int)requestedTime.DayOfWeek), window)) continue;
 
-			if (requestedTime.Hour > window.endWindowTime || (requestedTime.Hour == window.endWindowTime && requestedTime.Minute > 0)) {
+			if (window.startWindowTime <= window.endWindowTime && (requestedTime.Hour > window.endWindowTime || (requestedTime.Hour == window.endWindowTime && requestedTime.Minute > 0))) {
 				// time is out of window maximum. move time to next day
 				nearestTime = nearestTime.AddDays(1);
 				DateTime nd = new DateTime(nearestTime.Year, nearestTime.Month, nearestTime.Day, window.startWindowTime, 0, 0);
@@ -224,7 +224,7 @@ class AnalyticsDataController : PlayerDataControllerBase {
 	public int GetTotalMinutesPlayed() {
 		int res = 0;
 		foreach (NotificationTimeSpan session in sessions) {
-			res += (int)session.duration.Minutes;
+			res += (int)session.duration.TotalMinutes;
 		}
 		if (NotificationDirector.Exists) {
 			res += NotificationDirector.Instance.GetMinutesInAppSinceLaunch();
