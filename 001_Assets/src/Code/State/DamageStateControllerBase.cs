@@ -86,7 +86,7 @@ public abstract class DamageStateControllerBase : MonoBehaviour {
 	}
 
 	void TransitionToNewState() {
-		if(currStateIndex >= lastState) {
+		if(currStateIndex >= lastState && nextStateIndex >= lastState) {
 			SetState(currStateIndex, false);
 			SetDestroyed();
 			return;
