@@ -23,14 +23,15 @@ public class BuffArea : Buff {
     public void ApplyBuffToArea(float time, Vector3 center, float radius, int layerMask)
     {
         CircleCollision[] colliders = BattleManager.GetOverlapCircleArray();
-        numEntities = CollisionManager.OverlapCircle(center, radius, colliders, layerMask, 0, true);
+        int hitCount = CollisionManager.OverlapCircle(center, radius, colliders, layerMask, 0, true);
+        numEntities = 0;
 
-        for (int i = 0; i < numEntities; ++i)
+        for (int i = 0; i < hitCount; ++i)
         {
             EntityBase hitEntity = colliders[i].GetComponent<EntityBase>();
             if (hitEntity != null && hitEntity.IsAlive())
             {
-                entities[i] = hitEntity;
+                entities[numEntities++] = hitEntity;
                 ApplyEffect(hitEntity);
             }
         }

@@ -23,14 +23,15 @@ public class BuffRail : Buff {
     public void ApplyBuffToRail(float time, int railId, float centerPercent, float halfWidth, int layerMask)
     {
         CircleCollision[] colliders = BattleManager.GetOverlapCircleArray();
-        numEntities = Utils.OverlapRail(railId, centerPercent, halfWidth, colliders, layerMask, 0);
+        int hitCount = Utils.OverlapRail(railId, centerPercent, halfWidth, colliders, layerMask, 0);
+        numEntities = 0;
 
-        for (int i = 0; i < numEntities; ++i)
+        for (int i = 0; i < hitCount; ++i)
         {
             EntityBase hitEntity = colliders[i].GetComponent<EntityBase>();
             if (hitEntity != null && hitEntity.IsAlive())
             {
-                entities[i] = hitEntity;
+                entities[numEntities++] = hitEntity;
                 ApplyEffect(hitEntity);
             }
         }
