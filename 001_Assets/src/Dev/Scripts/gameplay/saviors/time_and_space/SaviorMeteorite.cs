@@ -26,6 +26,7 @@ public class SaviorMeteorite : MonoBehaviour
 	{
 		this.stormParent = newStormParent;
 		this.onFinished = newOnFinished;
+		base.GetComponentInChildren<MeshRenderer>(true).enabled = true;
 		this.SetMeteoritePos(this.meteoriteHeight);
 	}
 
