@@ -79,6 +79,7 @@ public class EntityBase : MonoBehaviour
 
     private KeyFrameEvent animEventToExecute;
     private AnimationState currState;
+    private Coroutine keyFrameCoroutine;
 
     public EntityBuffHolder CurrentBuffs
     {
@@ -586,7 +587,7 @@ public class EntityBase : MonoBehaviour
         {
             return animationBaker.GetCurrentAnimationProgress();
         }
-        if (GetComponent<Animation>())
+        if (GetComponent<Animation>() && currState != null)
         {
             return currState.time / currState.length;
         }
@@ -600,7 +601,7 @@ public class EntityBase : MonoBehaviour
         {
             return animationBaker.CurrentAnimation;
         }
-        if (GetComponent<Animation>())
+        if (GetComponent<Animation>() && currState != null)
         {
             return currState.name;
         }
@@ -644,6 +645,7 @@ public class EntityBase : MonoBehaviour
         if (GetComponent<Animation>())
         {
             animEventToExecute = keyFrameEvent;
+            if (keyFrameCoroutine != null) StopCoroutine(keyFrameCoroutine);
             GetComponent<Animation>().wrapMode = mode;
             AnimationState animationState = GetComponent<Animation>()[anim];
 
@@ -656,7 +658,7 @@ public class EntityBase : MonoBehaviour
                 if (animEventToExecute != null)
                 {
                     float keyFrameTime = time * animEventToExecute._percentToFireEvent;
-                    this.InvokeAsCoroutine(CallKeyFrameEvent, keyFrameTime);
+                    keyFrameCoroutine = this.InvokeAsCoroutine(CallKeyFrameEvent, keyFrameTime);
                 }
             }
             currState = animationState;
