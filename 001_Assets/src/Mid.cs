@@ -33,7 +33,10 @@ public class UVScroll : MonoBehaviour {
     }
  
     public void SwapMaterial(Material mat) {
-        mat = rend.materials[materialIndex];
-        mat.SetTextureOffset(textureName, uvOffset);
+        Material[] mats = rend.materials;
+        mats[materialIndex] = mat;
+        rend.materials = mats;
+        this.mat = rend.materials[materialIndex];
+        this.mat.SetTextureOffset(textureName, uvOffset);
     }
 }
