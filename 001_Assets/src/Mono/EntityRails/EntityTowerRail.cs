@@ -271,7 +271,7 @@ public class EntityTowerRail : EntityRail
 
         StopPoint closestInside = null;
 
-        int lastSidePoint = Mathf.Max(0, stopPoints.Length - 1 - sideLimit);
+        int lastSidePoint = Mathf.Max(-1, stopPoints.Length - 1 - sideLimit);
 
         for (int i = stopPoints.Length - 1; i > lastSidePoint; i--)
         {
