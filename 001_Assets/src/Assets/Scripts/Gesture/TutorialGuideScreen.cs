@@ -48,7 +48,7 @@ public class ClickEventBlocker
 		float y = (height/2f) + bottom;
 		
 		collider.center = new Vector3(x, y, collider.center.z);
-		collider.size = new Vector3(width, height, collider.center.z);
+		collider.size = new Vector3(width, height, collider.size.z);
 	}
 }
 

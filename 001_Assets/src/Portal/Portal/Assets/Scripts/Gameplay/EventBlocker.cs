@@ -47,6 +47,6 @@ public class EventBlocker
         var centerY = height/ 2f + bottom;
         
         collider.center = new Vector3(centerX, centerY, collider.center.z);
-        collider.size = new Vector3(width, height, collider.center.z);
+        collider.size = new Vector3(width, height, collider.size.z);
     }
 }
