@@ -1165,11 +1165,12 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
             return;
         }
 
+        var noClamp = new Vector2(float.MinValue, float.MaxValue);
         var newDifficultyData = new DifficultyDataClamp
         {
-            easyClamp = difficultyEasyClamp,
-            mediumClamp = difficultyMediumClamp,
-            hardClamp = difficultyHardClamp
+            easyClamp = foundEasy ? difficultyEasyClamp : noClamp,
+            mediumClamp = foundMed ? difficultyMediumClamp : noClamp,
+            hardClamp = foundHard ? difficultyHardClamp : noClamp
         };
 
         m_difficultyClampData.Add(entryStr, newDifficultyData);
