@@ -13,6 +13,7 @@ public class BulletAoeBuff : BulletBase {
     public override void GetUpgradeData(EntityBase ownerEntity) {
         base.GetUpgradeData(ownerEntity);
         BattleManager.Instance.GetEntitySharedData<BulletBuffSharedData>(ownerEntity, out buffAoeSharedData);
+        BattleManager.Instance.GetEntitySharedData<EntityAggroableSharedData>(ownerEntity, out aggroSharedData);
         collisionMask = Utils.GetAggroableCollisionMask(ownerEntity.playerId, aggroSharedData);
     }
 
