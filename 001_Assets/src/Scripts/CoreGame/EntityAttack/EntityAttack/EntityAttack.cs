@@ -171,6 +171,12 @@ public class EntityAttack : MonoBehaviour
             bool underMaxDist = distToOtherSq > localData.attackRange.x - targetRadius;
             bool inRange = underMaxDist && overMinDist;
 
+            if (!inRange && this.inRange)
+            {
+                this.inRange = false;
+                myEntity.TargetInRange(false);
+            }
+
             if (!inRange)
                return; 
         }
@@ -253,7 +259,7 @@ public class EntityAttack : MonoBehaviour
         string sound = attackSound;
         float delay = attackSoundDelay;
 
-        if (attackSoundAlternate != null && UnityEngine.Random.Range(0f, 1f) < chanceToPlayVariant)
+        if (!string.IsNullOrEmpty(attackSoundAlternate) && UnityEngine.Random.Range(0f, 1f) < chanceToPlayVariant)
         {
             variant = true;
             sound = attackSoundAlternate;
@@ -261,7 +267,7 @@ public class EntityAttack : MonoBehaviour
         }
 
         //Play attack effect
-        if (attackSound != null)
+        if (!string.IsNullOrEmpty(sound))
             MasterAudio.PlaySound3DAndForget(sound, bulletSpawnTrans, false, 1f, 1f, delay);
 
         float repeatRateSec = 0f;
