@@ -48,7 +48,7 @@ public class CommandEvent : Triggers.Event, UnityEngine.ISerializationCallbackRe
 	}
 
 	public void OnBeforeSerialize() {
-		dataTypeAsString = dataType.ToString();
+		if (dataType != null) dataTypeAsString = dataType.ToString();
 	}
 	
 	public override void Register() {
