@@ -4,11 +4,16 @@ using System.Collections;
 public class UnitAffectIndicator : MonoBehaviour {
     public GameObject displayObject;
     private Vector3 originalPosition;
+    private bool originalPositionCaptured = false;
     public float alphaFadeRate = 0.1f, runSpeed = 0.1f, runTime = 1.0f, sustainTime = 1.0f, delayTime = 1.0f;
 
     public void OnEnable()
     {
-        this.originalPosition = this.displayObject.transform.localPosition;
+        if(!this.originalPositionCaptured)
+        {
+            this.originalPosition = this.displayObject.transform.localPosition;
+            this.originalPositionCaptured = true;
+        }
         this.Reset();
         StopAllCoroutines();
         StartCoroutine(displayEffect());
