@@ -41,11 +41,11 @@ public static class UnityExtensions {
         method();
         yield return null;
         if (repeatRate > 0.0f && repeatRate < float.MaxValue) {
-            uint updateUs = 0;
-            uint repeatUs = 0;
-            uint repeatTestUs = (uint)(repeatRate * 1000000.0f);
+            ulong updateUs = 0;
+            ulong repeatTestUs = (ulong)(repeatRate * 1000000.0f);
+            ulong repeatUs = repeatTestUs;
             do {
-                updateUs += (uint)(Time.deltaTime * 1000000.0f);
+                updateUs += (ulong)(Time.deltaTime * 1000000.0f);
                 while (repeatUs < updateUs) {
                     method();
                     repeatUs += repeatTestUs;
@@ -66,11 +66,11 @@ public static class UnityExtensions {
         method();
         yield return null;
         if (repeatRate > 0.0f && repeatRate < float.MaxValue) {
-            uint updateUs = 0;
-            uint repeatUs = 0;
-            uint repeatTestUs = (uint)(repeatRate * 1000000.0f);
+            ulong updateUs = 0;
+            ulong repeatTestUs = (ulong)(repeatRate * 1000000.0f);
+            ulong repeatUs = repeatTestUs;
             do {
-                updateUs += (uint)(Time.unscaledDeltaTime * 1000000.0f);
+                updateUs += (ulong)(Time.unscaledDeltaTime * 1000000.0f);
                 while (repeatUs < updateUs) {
                     method();
                     repeatUs += repeatTestUs;
