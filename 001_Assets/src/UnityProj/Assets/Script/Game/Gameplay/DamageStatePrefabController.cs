@@ -22,8 +22,8 @@ public class DamageStatePrefabController : DamageStateControllerBase
 			}
 			Transform goTransform = go.transform;
 			goTransform.parent = trans;
-			goTransform.position = Vector3.zero;
-			goTransform.rotation = Quaternion.identity;
+			goTransform.localPosition = Vector3.zero;
+			goTransform.localRotation = Quaternion.identity;
 			damageStates[i] = go;
 		}
 
@@ -35,8 +35,8 @@ public class DamageStatePrefabController : DamageStateControllerBase
 				destroyedState = go;
 				Transform goTransform = go.transform;
 				goTransform.parent = trans;
-				goTransform.position = Vector3.zero;
-				goTransform.rotation = Quaternion.identity;
+				goTransform.localPosition = Vector3.zero;
+				goTransform.localRotation = Quaternion.identity;
 			}
 			else
 			{
