@@ -4,6 +4,8 @@ class DistractingFireAbility : AbilityBase {
 
     EntityAggro eAggro;
     float negativeArmor;
+    EntityHealth lastHealth;
+    float lastBaseArmor;
 
     public override void SetAbilityData(AbilityData data)
     {
@@ -29,6 +31,13 @@ class DistractingFireAbility : AbilityBase {
         if (healthComponent == null) { 
             Debug.LogWarning ("No Health component for the target that was attacked...");
             return;}
+
+        if (lastHealth != null && lastHealth != healthComponent)
+        {
+            lastHealth.localData.maxArmor = lastBaseArmor;
+        }
+        lastHealth = healthComponent;
+        lastBaseArmor = localData.maxArmor;
 
             
        if( eBase.aggroTarget != eAggro.MyEntity)
