@@ -41,7 +41,12 @@ class FireMissileAbility : AbilityBase {
             CircleCollision[] overlapB = BattleManager.GetOverlapCircleArray();
             int count = CollisionManager.OverlapCircle(aggro.MyEntity.transform.position, radius, overlapB, Utils.GetPlayerEnemyMask(0, true, false));
 
-            int rndinC = UnityEngine.Random.Range(0,count-1);
+            if (count <= 0)
+            {
+                eAttack.Fire();
+                return;
+            }
+            int rndinC = UnityEngine.Random.Range(0,count);
             EntityBase target = overlapB[rndinC].gameObject.GetComponent<EntityBase>();
             if( target != null)
             {
