@@ -862,7 +862,7 @@ public class EntityRail : MonoBehaviour {
 
             if (rail.rightEntities != null) {
                 for (int i = 0; i < rail.rightEntities.Length; i++) {
-                    rail.rightEntities[i].switchToRail(true, rail);
+                    rail.rightEntities[i].switchToRail(false, rail);
                 }
             }
         }
