@@ -261,12 +261,12 @@ public class PersistentDataManager : SingletonMonobehavior<PersistentDataManager
 
     void ParseAggroPriortyText(TextAsset aggroPriortyText)
     {
-        m_entityPriortyValues = UtilsParse.ParseCsvEnumFromString<float>(aggroPriortyText.text, 144, typeof(EntityType), new CsvReadParams(2, 1, 0, 0), float.Parse);
+        m_entityPriortyValues = UtilsParse.ParseCsvEnumFromString<float>(aggroPriortyText.text, 144, typeof(EntityType), new CsvReadParams(2, 1, 0, 0), s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
     }
 
     void ParseDamageTypeText(TextAsset damageTypeWeaknessCsv)
     {
-        m_damageTypeWeaknessValues = UtilsParse.ParseCsvEnumFromString<float>(damageTypeWeaknessCsv.text, 5, typeof(DamageType), new CsvReadParams(2, 1, 0, 0), float.Parse);
+        m_damageTypeWeaknessValues = UtilsParse.ParseCsvEnumFromString<float>(damageTypeWeaknessCsv.text, 5, typeof(DamageType), new CsvReadParams(2, 1, 0, 0), s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
     }
 
     void ParseBuffFieldText(TextAsset buffFieldEffectsCsv)

@@ -55,7 +55,7 @@ public static partial class UtilsParse
 		{
 			switch (field.FieldType.ToString()) {
 			case "System.Single":
-					success = TryParseStringToField<float>(obj, field, strToParse, Single.TryParse, errorId);
+					success = TryParseStringToField<float>(obj, field, strToParse, (string s, out float v) => Single.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v), errorId);
 					break;
 			case "System.Int32":
 					success = TryParseStringToField<int>(obj, field, strToParse, Int32.TryParse, errorId);
@@ -334,7 +334,7 @@ public static partial class UtilsParse
 		}
 		else if(elementType == typeof(float))
 		{
-			outArr = UtilsParse.TryParseArray<float>(elementsToParse, Single.TryParse, errorId);
+			outArr = UtilsParse.TryParseArray<float>(elementsToParse, (string s, out float v) => Single.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v), errorId);
 		}
 		else if(elementType == typeof(int))
 		{
