@@ -151,7 +151,7 @@ public class ObservableList<T> : IEnumerable<T>
         }
         set
         {
-            if (!this.items[index].Equals(value))
+            if (!EqualityComparer<T>.Default.Equals(this.items[index], value))
             {
                 this.items[index] = value;
                 if (itemChanged != null) this.itemChanged(index);
