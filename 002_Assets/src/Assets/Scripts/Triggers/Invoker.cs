@@ -43,7 +43,8 @@ namespace Triggers
                 throw new Exception("Type " + typeName + " doesn't exist.");
 
             var members = type.GetMember(memberName);
-            this.memberInfo = members.First();
+            this.memberInfo = members.FirstOrDefault(m => Attribute.IsDefined(m, typeof(TriggerAttribute)))
+                ?? members.FirstOrDefault();
 
             if (this.memberInfo == null)
                 throw new Exception("Member " + memberName + " not found on type " + typeName);
