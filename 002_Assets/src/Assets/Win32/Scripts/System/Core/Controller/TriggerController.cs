@@ -11,7 +11,7 @@ public class TriggerController : MonoBehaviour
 	{
 		foreach(var t in this.triggers)
 		{
-			if(t.name.StartsWith(name))
+			if(t != null && t.name.StartsWith(name))
 			{
 				return t;
 			}
@@ -34,6 +34,8 @@ public class TriggerController : MonoBehaviour
 		// Clone triggers.
 		for(int i = 0; i < this.triggers.Count; ++i)
 		{
+			if(this.triggers[i] == null)
+				continue;
 			this.triggers[i] = this.triggers[i].DeepCopy();
 			this.triggers[i].controller = this;
 		}
@@ -43,15 +45,24 @@ public class TriggerController : MonoBehaviour
 		Invoke("RegisterTriggerEvents", 0.1f);
 	}
 
+	private bool eventsRegisteredOnce = false;
+
 	// There was a problem when triggers would register too early - before other scripts
 	// started, thus not catching the events.
 	private void RegisterTriggerEvents()
 	{
+		eventsRegisteredOnce = true;
 		foreach(var trigger in this.triggers)
 		{
 			if(trigger != null)
 				trigger.RegisterEvents();
 		}
+	}
+
+	void OnEnable()
+	{
+		if(eventsRegisteredOnce)
+			RegisterTriggerEvents();
 	}
 
 	void OnDisable()
