@@ -85,12 +85,12 @@ namespace Triggers
 				return;
 			}
 
-			var valueType = value.GetType();
+			var valueType = value == null ? null : value.GetType();
 
-			if(!valueType.IsAssignableFrom(dataType))
+			if(valueType == null ? dataType.IsValueType : !dataType.IsAssignableFrom(valueType))
 			{
-				throw new Exception("Value type ("+valueType+") is not assignable from data "+
-				                    "type ("+dataType+")");
+				throw new Exception("Data type ("+dataType+") is not assignable from value "+
+				                    "type ("+valueType+")");
 			}
 
 			switch(this.type)
