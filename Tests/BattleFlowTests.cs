@@ -138,6 +138,20 @@ public class BattleFlowTests
 		Assert.Equal(("FightState", 1f), (Top().StateName, Time.timeScale));
 	}
 
+	// The castle intro's camera pans to the player's end of the battlefield and zooms to the half-way view, the one a
+	// restarted battle starts in.
+	[Fact]
+	public void TheIntroEndsOnTheBattlesView()
+	{
+		Fight("Tutorial", 0, 0);
+		EngineHost.Step(600);
+		CameraRailMovement camera = Object.FindObjectOfType<CameraRailMovement>();
+		Vector3 afterIntro = camera.transform.position;
+		camera.OnBattleRestart(null);
+		EngineHost.Step(1);
+		Assert.True(Vector3.Distance(afterIntro, camera.transform.position) < 0.05f, afterIntro + " " + camera.transform.position);
+	}
+
 	[Fact]
 	public void ALostBattleShowsItsReasonRecordsNothingAndRetries()
 	{

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,32 @@ public class GameDataTests
 		PersistentDataManager.Instance.GetEntityLocalData(EntityType.ElfMelee, single, new LocalDataParams { difficulty = DifficultyType.SinglePlayer });
 		Assert.Equal(9f, easy.bulletPower);
 		Assert.Equal(12f, single.bulletPower);
+	}
+
+	// On a phone whose language writes decimals with a comma, the data files' decimals read the same: a weakness
+	// (0.75) and a unit's armor (HumanTank 0.35).
+	[Fact]
+	public void DecimalsReadTheSameInEveryLanguage()
+	{
+		var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			World.Reset();
+			Application.LoadLevel("Global");
+			EngineHost.Step(2);
+			Assert.Equal(0.75f, PersistentDataManager.Instance.GetWeaknessValue(DamageType.Magic, DamageType.Melee));
+			var tank = new EntityHealthLocalData();
+			PersistentDataManager.Instance.GetEntityLocalData(EntityType.HumanTank, tank, new LocalDataParams { difficulty = DifficultyType.SinglePlayer });
+			Assert.Equal(0.35f, tank.maxArmor);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 
 	class Row

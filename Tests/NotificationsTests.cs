@@ -38,6 +38,22 @@ public class NotificationsTests
 		Assert.Empty(scheduled);
 	}
 
+	// Sessions late in the evening give a window that runs past midnight (20 to 1): a time outside it moves to the
+	// window's start, a time inside stays.
+	[Fact]
+	public void AnEveningWindowRunsPastMidnight()
+	{
+		LoadGlobal();
+		AnalyticsDataController analytics = NotificationDirector.Instance.notificationDataController;
+		for (int day = 1; day <= 14; day++)
+			analytics.RegisterSession(new DateTime(DateTime.Now.Year, DateTime.Now.Month, day, 22, 0, 0), TimeSpan.FromMinutes(20));
+		Assert.All(analytics.notificationWindow, w => Assert.Equal((20, 1), (w.startWindowTime, w.endWindowTime)));
+
+		DateTime day3 = DateTime.Now.Date.AddDays(3);
+		Assert.Equal(day3.AddHours(20), analytics.GetNearestAvailableTime(day3.AddHours(10)));
+		Assert.Equal(day3.AddHours(22), analytics.GetNearestAvailableTime(day3.AddHours(22)));
+	}
+
 	[Fact]
 	public void AnAchievementIsReportedOnce()
 	{

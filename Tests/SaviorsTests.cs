@@ -123,6 +123,23 @@ public class SaviorsTests
 		Assert.InRange(PlayerData.Instance.Gold.amount, gold + 2, gold + 6);
 	}
 
+	// The Nuke hits as it lands and then each half second (its speed), not again in the next frame.
+	[Fact]
+	public void TheNukeHitsOnItsBeat()
+	{
+		TeamData elves = Stage().GetTeamData(1);
+		Spawn(1, EntityType.ElfMelee, 1);
+		Seconds(1f);
+		EntityBase elf = elves.units[0].myEntity;
+		int hits = 0;
+		elf.onHitAction += hit => hits++;
+		Drop(SaviorType.Nuke, elf.transform.position);
+		Seconds(0.3f);
+		Assert.Equal(1, hits);
+		Seconds(0.5f);
+		Assert.Equal(2, hits);
+	}
+
 	[Fact]
 	public void SaviorButtonsDropWaitAndArePaidForWithGems()
 	{

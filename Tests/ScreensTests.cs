@@ -40,6 +40,19 @@ public class ScreensTests
 		Assert.True(credits.SpawnInstance.activeSelf);
 	}
 
+	// A screen entered over an overlay that is the only state shown stacks above it.
+	[Fact]
+	public void AScreenEntersOverALoneOverlay()
+	{
+		StateMachineManager manager = LoadGlobal();
+		manager.EnterState("CreditsScreen", null, false, null, true);
+		EngineHost.Step(5);
+		manager.EnterState("ComingSoon");
+		EngineHost.Step(5);
+		Assert.Equal(2, manager.getStateDepth());
+		Assert.Equal("ComingSoon", manager.CurrentStateNode.State.StateName);
+	}
+
 	[Fact]
 	public void BackKeyPopsTheTopState()
 	{
