@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 11: the AI brain that BattleManager gives player 2 plays Level1, which keeps no waves, on its own: it spends its
+// The AI brain that BattleManager gives player 2 plays Level1, which keeps no waves, on its own: it spends its
 // gold on the units its decisions rank first, builds its tower only on a foundation it holds, and drops its savior on
 // the rail where the enemy stands, one at a time; asleep it does nothing; a stage's waves spawn their units in order,
 // without gold.

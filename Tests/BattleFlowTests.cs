@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 7: a battle passes the castle intro and "Ready, Set, Go" into the fight; the fallen enemy castle opens the victory
+// A battle passes the castle intro and "Ready, Set, Go" into the fight; the fallen enemy castle opens the victory
 // dialog, records the stage with its stars and time, pays its gold and experience (a level-up shows) and leads back to the
 // world map; the fallen player castle opens the loss dialog with its reason and records nothing, and retry reloads the
 // stage; the pause menu stops the battle and wins it only with the cheat flag; leaving the game asks to quit.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7 and 8: a stage scene loaded as the stage select leaves LevelManager; units spawned through the game's
+// A stage scene loaded as the stage select leaves LevelManager; units spawned through the game's
 // SpawnUnit command walk the rail, fight, die and pay gold, squat on the enemy castle, and a fallen castle ends the
 // battle; then the rules of spawning and damage.
 public class BattleTests

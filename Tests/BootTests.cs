@@ -3,7 +3,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-// Job 1: the boot, from the splash scene to the world map: the store, the PlayFab account, the catalog and the
+// The boot, from the splash scene to the world map: the store, the PlayFab account, the catalog and the
 // player's sync; a second boot on the same device finds the account again.
 public class BootTests
 {

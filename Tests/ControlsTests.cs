@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 8's controls, played through the screen as the player touches it: in Level1's two-rail stage the unit bar's
+// The battle's controls, played through the screen as the player touches it: in Level1's two-rail stage the unit bar's
 // button spawns on the selected rail when tapped, a tap on a rail selects it, the button dragged onto a rail spawns
 // there; a resource clicker gives gold at each tap until it runs out.
 public class ControlsTests

@@ -2,7 +2,7 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-// Job 2: the game's rules come from the shipped data files, read by PersistentDataManager and DataProvider as the
+// The game's rules come from the shipped data files, read by PersistentDataManager and DataProvider as the
 // Global scene wakes them, and parsed by the game's spreadsheet rules.
 public class GameDataTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 12: the battle screen's HUD, spawned as the fight starts, follows the battle: the economy label shows the
+// The battle screen's HUD, spawned as the fight starts, follows the battle: the economy label shows the
 // team's gold, the castle icons their castles' health, the minimap the units on its rail, the clock the battle time,
 // and the wave callouts the units the AI's wave sends next.
 public class HudTests

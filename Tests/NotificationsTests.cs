@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 18: leaving the game schedules the local notifications in the session window that AnalyticsDataController
+// Leaving the game schedules the local notifications in the session window that AnalyticsDataController
 // computes from the player's sessions, and returning cancels them; an achievement is reported once.
 public class NotificationsTests
 {

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 3: the player's currencies, unit levels and stage progress are kept on the device and come back in a
+// The player's currencies, unit levels and stage progress are kept on the device and come back in a
 // new Global scene; without a save the player starts a new profile. What the daily bonus gave is kept when the game closes.
 public class SavesTests
 {

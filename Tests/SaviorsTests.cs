@@ -5,7 +5,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-// Job 10: each savior dropped as its button drops it (the spawn command BattleManager deploys) has its effect on the
+// Each savior dropped as its button drops it (the spawn command BattleManager deploys) has its effect on the
 // battle's units and ends after its lifetime; the savior bar's buttons: a drop by drag, the cooldown, the refusal
 // without the gems and a savior paid with gems through PlayerData and the PlayFab stand-in.
 public class SaviorsTests

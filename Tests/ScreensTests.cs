@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 4: the UI state stack of the Global scene: states load their screens from the prefab files, stack, pop back,
+// The UI state stack of the Global scene: states load their screens from the prefab files, stack, pop back,
 // and dialogs call back when a button is clicked.
 public class ScreensTests
 {

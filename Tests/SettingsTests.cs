@@ -2,7 +2,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
-// Job 17: the settings screen, entered as the world map's button enters it: the sliders set MasterAudio's volumes and
+// The settings screen, entered as the world map's button enters it: the sliders set MasterAudio's volumes and
 // VolumeControl saves them for the next start; credits open from it; Google Play stays signed out; the reset wipes
 // the player's data and the game starts over. The EULA's agree is remembered.
 public class SettingsTests

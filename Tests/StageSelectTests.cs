@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 6: from a level button, stage select shows the level's stages; a unit and a savior go into the loadout; an extra
+// From a level button, stage select shows the level's stages; a unit and a savior go into the loadout; an extra
 // savior slot is bought with gems (refused without them); the battle button loads the loading scene, then the stage's.
 public class StageSelectTests
 {

@@ -5,7 +5,7 @@ using Soomla.Store;
 using UnityEngine;
 using Xunit;
 
-// Job 14: the store, entered as the world map's store buttons enter it: gold packs bought with gems, gem packs bought
+// The store, entered as the world map's store buttons enter it: gold packs bought with gems, gem packs bought
 // for money through billing (unpaid unless the test pays), and the limited-time offer.
 public class StoreTests
 {

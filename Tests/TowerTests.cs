@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 9: a tower foundation passes to the team whose units hold the rails beside it; the player's foundation, tapped,
+// A tower foundation passes to the team whose units hold the rails beside it; the player's foundation, tapped,
 // opens its build menu, whose tower is refused without its gold and built with it; the tower then shoots an enemy in range.
 public class TowerTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 16: the triggers that Level1's scene holds on its TriggerController fire on their commands, check their
+// The triggers that Level1's scene holds on its TriggerController fire on their commands, check their
 // conditions and run their actions.
 public class TriggersTests
 {

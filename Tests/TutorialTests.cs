@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 15: the title screen's start plays the first battle's tutorial: its controller steps through its states over the
+// The title screen's start plays the first battle's tutorial: its controller steps through its states over the
 // fight's screen (the battle set up, a welcome popup, the camera shown around, a unit button highlighted and waited for,
 // a wait, a foe, an item explained, a click or drag) and leaves the battle to go on; its skip button wins the stage.
 // Level1's triggers call the trigger-driven tutorial's functions (a dialogue, a highlighted minimap).

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 13: the workshop and the unit's upgrade tree: a level upgrade costs gold and runs on a timer, finishes at once
+// The workshop and the unit's upgrade tree: a level upgrade costs gold and runs on a timer, finishes at once
 // for gems or is collected when its time is up; missing gold is bought with gems at the catalog's rate.
 public class UpgradesTests
 {

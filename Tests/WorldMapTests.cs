@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 5: the world map after a boot: the title screen's start, the level buttons as LevelProgress says, stage select,
+// The world map after a boot: the title screen's start, the level buttons as LevelProgress says, stage select,
 // the parcels, the daily bonus and the limited-time offers, and the back key.
 public class WorldMapTests
 {
