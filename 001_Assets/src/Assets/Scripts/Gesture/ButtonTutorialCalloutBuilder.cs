@@ -2,76 +2,76 @@ using UnityEngine;
 
 public class ButtonTutorialCalloutBuilder : TutorialCalloutBuilder
 {
-	private ButtonContext mrd;
+	private ButtonContext buttonContext;
 	
 	// For button-specific things
-	private UIButton mre;
-	private UISprite mrf;
+	private UIButton button;
+	private UISprite buttonSprite;
 	
 	public ButtonTutorialCalloutBuilder(ButtonContext buttonContext, TutorialCallout tutCallout)
 	{
-		mrd = buttonContext;
+		this.buttonContext = buttonContext;
 		callout = tutCallout;
 	}
 	
 	public override bool Build()
 	{
 	
-		if (mrd == null)
+		if (buttonContext == null)
 		{
 			return false;
 		}
 		
-		mre = mrd.button;
-		if (mre == null)
+		button = buttonContext.button;
+		if (button == null)
 		{
 			return false;
 		}
 		
 		// Set mask position and size
-		var root = mre.tweenTarget;
+		var root = button.tweenTarget;
 		if (root == null)
 		{
 			return false;
 		}
 
 		callout.MaskPanel.transform.position = root.transform.position;
-		if (mrd.maskShape != CalloutMaskShape.Rectangle)
+		if (buttonContext.maskShape != CalloutMaskShape.Rectangle)
 		{
 			callout.MaskPanel.clipTexture = Resources.Load( "Textures/HalfCalloutMask" ) as Texture2D;
 		}
 		
-		mrf = root.GetComponent<UISprite>();
-		if (mrf == null)
+		buttonSprite = root.GetComponent<UISprite>();
+		if (buttonSprite == null)
 		{
 			return false;
 		}
 		
-		callout.MaskPanel.SetRect(0, 0, mrf.width * mrd.overDrawRatio, mrf.height * mrd.overDrawRatio);
+		callout.MaskPanel.SetRect(0, 0, buttonSprite.width * buttonContext.overDrawRatio, buttonSprite.height * buttonContext.overDrawRatio);
 		
 		// Set callout text
-		if (mrf.panel == null)
+		if (buttonSprite.panel == null)
 		{
-			Debug.LogError("Button's panel is null: " + mrd.button.gameObject.name);
+			Debug.LogError("Button's panel is null: " + buttonContext.button.gameObject.name);
 			return false;
 		}
 
-		callout.MessageLabel.text = mrd.message;
+		callout.MessageLabel.text = buttonContext.message;
 		callout.MessageLabel.transform.position = root.transform.position;
-		switch (mrd.alignment)
+		switch (buttonContext.alignment)
 		{
 		case UIWidget.Pivot.Top:
 		default:
-			callout.MessageLabel.transform.localPosition += new Vector3(0, callout.MessageLabel.height + mrf.height/2, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(0, callout.MessageLabel.height + buttonSprite.height/2, 0);
 			break;
 		case UIWidget.Pivot.Bottom:
-			callout.MessageLabel.transform.localPosition += new Vector3(0, - callout.MessageLabel.height - mrf.height, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(0, - callout.MessageLabel.height - buttonSprite.height, 0);
 			break;
 		case UIWidget.Pivot.Right:
-			callout.MessageLabel.transform.localPosition += new Vector3(callout.MessageLabel.width/2 + mrf.width/2, 0, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(callout.MessageLabel.width/2 + buttonSprite.width/2, 0, 0);
 			break;
 		case UIWidget.Pivot.Left:
-			callout.MessageLabel.transform.localPosition += new Vector3(-callout.MessageLabel.width/2 - mrf.width/2, 0, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(-callout.MessageLabel.width/2 - buttonSprite.width/2, 0, 0);
 			break;
 		}
 		
@@ -81,14 +81,14 @@ public class ButtonTutorialCalloutBuilder : TutorialCalloutBuilder
 		}
 		
 		// Set callout arrow, if needed
-		if (mrd.showArrow)
+		if (buttonContext.showArrow)
 		{
 			callout.Arrow.gameObject.SetActive(true);
 			callout.Arrow.transform.position = root.transform.position;
-			callout.Arrow.transform.localPosition += new Vector3(0, mrf.height/2, 0);
+			callout.Arrow.transform.localPosition += new Vector3(0, buttonSprite.height/2, 0);
 		}
 
-		if (mrd.waitForDragStart)
+		if (buttonContext.waitForDragStart)
 		{
 			callout.DragFinger.gameObject.SetActive(true);
 			callout.DragFinger.transform.position = root.transform.position;
@@ -108,35 +108,35 @@ public class ButtonTutorialCalloutBuilder : TutorialCalloutBuilder
 
 	public override bool SetScreenBlockers()
 	{
-		if (mrd == null)
+		if (buttonContext == null)
 		{
 			return false;
 		}
 
-		Vector3 widgetCoords = Utils.WidgetOffsetFromRoot(mrf);
-		callout.eventBlockers.BlockExcept(mrf.panel.localCorners, widgetCoords, mrf.width, mrf.height);
+		Vector3 widgetCoords = Utils.WidgetOffsetFromRoot(buttonSprite);
+		callout.eventBlockers.BlockExcept(buttonSprite.panel.localCorners, widgetCoords, buttonSprite.width, buttonSprite.height);
 		return true;
 	}
 
 	public override bool SetCallback(EventDelegate.Callback callback)
 	{
-		if (mrd == null)
+		if (buttonContext == null)
 		{
 			return false;
 		}
 
-		if (mrd.waitForDragStart)
+		if (buttonContext.waitForDragStart)
 		{
 			// Make it so that the callback is only called if you drag form the button
-			DragDeployDelegate dd = mre.gameObject.AddComponent<DragDeployDelegate>();
+			DragDeployDelegate dd = button.gameObject.AddComponent<DragDeployDelegate>();
 			EventDelegate.Set(dd.onDragStart, callback);
 		}
 		else
 		{
-			callout.buttonCallback = mre.onClick;
-			callout.targetButton = mre;
-			mre.onClick = new System.Collections.Generic.List<EventDelegate>();
-			EventDelegate.Set(mre.onClick, callback);
+			callout.buttonCallback = button.onClick;
+			callout.targetButton = button;
+			button.onClick = new System.Collections.Generic.List<EventDelegate>();
+			EventDelegate.Set(button.onClick, callback);
 		}
 		return true;
 	}

@@ -2,22 +2,22 @@ using UnityEngine;
 
 public class WidgetTutorialCalloutBuilder : TutorialCalloutBuilder
 {
-	private WidgetContext mrc;
+	private WidgetContext widgetContext;
 	
 	public WidgetTutorialCalloutBuilder(WidgetContext widgetContext, TutorialCallout tutCallout)
 	{
-		mrc = widgetContext;
+		this.widgetContext = widgetContext;
 		callout = tutCallout;
 	}
 	
 	public override bool Build()
 	{
-		if (mrc == null)
+		if (widgetContext == null)
 		{
 			return false;
 		}
 
-		GameObject highestNeighbor = mrc.widgetFocus.gameObject;
+		GameObject highestNeighbor = widgetContext.widgetFocus.gameObject;
 
 		if (highestNeighbor == null)
 		{
@@ -25,40 +25,40 @@ public class WidgetTutorialCalloutBuilder : TutorialCalloutBuilder
 		}
 
 		// Set mask position and size
-		callout.MaskPanel.transform.position = mrc.widgetFocus.worldCenter;
-		if (mrc.maskShape != CalloutMaskShape.Rectangle)
+		callout.MaskPanel.transform.position = widgetContext.widgetFocus.worldCenter;
+		if (widgetContext.maskShape != CalloutMaskShape.Rectangle)
 		{
 			callout.MaskPanel.clipTexture = Resources.Load( "Textures/HalfCalloutMask" ) as Texture2D;
 		}
 		callout.MaskPanel.SetRect(
 			0,
 			0,
-			mrc.widgetFocus.width * mrc.overDrawRatio, 
-			mrc.widgetFocus.height * mrc.overDrawRatio);
+			widgetContext.widgetFocus.width * widgetContext.overDrawRatio, 
+			widgetContext.widgetFocus.height * widgetContext.overDrawRatio);
 
 		// Set callout text
-		if (mrc.widgetFocus.panel == null)
+		if (widgetContext.widgetFocus.panel == null)
 		{
-			Debug.LogError("Widget's panel is null: " + mrc.widgetFocus.gameObject.name);
+			Debug.LogError("Widget's panel is null: " + widgetContext.widgetFocus.gameObject.name);
 			return false;
 		}
 		
-		callout.MessageLabel.text = mrc.message;
+		callout.MessageLabel.text = widgetContext.message;
 		callout.MessageLabel.transform.position = highestNeighbor.transform.position;
-		switch (mrc.alignment)
+		switch (widgetContext.alignment)
 		{
 		case UIWidget.Pivot.Top:
 		default:
-			callout.MessageLabel.transform.localPosition += new Vector3(0, callout.MessageLabel.height + mrc.widgetFocus.height/2, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(0, callout.MessageLabel.height + widgetContext.widgetFocus.height/2, 0);
 			break;
 		case UIWidget.Pivot.Bottom:
-			callout.MessageLabel.transform.localPosition += new Vector3(0, - callout.MessageLabel.height - mrc.widgetFocus.height, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(0, - callout.MessageLabel.height - widgetContext.widgetFocus.height, 0);
 			break;
 		case UIWidget.Pivot.Right:
-			callout.MessageLabel.transform.localPosition += new Vector3(callout.MessageLabel.width/2 + mrc.widgetFocus.width/2, 0, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(callout.MessageLabel.width/2 + widgetContext.widgetFocus.width/2, 0, 0);
 			break;
 		case UIWidget.Pivot.Left:
-			callout.MessageLabel.transform.localPosition += new Vector3(-callout.MessageLabel.width/2 - mrc.widgetFocus.width/2, 0, 0);
+			callout.MessageLabel.transform.localPosition += new Vector3(-callout.MessageLabel.width/2 - widgetContext.widgetFocus.width/2, 0, 0);
 			break;
 		}
 
@@ -68,11 +68,11 @@ public class WidgetTutorialCalloutBuilder : TutorialCalloutBuilder
 		}
 
 		// Set callout arrow, if needed
-		if (mrc.showArrow)
+		if (widgetContext.showArrow)
 		{
 			callout.Arrow.gameObject.SetActive(true);
 			callout.Arrow.transform.position = highestNeighbor.transform.position;
-			callout.Arrow.transform.localPosition += new Vector3(0, mrc.widgetFocus.height/2, 0);
+			callout.Arrow.transform.localPosition += new Vector3(0, widgetContext.widgetFocus.height/2, 0);
 		}
 
 		return true;
@@ -80,12 +80,12 @@ public class WidgetTutorialCalloutBuilder : TutorialCalloutBuilder
 
 	public override bool SetScreenBlockers()
 	{
-		if (mrc == null)
+		if (widgetContext == null)
 		{
 			return false;
 		}
 
-		Vector3 widgetCoords = Utils.WidgetOffsetFromRoot (mrc.widgetFocus);
+		Vector3 widgetCoords = Utils.WidgetOffsetFromRoot (widgetContext.widgetFocus);
 
 		var button = callout.intermediaryButton;
 		button.enabled = true;
@@ -104,7 +104,7 @@ public class WidgetTutorialCalloutBuilder : TutorialCalloutBuilder
 
 	public override bool SetCallback(EventDelegate.Callback callback)
 	{
-		if (mrc == null)
+		if (widgetContext == null)
 		{
 			return false;
 		}
