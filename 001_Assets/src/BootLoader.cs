@@ -9,7 +9,7 @@ using System.Diagnostics;
 
 public class BootLoader : InitializationBehavior
 {
-    private const string NAME = "WorldMap";
+    private const string WorldMapSceneName = "WorldMap";
 
     public Action dialogCallback;
     public UILabel statusLabel;
@@ -25,7 +25,7 @@ public class BootLoader : InitializationBehavior
         }
         else
         {
-            AnnieUp();
+            StartBoot();
         }
     }
 
@@ -52,7 +52,7 @@ public class BootLoader : InitializationBehavior
     CALLBACKS
     ----------	
     */
-    void AnnieUp()
+    void StartBoot()
     {
         GameObject go = loadingGears;
         go.SetActive(true);
@@ -60,7 +60,7 @@ public class BootLoader : InitializationBehavior
         int currentVersion =Utils.GetCodeVersion();
         if (oldVersion != currentVersion)
         {
-            removeParcelsForGameVersion(oldVersion,currentVersion);
+            upgradeFromCodeVersion(oldVersion,currentVersion);
             PlayerPrefs.SetInt("code_version", currentVersion);
             PlayerPrefs.Save();
         }
@@ -80,7 +80,7 @@ public class BootLoader : InitializationBehavior
         PlayGamesPlatform.Activate();
     }
 
-    private void removeParcelsForGameVersion(int oldVersion, int currentVersion)
+    private void upgradeFromCodeVersion(int oldVersion, int currentVersion)
     {
         if (oldVersion <= 15)
         {
@@ -121,7 +121,7 @@ public class BootLoader : InitializationBehavior
         }
         else
         {
-            DoPlentyDependency();
+            RetrieveDependentData();
         }
     }
 
@@ -195,7 +195,7 @@ public class BootLoader : InitializationBehavior
             GoogleAnalyticsV3.instance.LogEvent("build " + Utils.GetAppStoreType(), "iab", "market request success", 0L);
         }
         AppStoreSKUProvider.setMarketItems(marketItems);
-        DoPlentyDependency();
+        RetrieveDependentData();
     }
 
     //                  ONLY GETS HERE IF ITEMS DO NOT LOAD FROM
@@ -227,7 +227,7 @@ public class BootLoader : InitializationBehavior
     ----------	
     */
  
-    void DoPlentyDependency()
+    void RetrieveDependentData()
     {
         bool flag = APIRequestDivider.HasPlayFabId();
         if (!flag)
@@ -236,19 +236,19 @@ public class BootLoader : InitializationBehavior
         }
         if (flag)
         {
-            this.FuncPlayFb();
+            this.SyncCatalog();
         }
         else
         {
             this.setStatusText(Localization.Get("Authenticating"));
             AndroidAccountLogin processor = new AndroidAccountLogin();
-            processor.setOnCompleteListener(new Action(this.FuncPlayFb));
+            processor.setOnCompleteListener(new Action(this.SyncCatalog));
             processor.setOnErrorDialog(new AndroidAccountLogin.ShowErrorCallback(this.showError));
             processor.ProcessAccounts();
         }
     }
 
-    void FuncPlayFb()
+    void SyncCatalog()
     {
         if (GoogleAnalyticsV3.instance != null)
         {
@@ -285,7 +285,7 @@ public class BootLoader : InitializationBehavior
         if (PlayFbWrapper.HasBeenTheSameDayAndNewCodeVersion())
         {
             this.loadingGears.SetActive(false);
-            DialogScreen.ShowDialog(new DialogScreen.Context(Localization.Get("A new version of the game is required."), false, null, false).setPositiveButton(Localization.Get("Information"), new EventDelegate.Callback(this.FuncDone)), false, null);
+            DialogScreen.ShowDialog(new DialogScreen.Context(Localization.Get("A new version of the game is required."), false, null, false).setPositiveButton(Localization.Get("Information"), new EventDelegate.Callback(this.FadeOut)), false, null);
         }
         else
         {
@@ -297,7 +297,7 @@ public class BootLoader : InitializationBehavior
             }
             else
             {
-                this.FuncDone();
+                this.FadeOut();
             }
         }
     }
@@ -305,11 +305,11 @@ public class BootLoader : InitializationBehavior
     void continueFromDownloadStatus()
     {
         DialogScreen.Context context1 = new DialogScreen.Context(((string)Localization.Get("Ready")), false, null, false);
-        context1.setPositiveButton(Localization.Get("Begin"), new EventDelegate.Callback(this.FuncDone));
+        context1.setPositiveButton(Localization.Get("Begin"), new EventDelegate.Callback(this.FadeOut));
         DialogScreen.ShowDialog(context1, false, null);
     }
 
-    void FuncDone()
+    void FadeOut()
     {
         string eventCategory = Localization.Get("Fade Out");
         setStatusText(eventCategory);
@@ -327,7 +327,7 @@ public class BootLoader : InitializationBehavior
         {
             GoogleAnalyticsV3.instance.LogEvent("build " + Utils.GetAppStoreType(), "start experience", "final step", 0L);
         }
-        Application.LoadLevelAsync("WorldMap");
+        Application.LoadLevelAsync(WorldMapSceneName);
 
         SoomlaStore.StopIabServiceInBg();
     }
@@ -364,7 +364,7 @@ public class BootLoader : InitializationBehavior
     void ErrorSyncCatalog(PlayFabError error)
     {
         if (firstTimeLoggingIn == false) {
-            if (NetworkManager.ErrorHandler(error, new EventDelegate.Callback(this.FuncPlayFb), new EventDelegate.Callback(this.continueToDecision)))
+            if (NetworkManager.ErrorHandler(error, new EventDelegate.Callback(this.SyncCatalog), new EventDelegate.Callback(this.continueToDecision)))
             {
                 return;
             }
@@ -373,7 +373,7 @@ public class BootLoader : InitializationBehavior
         {
             GoogleAnalyticsV3.instance.LogEvent("build " + Utils.GetAppStoreType(), "playfab", "catalog download failed", (long)(int)error.Error);
         }
-        showError(error.ErrorMessage, new System.Action(this.FuncPlayFb));
+        showError(error.ErrorMessage, new System.Action(this.SyncCatalog));
     }
 
     void ErrorSyncPlayer(PlayFabError error)
@@ -406,7 +406,7 @@ public class BootLoader : InitializationBehavior
         PlayerData instance = SingletonMonobehavior<PlayerData>.Instance;
         instance.PlayFabId = result.PlayFabId;
         PlayFabData.storePlayFabId();
-        FuncPlayFb();
+        SyncCatalog();
     }
 
     void continueFromDownloadStatusFail(PlayFabError error)
@@ -418,7 +418,7 @@ public class BootLoader : InitializationBehavior
         }
 
         if (NetworkManager.ErrorHandler(error, new EventDelegate.Callback(
-            this.continueToDecision), new EventDelegate.Callback(this.FuncDone)))
+            this.continueToDecision), new EventDelegate.Callback(this.FadeOut)))
         {
             return;
         }
