@@ -60,7 +60,7 @@ public class RailManager : InitializationSingleton< RailManager >
     protected override void Awake()
     {
         base.Awake();
-        BuildalMaps();
+        BuildPathAndRailMaps();
     }
 
     public override void Initialize()
@@ -69,14 +69,14 @@ public class RailManager : InitializationSingleton< RailManager >
         SetupRails();
         InitializePaths();
         SetupPathSwitches();
-        PrimeRailMaps();
+        CollectResourceSpawnPoints();
         BuildPointArray();
         ReDrawPath();
 
         InputManager.Instance.onNothingTouched += ProcessTouch;
     }
 
-    void BuildalMaps()
+    void BuildPathAndRailMaps()
     {
         EntityRail rail;
         EntityPath path;
@@ -102,7 +102,7 @@ public class RailManager : InitializationSingleton< RailManager >
         railMap = tempRailList.ToArray();
     }
 
-    void PrimeRailMaps()
+    void CollectResourceSpawnPoints()
     {
         EntityRail[] entityRailList = GetComponentsInChildren< EntityRail >();
 

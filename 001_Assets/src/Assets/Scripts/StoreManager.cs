@@ -80,7 +80,7 @@ public class StoreManager : SingletonMonobehavior<StoreManager>
         switch( state )
         {
             case eStoreState.eDisabled:
-                yield return StartCoroutine( DoUstoreLogic() );
+                yield return StartCoroutine( DoStoreDisabled() );
                 break;
             case eStoreState.eEnabled:
                 yield return StartCoroutine( DoStoreMainMenu() );
@@ -140,7 +140,7 @@ public class StoreManager : SingletonMonobehavior<StoreManager>
         yield return null;
     }
 
-    IEnumerator DoUstoreLogic()
+    IEnumerator DoStoreDisabled()
     {
         yield return null;
     }

@@ -194,7 +194,7 @@ public class EntityMovement : MonoBehaviour
     public void Move()
     {
         string currAnim = myEntity.CurrentAnimationString();
-        if (currAnim == "HitBack" && myEntity.IsAimationPlaying) return;
+        if (currAnim == "HitBack" && myEntity.IsAnimationPlaying) return;
 
         float deltaMoveSpeed = localData.moveAcceleration * Time.deltaTime;
         currMoveSpeed = Mathf.Clamp(currMoveSpeed + deltaMoveSpeed, 0, localData.moveSpeed);
@@ -227,7 +227,7 @@ public class EntityMovement : MonoBehaviour
         string currAnim = myEntity.CurrentAnimationString();
 
         //check if HitBack playing
-        if (currAnim == "HitBack" && myEntity.IsAimationPlaying)
+        if (currAnim == "HitBack" && myEntity.IsAnimationPlaying)
             return;
 
         if (isRunning)

@@ -33,7 +33,7 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
   }
 
   // Unit
-  void OnCommandUnitClount(Command cmd)
+  void OnCommandUnitCreate(Command cmd)
   {
     var unitCreate = cmd as CommandUnitCreated;
     if (unitCreate != null)

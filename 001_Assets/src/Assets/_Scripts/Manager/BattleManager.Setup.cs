@@ -71,7 +71,7 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
       SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.ChangePlayerGold, OnCommandChangePlayerGold);
       SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.ChangeTeamGold,   OnCommandChangeTeamGold);
       
-      SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.UnitCreated,   OnCommandUnitClount);
+      SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.UnitCreated,   OnCommandUnitCreate);
       SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.UnitDestroyed, OnCommandUnitDestroy);
       SingletonMonobehavior<CommandController>.Instance.UnregisterAction(CommandId.KillUnit,       OnKillUnit);
       
@@ -612,7 +612,7 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
     SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.ChangePlayerGold, OnCommandChangePlayerGold);
     SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.ChangeTeamGold,   OnCommandChangeTeamGold);
     
-    SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.UnitCreated,   OnCommandUnitClount);
+    SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.UnitCreated,   OnCommandUnitCreate);
     SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.UnitDestroyed, OnCommandUnitDestroy);
     SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.KillUnit,       OnKillUnit);
     

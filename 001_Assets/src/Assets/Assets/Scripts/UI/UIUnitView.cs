@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class UIUnitView : UIWidget
 {
-	AnimationBaker boar;
+	AnimationBaker animationBaker;
 	float _animWait=0;
 	
 	public void SetPrefab( GameObject prefab, string animationName="Run", float scaleFactor=1f)
@@ -19,17 +19,17 @@ public class UIUnitView : UIWidget
 		}
 		
 		SetLayer(skin, 10);
-		boar = skin.GetComponent<AnimationBaker>();
-		boar.enabled = true;
+		animationBaker = skin.GetComponent<AnimationBaker>();
+		animationBaker.enabled = true;
 		var eh = skin.GetComponent<EntityHealth>();
 		float offset = height*eh.healthBarOffset.y/2f;
 		skin.transform.localPosition+= new Vector3(0,-offset,-width);
 		skin.transform.localScale = new Vector3(width*2*scaleFactor,height*2*scaleFactor,height*2*scaleFactor);
 		skin.transform.localRotation = Quaternion.Euler(new Vector3(0f,-150f,0));
 		
-		boar.Play(animationName, WrapMode.Loop);
+		animationBaker.Play(animationName, WrapMode.Loop);
 		// Stop all coroutines, so mobile building don't freeze.
-		boar.StopAllCoroutines();
+		animationBaker.StopAllCoroutines();
 		
 		_animWait = 0f;
 	}
@@ -38,12 +38,12 @@ public class UIUnitView : UIWidget
 	{
 		base.Update();
 		
-		if (boar == null) return;
+		if (animationBaker == null) return;
 		
 		_animWait  += Time.unscaledDeltaTime;
 		if (_animWait < 1.0f/30.0f) return;
 		
-		boar.SwapMeshAnimate();
+		animationBaker.SwapMeshAnimate();
 		
 		_animWait = 0f;
 	}

@@ -44,14 +44,14 @@ public class RailTeamThreat {
 
 public class RailThreatGraph {
 	RailTeamThreat[,] threatGraph;
-	List<RailTeamThreat> railTea;
+	List<RailTeamThreat> teamThreats;
 
 	public void SetupThreatGraph(RailManager railManager) {
 		int amtOfRails = railManager.GetNumberOfRails();
 		int amtOfTeams = BattleManager.Instance.GetTeamCount();
 
 		threatGraph = new RailTeamThreat[amtOfTeams, amtOfRails];
-		railTea = new List<RailTeamThreat>(amtOfRails);
+		teamThreats = new List<RailTeamThreat>(amtOfRails);
 		//First index is team, second index is rail
 		BattleManager battleManager = BattleManager.Instance;
 
@@ -81,7 +81,7 @@ public class RailThreatGraph {
 	}
 
 	public List<RailTeamThreat> GetTeamTreatRails(int teamId) {
-		railTea.Clear();
+		teamThreats.Clear();
 
 		for (int i = 0; i < threatGraph.GetLength(0); ++i) {
 			for (int j = 0; j < threatGraph.GetLength(1); ++j) {
@@ -89,11 +89,11 @@ public class RailThreatGraph {
 				if(threat == null) {continue;}
 
 				if(threat.teamData.teamId == teamId) {
-					railTea.Add(threat);
+					teamThreats.Add(threat);
 				}
 			}
 		}
 
-		return railTea;
+		return teamThreats;
 	}
 }

@@ -564,7 +564,7 @@ public class EntityBase : MonoBehaviour
         }
     }
 
-    public bool IsAimationPlaying
+    public bool IsAnimationPlaying
     {
         get
         {
