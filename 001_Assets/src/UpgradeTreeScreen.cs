@@ -42,7 +42,7 @@ public class UpgradeTreeScreen : UIScreen {
 			return;
 		}
 		infoType = SingletonMonobehavior<PersistentDataManager>.Instance.GetEntityEntry(currentUnitCardData.baseEntityType, "ui_popup_info_type");
-		UnitTexture.mainTexture = (Texture)Resources.Load(Globals.BATTLE_PATH + currentUnitCardData.portraitTexture);
+		UnitTexture.mainTexture = (Texture)Resources.Load(Globals.PORTRAITS_PATH + currentUnitCardData.portraitTexture);
 		DisplayStrengthWeaknessInfo();
 
 		goldAmount.text = SingletonMonobehavior<PlayerData>.Instance.Gold != null ? SingletonMonobehavior<PlayerData>.Instance.Gold.amount.ToString("D") : "NULL";
@@ -251,7 +251,7 @@ public class UpgradeTreeScreen : UIScreen {
 	}
 	
 	private void RefreshUnitTexture() {
-		UnitTexture.mainTexture = (Texture)Resources.Load(Globals.BATTLE_PATH + currentUnitCardData.portraitTexture);
+		UnitTexture.mainTexture = (Texture)Resources.Load(Globals.PORTRAITS_PATH + currentUnitCardData.portraitTexture);
 	}
 	
 	private void OnAbilityUpgradeComplete(TimedUpgradeItem timedItem, object result) {

@@ -13,8 +13,8 @@ public static class Const
 	public const string TEXTUREFILELOCATION_UNITS = "MenusAtlas_LOD0/Portraits/";
 
 	// Virtual currencies of the catalog bundles
-	public const string CURRENCY_HARDNESS = "gravite";
-	public const string CURRENCY_KINGS = "gold";
+	public const string CURRENCY_GRAVITE = "gravite";
+	public const string CURRENCY_GOLD = "gold";
 
 	// Objects
 	public const string TAG_WORLDMAP = "WorldMap";

@@ -59,11 +59,11 @@ class DailyBonusScreen: UIScreen
 				if (bundledItem.Bundle != null && bundledItem.Bundle.BundledVirtualCurrencies != null)
 				{	uint virtualCurrencyValue;
 					string rewardCurrency = null;
-					if (bundledItem.Bundle.BundledVirtualCurrencies.TryGetValue(Const.CURRENCY_HARDNESS, out virtualCurrencyValue))
-					{	rewardCurrency = Const.CURRENCY_HARDNESS;
+					if (bundledItem.Bundle.BundledVirtualCurrencies.TryGetValue(Const.CURRENCY_GRAVITE, out virtualCurrencyValue))
+					{	rewardCurrency = Const.CURRENCY_GRAVITE;
 					}
-					else if (bundledItem.Bundle.BundledVirtualCurrencies.TryGetValue(Const.CURRENCY_KINGS, out virtualCurrencyValue))
-					{	rewardCurrency = Const.CURRENCY_KINGS;
+					else if (bundledItem.Bundle.BundledVirtualCurrencies.TryGetValue(Const.CURRENCY_GOLD, out virtualCurrencyValue))
+					{	rewardCurrency = Const.CURRENCY_GOLD;
 					}
 					else
 					{	Debug.Log("SelectBundleReward never found valid reward currency");
@@ -96,7 +96,7 @@ class DailyBonusScreen: UIScreen
 				if (reward != null)
 				{	int rewardValue = Random.Range(reward[0], reward[1]);
 
-					if (bundledItem.Bundle.BundledVirtualCurrencies != null && bundledItem.Bundle.BundledVirtualCurrencies.ContainsKey(Const.CURRENCY_KINGS))
+					if (bundledItem.Bundle.BundledVirtualCurrencies != null && bundledItem.Bundle.BundledVirtualCurrencies.ContainsKey(Const.CURRENCY_GOLD))
 					{	rewardValue = UtilsMath.RoundToNearestTen(rewardValue);
 					}
 					

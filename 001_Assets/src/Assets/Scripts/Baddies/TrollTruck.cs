@@ -41,7 +41,7 @@ public class TrollTruck : MonoBehaviour
 		StartCoroutine(HaveARide());
 	}
 
-	private void KillUnitsClientRpc()
+	private void KillOverlappedUnits()
 	{
 		var list = BattleManager.GetOverlapCircleArray();
 		var count = CollisionManager.OverlapCircle(_entityBase.collision.transform.position, 0.5f, list, _playerMask, 0);
@@ -62,7 +62,7 @@ public class TrollTruck : MonoBehaviour
 	{
 		if (truckModel.gameObject.activeSelf)
 		{
-			KillUnitsClientRpc();
+			KillOverlappedUnits();
 
 			RampMovement();
 		}

@@ -9,7 +9,7 @@ internal class NotificationWindowUtilities
 	public static List<LocalNotificationEvent> GetNextNotificationEvents()
 	{
 		List<LocalNotificationEvent> list = new List<LocalNotificationEvent>();
-		DynamicUpgradeComplete(list);
+		ComeBackReminders(list);
 		TimedUpgradeResearchComplete(list);
 		MyCloudOffers(list);
 		return list;
@@ -32,7 +32,7 @@ internal class NotificationWindowUtilities
 		return list;
 	}
 
-	private static void EventDialogEvent(List<LocalNotificationEvent> nextEvents)
+	private static void EventsReminder(List<LocalNotificationEvent> nextEvents)
 	{
 		if (nextEvents == null)
 		{
@@ -44,7 +44,7 @@ internal class NotificationWindowUtilities
 		nextEvents.Add(item);
 	}
 
-	private static void DynamicUpgradeComplete(List<LocalNotificationEvent> nextEvents)
+	private static void ComeBackReminders(List<LocalNotificationEvent> nextEvents)
 	{
 		if (nextEvents == null)
 		{
@@ -67,7 +67,7 @@ internal class NotificationWindowUtilities
 		List<TimedUpgradeItem> items = TimedUpgradePool.GetItems();
 		if (items == null || items.Count == 0)
 		{
-			EventDialogEvent(nextEvents);
+			EventsReminder(nextEvents);
 			return;
 		}
 		long num = 2147483647L;
@@ -89,7 +89,7 @@ internal class NotificationWindowUtilities
 		TimeSpan timeSpan = dateTime - DateTime.Now;
 		if (timeSpan.Days > 1 || (timeSpan.Days < 1 && timeSpan.Hours < SingletonMonobehavior<NotificationDirector>.Instance.notificationDataController.tempPlayNotificationHourWindow))
 		{
-			EventDialogEvent(nextEvents);
+			EventsReminder(nextEvents);
 		}
 		LocalNotificationEvent item = new LocalNotificationEvent(notificationTitle, Localization.Get("NOTIF_RESEARCH_COMPLETE_DESC"), dateTime, 1);
 		nextEvents.Add(item);

@@ -15,7 +15,7 @@ public class TutorialCallout : UIScreen
     protected Context context;
     public List<EventDelegate> buttonCallback;
     public bool battleCameraInputIsDisabled;
-    private bool screenHackRemove;
+    private bool popOnEnter;
 
     public override void OnCreate(object contextData)
     {
@@ -35,12 +35,12 @@ public class TutorialCallout : UIScreen
                 }
             }
         }
-        this.screenHackRemove = true;
+        this.popOnEnter = true;
     }
 
     public override void OnEnter()
     {
-        if (this.screenHackRemove)
+        if (this.popOnEnter)
         {
             SingletonMonobehavior<StateMachineManager>.Instance.Pop(true, null);
         }

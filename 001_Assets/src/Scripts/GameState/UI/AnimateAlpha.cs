@@ -15,7 +15,7 @@ public class AnimateAlpha : MonoBehaviour
         mTimeDuration = timeDuration;
 
         SetAlpha(fromAlpha);
-        StartCoroutine(Lerper());
+        StartCoroutine(FadeAlpha());
     }
 
     private void SetAlpha(float red)
@@ -30,7 +30,7 @@ public class AnimateAlpha : MonoBehaviour
         this.GetComponent<Renderer>().material.color = c;
     }
 
-    private IEnumerator Lerper()
+    private IEnumerator FadeAlpha()
     {
         for (var i = mTimeDuration; i > 0; i -= Time.deltaTime)
         {

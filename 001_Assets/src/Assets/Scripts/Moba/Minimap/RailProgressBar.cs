@@ -140,15 +140,15 @@ public class RailProgressBar : MonoBehaviour {
 
 		team1Percent = this.rail.GetTeamRailData(0).progressOnRail;
 		team2Percent = this.rail.GetTeamRailData(1).progressOnRail;
-		this.SetBarProgress(team1Percent);
-		this.SetBarProgress2(team2Percent);
+		this.SetPlayer1BarProgress(team1Percent);
+		this.SetPlayer2BarProgress(team2Percent);
 	}
-	private void SetBarProgress(float progressPercent){
+	private void SetPlayer1BarProgress(float progressPercent){
 		int visualPoints;
 		visualPoints = Mathf.RoundToInt(this.barWidth * progressPercent);
 		this.player1ProgressBar.width = visualPoints + this.constantSideProgress;
 	}
-	private void SetBarProgress2(float progressPercent){
+	private void SetPlayer2BarProgress(float progressPercent){
 		int visualPoints;
 		visualPoints = Mathf.RoundToInt(this.barWidth * progressPercent);
 		this.player2ProgressBar.width = visualPoints + this.constantSideProgress;

@@ -118,7 +118,7 @@ public class SaviorBlockadeChunk : MonoBehaviour {
 		this.InvokeAsCoroutine(InitializeEntity, introLength);
 		
 		// Work with Lerp option
-		StartCoroutine(EnumAscend(introLength, 
+		StartCoroutine(EnumMoveVertically(introLength, 
 			cachedTransform.position, 
 			raisedPosition));
 	}	
@@ -135,7 +135,7 @@ public class SaviorBlockadeChunk : MonoBehaviour {
 		this.InvokeAsCoroutine(CallParentDestroyed, outroLength);
 		
 		// Work with Lerp option
-		StartCoroutine(EnumAscend(outroLength, 
+		StartCoroutine(EnumMoveVertically(outroLength, 
 			cachedTransform.position, 
 			loweredHeight));
 	}
@@ -159,7 +159,7 @@ public class SaviorBlockadeChunk : MonoBehaviour {
 		}
 	}
 	
-	IEnumerator EnumAscend(float raiseDuration, Vector3 currPosition, Vector3 raisedPosition) {
+	IEnumerator EnumMoveVertically(float raiseDuration, Vector3 currPosition, Vector3 raisedPosition) {
 		cachedTransform.position = currPosition;
 		
 		var currentTime = 0f;

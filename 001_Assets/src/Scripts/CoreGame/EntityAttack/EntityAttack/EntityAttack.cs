@@ -390,14 +390,14 @@ public class EntityAttack : MonoBehaviour
 
             //Only moving towers need to aim - faster cpu wise
             if (moveableEntity)
-                StartCoroutine(IsAimingTowardsTarget());
+                StartCoroutine(AimWhileInRange());
             else
                 StartCoroutine(TargetStillAttacking());
         }
     }
 
     //Aims at the target only while it is in range
-    IEnumerator IsAimingTowardsTarget()
+    IEnumerator AimWhileInRange()
     {
         while (myEntity.aggroTarget)
         {

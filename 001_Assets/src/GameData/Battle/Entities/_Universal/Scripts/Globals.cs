@@ -1,7 +1,7 @@
 public static class Globals
 {
 	// Resources
-	public const string BATTLE_PATH = "MenusAtlas_LOD0/Portraits/";
+	public const string PORTRAITS_PATH = "MenusAtlas_LOD0/Portraits/";
 
 	// Columns of the battle time tuning sheet
 	public const string VariableKey_DamageRecieved = "DamageRecieved";
