@@ -5,39 +5,39 @@ public class RailTeamThreat {
 	public EntityRail rail;
 	public TeamData teamData;
 
-	public float totalUnitTreat = 0.0f;		//Raw total treat
-	public float totalTowerTreat = 0.0f;
+	public float totalUnitThreat = 0.0f;		//Raw total threat
+	public float totalTowerThreat = 0.0f;
 
-	public float[] damageTypeTreat = new float[5];
+	public float[] damageTypeThreat = new float[5];
 
-	public float TotalTeamTreat {get {return totalUnitTreat + totalTowerTreat;}}
+	public float TotalTeamThreat {get {return totalUnitThreat + totalTowerThreat;}}
 
 
-	public void CalculateTreatOnRail() {
+	public void CalculateThreatOnRail() {
 		ResetValues();
 
-		CalculateUnitTreat();
+		CalculateUnitThreat();
 	}
 
 	private void ResetValues() {
-		for (int i = 0; i < damageTypeTreat.Length; ++i) {
-			damageTypeTreat[i] = 0.0f;
+		for (int i = 0; i < damageTypeThreat.Length; ++i) {
+			damageTypeThreat[i] = 0.0f;
 		}
-		totalUnitTreat = 0.0f;
-		totalTowerTreat = 0.0f;
+		totalUnitThreat = 0.0f;
+		totalTowerThreat = 0.0f;
 	}
 
-	private void CalculateUnitTreat() {
+	private void CalculateUnitThreat() {
 		TeamRailData teamRailData = rail.GetTeamRailData(teamData.teamId);
 
 		for (int i = 0; i < teamRailData.entities.Count; ++i) {
 			EntityBase entity = teamRailData.entities[i];
 			float health = entity.GetCurrentHealth();
-			float treat = health;
+			float threat = health;
 
-			damageTypeTreat[(int)entity.damageType] += treat;
+			damageTypeThreat[(int)entity.damageType] += threat;
 			
-			totalUnitTreat += treat;
+			totalUnitThreat += threat;
 		}
     }
 }
@@ -69,18 +69,18 @@ public class RailThreatGraph {
 		}
 	}
 
-	public void CalculateTreat() {
+	public void CalculateThreat() {
 		for (int i = 0; i < threatGraph.GetLength(0); ++i) {
 			for (int j = 0; j < threatGraph.GetLength(1); ++j) {
 				RailTeamThreat threat = threatGraph[i, j];
 				if(threat == null) {continue;}
 
-				threat.CalculateTreatOnRail();
+				threat.CalculateThreatOnRail();
 			}
 		}
 	}
 
-	public List<RailTeamThreat> GetTeamTreatRails(int teamId) {
+	public List<RailTeamThreat> GetTeamThreatRails(int teamId) {
 		teamThreats.Clear();
 
 		for (int i = 0; i < threatGraph.GetLength(0); ++i) {
