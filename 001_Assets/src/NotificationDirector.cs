@@ -35,7 +35,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 	/// </summary>
 	public void OnNotificationClicked(UTNotifications.ReceivedNotification notification) {
 		if (GoogleAnalyticsV3.instance != null)
-			GoogleAnalyticsV3.instance.LogEvent(StringUtils.t(45882), StringUtils.t(45873), StringUtils.t(45890) + notification.id, 0);
+			GoogleAnalyticsV3.instance.LogEvent(StringUtils.Get(45882), StringUtils.Get(45873), StringUtils.Get(45890) + notification.id, 0);
 		if (notification.id > 0) launchNotificationId = notification.id;
 	}
 
@@ -59,9 +59,9 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 			return;
 
 		if (launchNotificationId == 1) {
-			StateMachineManager.Instance.EnterState(StringUtils.t(45904));
+			StateMachineManager.Instance.EnterState(StringUtils.Get(45904));
 		} else if (launchNotificationId == 2) {
-			StateMachineManager.Instance.EnterState(StringUtils.t(45741));
+			StateMachineManager.Instance.EnterState(StringUtils.Get(45741));
 		}
 
 		launchNotificationId = -1;
@@ -94,7 +94,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 	void ScheduleAllStaticNotifications() {
 		List<LocalNotificationEvent> staticNotifications = NotificationWindowUtilities.GetNextNotificationEventsIgnoreTimeWindow();
 		foreach(LocalNotificationEvent notificationItem in staticNotifications) {
-			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.t(45924));
+			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.Get(45924));
 		}
 	}
 	
@@ -106,7 +106,7 @@ class NotificationDirector : SingletonMonobehavior<NotificationDirector> {
 		if (futureNotifications != null)
 		foreach(LocalNotificationEvent notificationItem in futureNotifications) {
 			notificationItem.launchTime = notificationDataController.GetNearestAvailableTime(notificationItem.launchTime);
-			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.t(45924));
+			UTNotifications.Manager.Instance.ScheduleNotification(notificationItem.launchTime, notificationItem.title, notificationItem.text, (int)notificationItem.uid, null, StringUtils.Get(45924));
 		}
 
 		ScheduleAllStaticNotifications();

@@ -13,7 +13,7 @@ static class StringUtils
 		{ 45924, "default" }
 	};
 
-	public static string t(int id)
+	public static string Get(int id)
 	{
 		return strings[id];
 	}

@@ -28,22 +28,22 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 		CommandController.Instance.RegisterAction(CommandId.TitleScreenStart, OnTitleStartPressed);
 		CommandController.Instance.RegisterAction(CommandId.RequestLevelData, OnLevelDataRequest);
 		CommandController.Instance.RegisterAction(CommandId.LoadLevel, OnLevelLoad);
-		titleScreenDisplayed = PlayerPrefs.GetInt(bab.ojv(35915), 0) == 0;
+		titleScreenDisplayed = PlayerPrefs.GetInt(WorldMapStrings.Get(35915), 0) == 0;
 		dailyBonus = ConsecutiveDayData.ProcessDailyReward();
 		if (titleScreenDisplayed)
 		{
 			if (GoogleAnalyticsV3.instance != null)
 			{
-				GoogleAnalyticsV3.instance.LogScreen(bab.ojv(35928));
+				GoogleAnalyticsV3.instance.LogScreen(WorldMapStrings.Get(35928));
 			}
-			DarkTonic.MasterAudio.MasterAudio.StartPlaylist(bab.ojv(35947));
-			DarkTonic.MasterAudio.MasterAudio.QueuePlaylistClip(bab.ojv(35942));
+			DarkTonic.MasterAudio.MasterAudio.StartPlaylist(WorldMapStrings.Get(35947));
+			DarkTonic.MasterAudio.MasterAudio.QueuePlaylistClip(WorldMapStrings.Get(35942));
 			DarkTonic.MasterAudio.MasterAudio.FadePlaylistToVolume(1.0f, 0.1f);
-			StateMachineManager.Instance.EnterState(bab.ojv(35953));
+			StateMachineManager.Instance.EnterState(WorldMapStrings.Get(35953));
 		}
 		else
 		{
-			DarkTonic.MasterAudio.MasterAudio.StartPlaylist(bab.ojv(36230));
+			DarkTonic.MasterAudio.MasterAudio.StartPlaylist(WorldMapStrings.Get(36230));
 			DarkTonic.MasterAudio.MasterAudio.FadePlaylistToVolume(1.0f, 0.1f);
 			LevelButton levelButton = GetCurrentOrNextLevelButton();
 			if (levelButton != null)
@@ -53,7 +53,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 			}
 			else
 			{
-				Debug.Log(bab.ojv(36252));
+				Debug.Log(WorldMapStrings.Get(36252));
 			}
 		}
 	}
@@ -70,7 +70,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	}
 	public void OnTitleStartPressed(Command cmd)
 	{
-		string titleScreenKey = bab.ojv(35915);
+		string titleScreenKey = WorldMapStrings.Get(35915);
 		int titleScreenSeen = 1;
 		PlayerPrefs.SetInt(titleScreenKey, titleScreenSeen);
 		PlayerPrefs.Save();
@@ -81,8 +81,8 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	public void OnLaunchTutorial()
 	{
 		cameraMoving = false;
-		LevelManager.Instance.OnLevelLoadRequest(bab.ojv(44080), 0, 0);
-		CommandController.Instance.BroadcastCommand(new CommandLoadLevel(bab.ojv(44080), 0, 0));
+		LevelManager.Instance.OnLevelLoadRequest(WorldMapStrings.Get(44080), 0, 0);
+		CommandController.Instance.BroadcastCommand(new CommandLoadLevel(WorldMapStrings.Get(44080), 0, 0));
 	}
 	public void DebugUnlockNextLevel()
 	{
@@ -113,7 +113,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 			currentOrNextLevelButton.SetLock(true);
 			PlayerDataManager.Instance.LevelProgress.RemoveNewlyUnlockedStatus(currentOrNextLevelButton.levelId);
 		}
-		StateMachineManager.Instance.EnterState(bab.ojv(36275));
+		StateMachineManager.Instance.EnterState(WorldMapStrings.Get(36275));
 		CommandController.Instance.BroadcastCommand(new CommandLockCameraControls(false, false));
 		this.InvokeAsCoroutine(DisplayAvailableUpgradeTutorial, 0.5f);
 	}
@@ -124,14 +124,14 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 		{
 			Instantiate(Resources.Load(upgradeTutorialPrefabPath));
 		}
-		int loadoutTutorialOne = PlayerPrefs.GetInt(bab.ojv(36295), 0);
+		int loadoutTutorialOne = PlayerPrefs.GetInt(WorldMapStrings.Get(36295), 0);
 		if (loadoutTutorialOne == 0)
 		{
 			DisplayLoadoutTutorialOne();
 		}
 		if (PlayerPrefs.GetInt(WorldMapTutorialProcessor.Instance.gameCompletedKey, 0) != 0)
 		{
-			Debug.Log(bab.ojv(36309));
+			Debug.Log(WorldMapStrings.Get(36309));
 		}
 		if (PlayerPrefs.GetInt(WorldMapTutorialProcessor.Instance.showChallengeLevels, 0) != 0)
 		{
@@ -146,7 +146,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 	}
 	void DisplayLoadoutTutorialOne()
 	{
-		GameObject gameObject = GameObject.Find(bab.ojv(36339));
+		GameObject gameObject = GameObject.Find(WorldMapStrings.Get(36339));
 		if (gameObject == null)
 		{
 			return;
@@ -156,9 +156,9 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 		{
 			return;
 		}
-		PlayerPrefs.SetInt(bab.ojv(36295), 1);
+		PlayerPrefs.SetInt(WorldMapStrings.Get(36295), 1);
 		ButtonContext buttonContext = new ButtonContext();
-		buttonContext.message = Localization.Get(bab.ojv(36108));
+		buttonContext.message = Localization.Get(WorldMapStrings.Get(36108));
 		buttonContext.alignment = UIWidget.Pivot.Left;
 		buttonContext.button = component;
 		TutorialCallout.Show(buttonContext);
@@ -232,7 +232,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 			LevelInformationContainer levelInfo = DataProvider.Instance.LevelData.GetLevelInfo(levelId);
 			if (levelInfo == null)
 			{
-				Debug.Log(bab.ojv(36138) + levelId);
+				Debug.Log(WorldMapStrings.Get(36138) + levelId);
 				continue;
 			}
 			string sceneName = levelInfo.sceneName;
@@ -271,7 +271,7 @@ public class WorldMapController : InitializationSingleton<WorldMapController>
 		int challengesUnlockedById = PlayerDataManager.Instance.LevelProgress.GetChallengesUnlockedById(e.LevelId);
 		int firstChallengeLevel = PlayerDataManager.Instance.LevelProgress.GetFirstChallengeLevel(e.LevelId);
 		StageSelectContextData context = new StageSelectContextData(e.LevelName, currentLevelId, e.LevelId, e.LevelTitle, challengesUnlockedById, firstChallengeLevel);
-		StateMachineManager.Instance.EnterState(bab.ojv(36164), context);
+		StateMachineManager.Instance.EnterState(WorldMapStrings.Get(36164), context);
 	}
 	public void OnLevelLoad(Command cmd)
 	{

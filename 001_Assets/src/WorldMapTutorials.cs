@@ -5,13 +5,13 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 
 	GameObject stageGridRoot;
 	StageCard[] stageCards;
-	public string stageGridName = bab.ojv(36207);
-	public string challengeOneName = bab.ojv(47182);
-	public string challengeTwoName = bab.ojv(47195);
-	public string stagePanelName = bab.ojv(36197);
-	public string unlockedStages = bab.ojv(36208);
-	public string gcDescription = bab.ojv(36510);
-	public string smDescription = bab.ojv(36536);
+	public string stageGridName = WorldMapStrings.Get(36207);
+	public string challengeOneName = WorldMapStrings.Get(47182);
+	public string challengeTwoName = WorldMapStrings.Get(47195);
+	public string stagePanelName = WorldMapStrings.Get(36197);
+	public string unlockedStages = WorldMapStrings.Get(36208);
+	public string gcDescription = WorldMapStrings.Get(36510);
+	public string smDescription = WorldMapStrings.Get(36536);
 
 	public void Awake()
 	{
@@ -27,7 +27,7 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					UIWidget stagePanel = GetWorldMapWidget(stagePanelName);
 					if (stagePanel == null)
 					{
-						Debug.Log(bab.ojv(36550));
+						Debug.Log(WorldMapStrings.Get(36550));
 						return;
 					}
 					ShowTutorialCallout(Localization.Get(unlockedStages), stagePanel, NextStep, 1f, UIWidget.Pivot.Top);
@@ -39,13 +39,13 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					stageGridRoot = GameObject.Find(stageGridName);
 					if (stageGridRoot == null)
 					{
-						Debug.Log(bab.ojv(36566));
+						Debug.Log(WorldMapStrings.Get(36566));
 						return;
 					}
 					stageCards = stageGridRoot.GetComponentsInChildren<StageCard>();
 					if (stageCards == null || stageCards.Length < 1)
 					{
-						Debug.Log(bab.ojv(36577));
+						Debug.Log(WorldMapStrings.Get(36577));
 						return;
 					}
 					UIWidget forceObj2 = null;
@@ -58,7 +58,7 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					}
 					if (forceObj2 == null)
 					{
-						Debug.Log(bab.ojv(36597));
+						Debug.Log(WorldMapStrings.Get(36597));
 						return;
 					}
 					ShowTutorialCallout(Localization.Get(gcDescription), forceObj2, NextStep, 1f, UIWidget.Pivot.Bottom);
@@ -73,13 +73,13 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					}
 					if (stageGridRoot == null)
 					{
-						Debug.Log(bab.ojv(36566));
+						Debug.Log(WorldMapStrings.Get(36566));
 						return;
 					}
 					stageCards = stageGridRoot.GetComponentsInChildren<StageCard>();
 					if (stageCards == null || stageCards.Length < 1)
 					{
-						Debug.Log(bab.ojv(36577));
+						Debug.Log(WorldMapStrings.Get(36577));
 						return;
 					}
 					UIWidget forceObj = null;
@@ -92,7 +92,7 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 					}
 					if (forceObj == null)
 					{
-						Debug.Log(bab.ojv(36597));
+						Debug.Log(WorldMapStrings.Get(36597));
 						return;
 					}
 					ShowTutorialCallout(Localization.Get(smDescription), forceObj, NextStep, 1f, UIWidget.Pivot.Left);
@@ -109,12 +109,12 @@ class ChallengeLevelsTutorial : WorldMapTutorial
 class LoadoutTutorialOne : WorldMapTutorial
 {
 
-	public string battleButtonName = bab.ojv(36339);
-	public string loadoutPanelName = bab.ojv(36379);
-	public string stagePanelName = bab.ojv(36197);
-	public string stageProgress = bab.ojv(36372);
-	public string loadoutDescription = bab.ojv(36427);
-	public string battleButtonDescription = bab.ojv(36433);
+	public string battleButtonName = WorldMapStrings.Get(36339);
+	public string loadoutPanelName = WorldMapStrings.Get(36379);
+	public string stagePanelName = WorldMapStrings.Get(36197);
+	public string stageProgress = WorldMapStrings.Get(36372);
+	public string loadoutDescription = WorldMapStrings.Get(36427);
+	public string battleButtonDescription = WorldMapStrings.Get(36433);
 
 	public void Awake()
 	{
@@ -130,7 +130,7 @@ class LoadoutTutorialOne : WorldMapTutorial
 				widget = GetWorldMapWidget(stagePanelName);
 				if (widget == null)
 				{
-					Debug.Log(bab.ojv(36550));
+					Debug.Log(WorldMapStrings.Get(36550));
 					return;
 				}
 				ShowTutorialCallout(Localization.Get(stageProgress), widget, NextStep, 1f, UIWidget.Pivot.Top);
@@ -140,7 +140,7 @@ class LoadoutTutorialOne : WorldMapTutorial
 				widget = GetWorldMapWidget(loadoutPanelName);
 				if (widget == null)
 				{
-					Debug.Log(bab.ojv(36479));
+					Debug.Log(WorldMapStrings.Get(36479));
 					return;
 				}
 				ShowTutorialCallout(Localization.Get(loadoutDescription), widget, NextStep, 1f, UIWidget.Pivot.Top);
@@ -150,7 +150,7 @@ class LoadoutTutorialOne : WorldMapTutorial
 				widget = GetWorldMapButtonWidget(battleButtonName);
 				if (widget == null)
 				{
-					Debug.Log(bab.ojv(36749));
+					Debug.Log(WorldMapStrings.Get(36749));
 					return;
 				}
 				ShowTutorialCallout(Localization.Get(battleButtonDescription), widget, NextStep, 1f, UIWidget.Pivot.Left);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 // The obfuscator's string table of the world map; the strings are recovered from their use.
-static class bab
+static class WorldMapStrings
 {
 	static readonly Dictionary<int, string> strings = new Dictionary<int, string>
 	{
@@ -42,7 +42,7 @@ static class bab
 		{ 47195, "Event" }
 	};
 
-	public static string ojv(int id)
+	public static string Get(int id)
 	{
 		return strings[id];
 	}

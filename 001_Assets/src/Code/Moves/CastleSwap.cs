@@ -5,7 +5,7 @@ public class CastleSwap : MonoBehaviour {
 	// Use this for initialization
 	void Start() {
 		if(swapFor == null) {
-			Debug.LogError(MEC.bab.ojv(43543));
+			Debug.LogError(MEC.CastleStrings.Get(43543));
 			return;
 		} else {
 			var obj = (GameObject)Instantiate(swapFor, Vector3.zero, transform.rotation);

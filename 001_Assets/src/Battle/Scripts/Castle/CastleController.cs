@@ -42,10 +42,10 @@ public class CastleController : CastleDamageState {
 		CreateCastleCannons();
 		SingletonMonobehavior<BattleManager>.Instance.AssignPlayerCastle(playerId, this);
 		if(castleAnimator != null) {
-			castleAnimator[MEC.bab.ojv(43299)].time = 0.0f;
-			castleAnimator[MEC.bab.ojv(43299)].speed = 0;
-			castleAnimator.Play(MEC.bab.ojv(43299));
-			mCastleAnimationLength = castleAnimator[MEC.bab.ojv(43299)].length;
+			castleAnimator[MEC.CastleStrings.Get(43299)].time = 0.0f;
+			castleAnimator[MEC.CastleStrings.Get(43299)].speed = 0;
+			castleAnimator.Play(MEC.CastleStrings.Get(43299));
+			mCastleAnimationLength = castleAnimator[MEC.CastleStrings.Get(43299)].length;
 		}else {
 			mCastleAnimationLength = 0;
 		}
@@ -73,18 +73,18 @@ public class CastleController : CastleDamageState {
 	}
 	protected void OnSkipIntroCommand(Command cmd) {
 		if(castleAnimator != null) {
-			castleAnimator[MEC.bab.ojv(43299)].speed = skipSpeed;
-			float remainTime = Mathf.Clamp(humanCastleDrawbridgeDropTime - castleAnimator[MEC.bab.ojv(43299)].time, 0, mCastleAnimationLength);
+			castleAnimator[MEC.CastleStrings.Get(43299)].speed = skipSpeed;
+			float remainTime = Mathf.Clamp(humanCastleDrawbridgeDropTime - castleAnimator[MEC.CastleStrings.Get(43299)].time, 0, mCastleAnimationLength);
 			this.InvokeAsCoroutine(OnDoneWithIntro, remainTime / skipSpeed);
 		}
 	}
 
 	protected void StartIntro() {
 		if(castleAnimator) {
-			var stateA = castleAnimator[MEC.bab.ojv(43299)];
+			var stateA = castleAnimator[MEC.CastleStrings.Get(43299)];
 			stateA.speed = 1;
-			castleAnimator.CrossFadeQueued(MEC.bab.ojv(41795));
-			var clip = castleAnimator.GetClip(MEC.bab.ojv(43299));
+			castleAnimator.CrossFadeQueued(MEC.CastleStrings.Get(41795));
+			var clip = castleAnimator.GetClip(MEC.CastleStrings.Get(43299));
 			this.InvokeAsCoroutine(OnDoneWithIntro, clip.length);
 		} else {
 			OnDoneWithIntro();
@@ -93,7 +93,7 @@ public class CastleController : CastleDamageState {
 
 	protected void OnDoneWithIntro() {
 		if(castleAnimator != null) {
-			castleAnimator[MEC.bab.ojv(43299)].speed = 1f;
+			castleAnimator[MEC.CastleStrings.Get(43299)].speed = 1f;
 		}
 		SingletonMonobehavior<CommandController>.Instance.BroadcastCommand(new UserCommand(CommandId.IntroEnd));
 	}
@@ -158,8 +158,8 @@ public class CastleController : CastleDamageState {
 		while(timer < duration) {
 			float progress = timer / duration;
 			if(castleAnimator != null) {
-				castleAnimator[MEC.bab.ojv(41795)].speed = Mathf.Lerp(castleAnimator[MEC.bab.ojv(41795)].speed, 0, Mathf.SmoothStep(0f, 1f, progress));
-				castleAnimator.Play(MEC.bab.ojv(41795));
+				castleAnimator[MEC.CastleStrings.Get(41795)].speed = Mathf.Lerp(castleAnimator[MEC.CastleStrings.Get(41795)].speed, 0, Mathf.SmoothStep(0f, 1f, progress));
+				castleAnimator.Play(MEC.CastleStrings.Get(41795));
 			}
 			timer += Time.deltaTime;
 			yield return null;

@@ -11,10 +11,10 @@ public class CastleSpawner : InitializationBehavior {
 	protected void Awake() {
 		trans = gameObject.transform;
 		var transName = trans.parent.name.ToLower();
-		transName = transName.Replace(MEC.bab.ojv(43301), string.Empty);
+		transName = transName.Replace(MEC.CastleStrings.Get(43301), string.Empty);
 
 		if(!int.TryParse(transName, out playerId)) {
-			Debug.LogError(MEC.bab.ojv(43325));
+			Debug.LogError(MEC.CastleStrings.Get(43325));
 		}
 		playerId -= 1; //make 0 indexed
 	}
@@ -34,22 +34,22 @@ public class CastleSpawner : InitializationBehavior {
 
 		if(raceCastlePrefab == null)
 		{
-			string isRightStr = isRight ? MEC.bab.ojv(43665) : MEC.bab.ojv(43688);
-			Debug.LogError(MEC.bab.ojv(43682) + isRightStr + race + MEC.bab.ojv(43724) + playerId);
+			string isRightStr = isRight ? MEC.CastleStrings.Get(43665) : MEC.CastleStrings.Get(43688);
+			Debug.LogError(MEC.CastleStrings.Get(43682) + isRightStr + race + MEC.CastleStrings.Get(43724) + playerId);
 			return;
 		}
 
 		var spawnedObj = (GameObject)Instantiate(raceCastlePrefab);
 		if (spawnedObj == null)
 		{
-			string isRightStr = isRight ? MEC.bab.ojv(43665) : MEC.bab.ojv(43688);
-			Debug.LogError(MEC.bab.ojv(43740) + isRightStr + race + MEC.bab.ojv(43724) + playerId);
+			string isRightStr = isRight ? MEC.CastleStrings.Get(43665) : MEC.CastleStrings.Get(43688);
+			Debug.LogError(MEC.CastleStrings.Get(43740) + isRightStr + race + MEC.CastleStrings.Get(43724) + playerId);
 			return;
 		}
 
 		var castleController = spawnedObj.GetComponent<CastleController>();
 		if(castleController == null) {
-			Debug.LogError(raceCastlePrefab.name + MEC.bab.ojv(43775));
+			Debug.LogError(raceCastlePrefab.name + MEC.CastleStrings.Get(43775));
 		} else {
 			var castleTrans = spawnedObj.transform;
 			castleTrans.parent = trans;

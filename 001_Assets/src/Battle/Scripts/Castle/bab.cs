@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace MEC
 {
 	// The obfuscator's string table of the castles; the strings are recovered from their use.
-	static class bab
+	static class CastleStrings
 	{
 		static readonly Dictionary<int, string> strings = new Dictionary<int, string>
 		{
@@ -25,7 +25,7 @@ namespace MEC
 			{ 43543, "CastleSwap: swapFor is not set" }
 		};
 
-		public static string ojv(int id)
+		public static string Get(int id)
 		{
 			return strings[id];
 		}
