@@ -18,7 +18,7 @@ public class BattleScreen : UIScreen
 		BindListenerToDelegate(pauseButton, OnPause);
 		SingletonMonobehavior<CommandController>.Instance.RegisterAction(CommandId.BattleEnd, OnBattleEnd);
 		currentFF = 1.0f;
-		setFastForwrd(0);
+		setFastForward(0);
 
 		EventDelegate.Add(ffButton.onClick, OnFFButtonPressed);
 	}
@@ -47,14 +47,14 @@ public class BattleScreen : UIScreen
 		if (ffLevel > 3)
 			ffLevel = 0;
 
-		setFastForwrd(ffLevel);
+		setFastForward(ffLevel);
 		Time.timeScale = 1 << ffLevel;
 		
 		if (SingletonMonobehavior<BattleManager>.Exists)
 			SingletonMonobehavior<BattleManager>.Instance.currentTimeScale = Time.timeScale;
 	}
 
-	public void setFastForwrd(int level)
+	public void setFastForward(int level)
 	{
 		for(int i = 0; i < ffGrid.gameObject.transform.childCount; ++i)
 		{

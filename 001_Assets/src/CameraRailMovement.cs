@@ -263,7 +263,7 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
         movePercent = Mathf.Clamp01(movePercent);
 
         transform.position = GetPointOnPath(movePercent, wayPoints);
-        transform.rotation = GetOrientaionOnPath(movePercent, lookPoints);
+        transform.rotation = GetOrientationOnPath(movePercent, lookPoints);
 
         if (zoomPercent > 1) { // We are now zooming ATTACK mode
             // To keep the zoom rail moving with the camera, like a scaffold
@@ -336,7 +336,7 @@ public class CameraRailMovement : InitializationBehavior, InputManager.Dragable 
         return Vector3.Slerp(path[index], path[nextIndex], remainder);
     }
     
-    public Quaternion GetOrientaionOnPath(float percent, Quaternion[] path) {
+    public Quaternion GetOrientationOnPath(float percent, Quaternion[] path) {
         int index = FloorToIndex(percent, path.Length);
         if (index == path.Length - 1) {
             return path[index];

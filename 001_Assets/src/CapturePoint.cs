@@ -127,7 +127,7 @@ public class CapturePoint : InitializationBehavior {
 				AdjacentRailInfo railInfo = railInfos[i];
 				if(railInfo.adjancentRail != null)
 				{
-					Transform[] railPoints = railInfo.adjancentRail.EditiorGetRailPoints();
+					Transform[] railPoints = railInfo.adjancentRail.EditorGetRailPoints();
 					float[] distArray = UtilsMath.PathDistanceArray(railPoints);
 					PathPointInfo railPathInfo = UtilsMath.PathInfoAtPercent(railPoints, distArray, railInfo.percentOnRail);
 					

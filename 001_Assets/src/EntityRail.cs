@@ -172,7 +172,7 @@ public class EntityRail : MonoBehaviour {
         InitalizeTeamData();
         InitalizeUnitProgress();
         InitializePoints();
-        SetupCollisionCheckier();
+        SetupCollisionChecker();
         SetupVisualPoint();
 
         for (int i = 0; i < railPoints.Length; i++) {
@@ -278,7 +278,7 @@ public class EntityRail : MonoBehaviour {
         segLength = pointDistances[lastPointIndex];
     }
 
-    private void SetupCollisionCheckier() {
+    private void SetupCollisionChecker() {
         int layerCount = Mathf.CeilToInt(segLength / collisionSegmentLength);
 
         collisionSegments = new CollisionRailSegment[layerCount];
@@ -1243,14 +1243,14 @@ public class EntityRail : MonoBehaviour {
     }
 
     public void UpdateCollisionOnRail(CircleCollision collision, RailPositionData data) {
-        CollisionRailSegment segment = GetRailSegmentFromPrecent(data.percentageOnRail);
+        CollisionRailSegment segment = GetRailSegmentFromPercent(data.percentageOnRail);
         collision.UpdateRailSegment(railId, segment, data.percentageOnRail);
     }
 
     public void UpdateCollisionOnRail(CircleCollision collision) {
         float percentOnRail = UtilsMath.GetClosestPercentageOnPath(pointTransforms, pointDistances, collision.transform.position);
 
-        CollisionRailSegment segment = GetRailSegmentFromPrecent(percentOnRail);
+        CollisionRailSegment segment = GetRailSegmentFromPercent(percentOnRail);
         collision.UpdateRailSegment(railId, segment, percentOnRail);
     }
 
@@ -1267,7 +1267,7 @@ public class EntityRail : MonoBehaviour {
         return Mathf.Clamp(index, 0, collisionSegments.Length - 1);
     }
 
-    CollisionRailSegment GetRailSegmentFromPrecent(float a) {
+    CollisionRailSegment GetRailSegmentFromPercent(float a) {
         float distOnRail = a * segLength;
         float segment = distOnRail / collisionSegmentLength;
         int index = Mathf.FloorToInt(segment) - 1;
@@ -1275,7 +1275,7 @@ public class EntityRail : MonoBehaviour {
         return collisionSegments[index];
     }
 
-    protected int GetRailSegmentIndexFromPrecent(float percentage) {
+    protected int GetRailSegmentIndexFromPercent(float percentage) {
         int index = SegmentIndexFromPercent(percentage);
         index = Mathf.Clamp(index, 0, collisionSegments.Length - 1);
         return index;
@@ -1758,9 +1758,9 @@ public class EntityRail : MonoBehaviour {
         return closestPercent;
     }
 
-    public Transform[] EditiorGetRailPoints() {
+    public Transform[] EditorGetRailPoints() {
         RailPoint[] points = GetComponentsInChildren<RailPoint>();
-        return Utils.GetTransfroms(points);
+        return Utils.GetTransforms(points);
     }
 
     protected class MoveOnRailInfo {

@@ -270,11 +270,11 @@ public class SaviorStoreScreen : UIScreen
         SingletonMonobehavior<StateMachineManager>.Instance.Pop(true, () =>
         {
             MasterAudio.PlaySoundAndForget("PurchaseComplete");
-            DialogScreen.Alert(Localization.Get("MarketPurchase.MarketPurchase.PURCHASE_COMPLETE"), OnPurhaseCompleteAlertDismissed);
+            DialogScreen.Alert(Localization.Get("MarketPurchase.MarketPurchase.PURCHASE_COMPLETE"), OnPurchaseCompleteAlertDismissed);
         });
     }
 
-    protected void OnPurhaseCompleteAlertDismissed()
+    protected void OnPurchaseCompleteAlertDismissed()
     {
         SingletonMonobehavior<StateMachineManager>.Instance.Pop(true, null);
     }
@@ -282,7 +282,7 @@ public class SaviorStoreScreen : UIScreen
     void BillingNotSupported()
     {
         DialogScreen.Context context = new DialogScreen.Context(Localization.Get("MarketPurchase.MarketPurchase.BILLING_NOT_SUPPORTED"), true);
-        context.setNegativeButton(Localization.Get("GenericString.GenericString.RETURN_TO_MAIN_MENU"), new EventDelegate.Callback(OnPurhaseCompleteAlertDismissed));
+        context.setNegativeButton(Localization.Get("GenericString.GenericString.RETURN_TO_MAIN_MENU"), new EventDelegate.Callback(OnPurchaseCompleteAlertDismissed));
         DialogScreen.ShowDialog(context, false);
     }
 

@@ -7,7 +7,7 @@ public class SaviorTargetReticle : MonoBehaviour
     protected float deathTime;
     protected bool dying;
 
-    public void Intialize(int player, float deathTime = 0)
+    public void Initialize(int player, float deathTime = 0)
     {
         this.playerId = player;
         this.deathTime = deathTime;

@@ -19,7 +19,7 @@ public class SaviorTargetReticle_Original : MonoBehaviour
         iconObject.SetActive(false);
     }
 
-    public void Intialize(int player)
+    public void Initialize(int player)
     {
         this.playerId = player;
         Color itemColor = BattleManager.Instance.GetPlayerColor(playerId);

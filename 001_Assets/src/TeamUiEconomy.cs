@@ -107,7 +107,7 @@ public class TeamUiEconomy : MonoBehaviour
 			//extract the parcel
             var graviteExchange= (WorldMapParcelGravite)exchangeParcel;
 			//pass to relevant function
-            DisypayCurrencyGravite(graviteExchange.newGravite);
+            DisplayCurrencyGravite(graviteExchange.newGravite);
 			exchangeParcel.complete(exchangeParcel);
         }
     }
@@ -128,7 +128,7 @@ public class TeamUiEconomy : MonoBehaviour
     //----------------------------------------------------------------------
     //This function belongs to TeamUiEconomy
     //----------------------------------------------------------------------
-    private void DisypayCurrencyGravite(int graviteValue)
+    private void DisplayCurrencyGravite(int graviteValue)
     {
         GemCurrency.gameObject.SetActive(true);
         var tweenAlpha = TweenAlpha.Begin(GemCurrency.gameObject, 0.3f, 1);

@@ -44,7 +44,7 @@ public class TimedUpgradeWidget : MonoBehaviour
 	protected Action<TimedUpgradeItem, System.Object> OnUpgradeComplete;
 	protected Action OnUpgradeStarted;
 
-	protected bool IsWaitingForGravitePruchase = false;
+	protected bool IsWaitingForGravitePurchase = false;
 
 
 	//----------------------------------------------------------------------
@@ -242,7 +242,7 @@ public class TimedUpgradeWidget : MonoBehaviour
 				}
 				else
 				{
-					IsWaitingForGravitePruchase = true;
+					IsWaitingForGravitePurchase = true;
                     GraviteScreen.Show();
 				}
 				break;
@@ -257,12 +257,12 @@ public class TimedUpgradeWidget : MonoBehaviour
 	public void SetScreenResult(System.Object result)
 	{
         GraviteScreen.PurchaseResult graviiteResult = result as GraviteScreen.PurchaseResult;
-		if( graviiteResult != null && IsWaitingForGravitePruchase && (item.UpgradeState == TimedUpgradeItem.State.Upgrading))
+		if( graviiteResult != null && IsWaitingForGravitePurchase && (item.UpgradeState == TimedUpgradeItem.State.Upgrading))
 		{
 			FinishGraviteClick();
 		}
 
-		IsWaitingForGravitePruchase = false;
+		IsWaitingForGravitePurchase = false;
 	}
 
 	//----------------------------------------------------------------------

@@ -17,7 +17,7 @@ public static class Utils
 
     static string cachedString = null;
 
-    public static Transform[] GetTransfroms<T>(T[] components) where T : Component
+    public static Transform[] GetTransforms<T>(T[] components) where T : Component
     {
         Transform[] trans = new Transform[components.Length];
         for (int i = 0; i < components.Length; i++)

@@ -14,7 +14,7 @@ public class MessageProvider {
     const string PLAYER_PREFS_ID = @"Messages";
     List<TitleNewsItem> news;
 
-    public void RetreiveNewMessages(Action complete) {
+    public void RetrieveNewMessages(Action complete) {
         PlayFabClientAPI.GetTitleNews(new GetTitleNewsRequest(), (updatedNews) => {
             this.news = updatedNews.News;
             complete();

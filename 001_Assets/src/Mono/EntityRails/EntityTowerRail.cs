@@ -54,7 +54,7 @@ public class EntityTowerRail : EntityRail
     {
         base.OnDrawGizmos();
 
-        Transform[] pathPoints = EditiorGetRailPoints();
+        Transform[] pathPoints = EditorGetRailPoints();
         float[] pathDistances = UtilsMath.PathDistanceArray(pathPoints);
         for (int s = 0; s < stopPointPercents.Length; s++)
         {
@@ -323,8 +323,8 @@ public class EntityTowerRail : EntityRail
         {
             StopPoint point = stopPoints[s];
 
-            int startIndex = GetRailSegmentIndexFromPrecent(point.startPercent);
-            int endIndex = GetRailSegmentIndexFromPrecent(point.endPercent);
+            int startIndex = GetRailSegmentIndexFromPercent(point.startPercent);
+            int endIndex = GetRailSegmentIndexFromPercent(point.endPercent);
 
             point.trans = null;
             for (int i = startIndex; i <= endIndex; i++)

@@ -7,7 +7,7 @@ class WavesControllerOverride : MonoBehaviour {
     public bool SaveWaves;
 
     public void Default() {
-        wavesController.Inititialize();
+        wavesController.Initialize();
         StartWaves = true;
     }
     public virtual void Update() {

@@ -15,7 +15,7 @@ public class WaveController {
     public bool moveToNextWave;
     public int tempTimerHack;
 
-    public void Inititialize() {
+    public void Initialize() {
         Debug.Log("Initialize wave controller");
         waves = new List<Wave>();
         currentWave = null;

@@ -5,7 +5,7 @@ public class WaveProcessor {
 
 	AiBrain brain;
 
-	public void Inititialize(AiBrain Brain)	{
+	public void Initialize(AiBrain Brain)	{
 		brain = Brain;
 	}
 	

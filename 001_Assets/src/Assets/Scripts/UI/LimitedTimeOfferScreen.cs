@@ -306,7 +306,7 @@ public class LimitedTimeOfferScreen : UIScreen
 		SingletonMonobehavior<StateMachineManager>.Instance.Pop(true, new Action(this.ShowPurchaseSuccess));
 	}
 
-	protected void OnPurhaseCompleteAlertDismissed()
+	protected void OnPurchaseCompleteAlertDismissed()
 	{
 		SingletonMonobehavior<StateMachineManager>.Instance.Pop(true, null);
 	}
@@ -366,6 +366,6 @@ public class LimitedTimeOfferScreen : UIScreen
 	private void ShowPurchaseSuccess()
 	{
 		MasterAudio.PlaySoundAndForget(this.confirmationSound, 1f, null, 0f, null);
-		DialogScreen.Alert(Localization.Get("Loading3_PurchaseSuccess"), new EventDelegate.Callback(this.OnPurhaseCompleteAlertDismissed));
+		DialogScreen.Alert(Localization.Get("Loading3_PurchaseSuccess"), new EventDelegate.Callback(this.OnPurchaseCompleteAlertDismissed));
 	}
 }

@@ -166,7 +166,7 @@ public abstract class SaviorButton : DragDeployButton
     /// </summary>
     public override void Cancel()
     {
-        DestoryTargetReticle();
+        DestroyTargetReticle();
 
         base.OnDragEnd();
 
@@ -198,7 +198,7 @@ public abstract class SaviorButton : DragDeployButton
 
         deployment.Deploy();
 
-        DestoryTargetReticle();
+        DestroyTargetReticle();
 
         UpdateUi();
 
@@ -245,15 +245,15 @@ public abstract class SaviorButton : DragDeployButton
 
     void OnSpawnTargetReticle()
     {
-        DestoryTargetReticle();
+        DestroyTargetReticle();
 
         GameObject temp = (GameObject) Instantiate(targetReticlePrefab);
         targetReticle = temp.GetComponent<SaviorTargetReticle>();
 
-        targetReticle.Intialize(playerId, saviorInfo.timeBetweenTargetDeploy);
+        targetReticle.Initialize(playerId, saviorInfo.timeBetweenTargetDeploy);
     }
 
-    protected void DestoryTargetReticle()
+    protected void DestroyTargetReticle()
     {
         if (targetReticle != null)
         {

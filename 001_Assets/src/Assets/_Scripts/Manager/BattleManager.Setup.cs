@@ -186,7 +186,7 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
       if (cursor)
       {
         var targeter = cursor.GetComponent<SaviorTargetReticle_Original>();
-        targeter.Intialize(i);
+        targeter.Initialize(i);
       }
     }
   }

@@ -55,7 +55,7 @@ public class SelectItemScreen : UIScreen{
 
 	private	MenuElementButton currentItem;
 
-	private bool preformingCentering = false;
+	private bool performingCentering = false;
 	public UIPlayTween labelTweens;
 
 	protected void Awake(){
@@ -74,7 +74,7 @@ public class SelectItemScreen : UIScreen{
 	{
 		RemoveCallbacksToMenus();
 
-		if( preformingCentering == true )
+		if( performingCentering == true )
 			return;
 
 		StartCoroutine(ProcessDisplayRequest( objToDisplay ) );
@@ -87,7 +87,7 @@ public class SelectItemScreen : UIScreen{
 	{
 		var go = objToDisplay;
 
-		preformingCentering = true;
+		performingCentering = true;
 		var item = go.GetComponent<MenuElementButton>();
 
 		if (item != currentItem) {
@@ -97,7 +97,7 @@ public class SelectItemScreen : UIScreen{
 			itemLabels.itemDescriptionHeading.text 		= item.ElementName;
 			currentItem = item;
 		}
-		preformingCentering = false;
+		performingCentering = false;
 
 		yield return null;
 	}

@@ -304,14 +304,14 @@ public class GraviteScreen : UIScreen
 	void ShowPurchaseCompleteAlert()
 	{
 		DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget( "Play_ui_success" );
-		DialogScreen.Alert(Localization.Get("Purchase Successful"), OnPurhaseCompleteAlertDismissed);
+		DialogScreen.Alert(Localization.Get("Purchase Successful"), OnPurchaseCompleteAlertDismissed);
 	}
 
 	public static void Show()
 	{
 		SingletonMonobehavior<StateMachineManager>.Instance.EnterState( StateName );
 	}
-	protected void OnPurhaseCompleteAlertDismissed()
+	protected void OnPurchaseCompleteAlertDismissed()
 	{
 		// Pop this state
 		SingletonMonobehavior<StateMachineManager>.Instance.Pop( true );

@@ -30,7 +30,7 @@ public class AiBrain : MonoBehaviour
 		SingletonMonobehavior<BattleManager>.Instance.GetAiData<Personality>(brainType, out personality);
 		
 		waveProcessor = new WaveProcessor();
-		waveProcessor.Inititialize(this);
+		waveProcessor.Initialize(this);
 		waves = LoadWaves();
 		
 		spawnUnitAction = new AiSpawnUnitAction();
@@ -110,7 +110,7 @@ public class AiBrain : MonoBehaviour
 			return null;
 		}
 		
-		controller.Inititialize();
+		controller.Initialize();
 		
 		// The waves are written one json after the other (WaveController.Save).
 		int depth = 0;

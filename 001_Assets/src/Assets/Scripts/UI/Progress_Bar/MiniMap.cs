@@ -11,7 +11,7 @@ public class MiniMap : MonoBehaviour
     public Bounds miniMapBounds;
     public float minimumDepthScale = 2.0f;
 
-    private int resouceClickerDepth = 8;
+    private int resourceClickerDepth = 8;
     private Bounds worldMapBounds;
     private Transform miniMapStaticParent;
     private List<MapTemp> mapTemps;
@@ -377,7 +377,7 @@ public class MiniMap : MonoBehaviour
         clickerMapObj.miniMapBounds = miniMapBounds;
         clickerMapObj.miniMapXOffset = miniMapBounds.extents.x;
         clickerMapObj.worldMapBounds = worldMapBounds;
-        clickerMapObj.SetIconDepth(resouceClickerDepth);
+        clickerMapObj.SetIconDepth(resourceClickerDepth);
         mapClickerTemps.Add(clickerMapObj);
     }
 
