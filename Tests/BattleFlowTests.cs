@@ -91,7 +91,7 @@ public class BattleFlowTests
 		BattleManager battle = BattleManager.Instance;
 		battle.GetPlayerBrain(1).isSleeping = true;
 		LevelProgress progress = PlayerDataManager.Instance.LevelProgress;
-		Assert.Equal(0, progress.IsStageBeaten(0, 0));
+		Assert.Equal(0, progress.GetTimesStageBeaten(0, 0));
 
 		battle.GetPlayerCastle(0).CastleEntity.SetHealth(1400f, false);
 		EngineHost.Step(50);
@@ -102,7 +102,7 @@ public class BattleFlowTests
 		EngineHost.Step(400);
 
 		// Stars: the win and the time (the castle was hit); the time, the gold, the experience with a level-up, gravite.
-		Assert.Equal(1, progress.IsStageBeaten(0, 0));
+		Assert.Equal(1, progress.GetTimesStageBeaten(0, 0));
 		Assert.Equal(2, progress.GetStarCountForStage(0, 0));
 		Assert.Equal(new[] { true, true, false }, dialog.SpawnInstance.GetComponentsInChildren<UnlockElement>().Select(s => s.IsUnlocked));
 		Assert.Equal(time, progress.GetStageClearTime(0, 0));
@@ -162,7 +162,7 @@ public class BattleFlowTests
 		State dialog = Until("LossDialogState");
 		LevelLoseScreen lose = dialog.SpawnInstance.GetComponent<LevelLoseScreen>();
 		Assert.Equal(lose.lostByDestructionMessage, lose.loseReasonLabel.text);
-		Assert.Equal(0, progress.IsStageBeaten(0, 0));
+		Assert.Equal(0, progress.GetTimesStageBeaten(0, 0));
 		Assert.Equal(0, progress.GetStarCountForStage(0, 0));
 		Assert.Equal(0f, progress.GetStageClearTime(0, 0));
 		Assert.Equal(gold, PlayerData.Instance.Gold.amount);
@@ -183,7 +183,7 @@ public class BattleFlowTests
 		for (int frame = 0; frame < 500 && Application.loadedLevelName != "WorldMap"; frame++)
 			EngineHost.Step(1);
 		Assert.Equal("WorldMap", Application.loadedLevelName);
-		Assert.Equal(0, progress.IsStageBeaten(0, 0));
+		Assert.Equal(0, progress.GetTimesStageBeaten(0, 0));
 	}
 
 	[Fact]
@@ -229,7 +229,7 @@ public class BattleFlowTests
 		}
 		// The level's last stage won, the next level opens.
 		Assert.False(BattleManager.battleGoing);
-		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 1));
+		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.GetTimesStageBeaten(0, 1));
 		Assert.True(PlayerDataManager.Instance.LevelProgress.LevelUnlocked(15));
 	}
 }

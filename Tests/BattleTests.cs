@@ -55,7 +55,7 @@ public class BattleTests
 		EngineHost.Step(5);
 		Assert.Equal(new[] { 0 }, winners);
 		Assert.False(BattleManager.battleGoing);
-		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 0));
+		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.GetTimesStageBeaten(0, 0));
 		Assert.Equal(100, battle.goldPayout);
 		Assert.Equal(50f, battle.GetExperiencePayout());
 	}

@@ -37,7 +37,7 @@ public class SavesTests
 		Assert.Equal(1000u, PlayerData.Instance.Gold.amount);
 		Assert.Equal(EntityType.HumanMusketeer3, PlayerDataManager.Instance.UpgradeProgress.GetCurrentUnitLevel(EntityType.HumanMusketeer));
 		Assert.Equal(3, levels.GetStarCountForStage(0, 0));
-		Assert.Equal(1, levels.IsStageBeaten(0, 0));
+		Assert.Equal(1, levels.GetTimesStageBeaten(0, 0));
 		Assert.True(levels.StageNewlyUnlocked(0, 1));
 	}
 

@@ -89,7 +89,7 @@ public class TutorialTests
 		// The battle goes on to its win, which records the tutorial's stage.
 		battle.GetPlayerCastle(1).CastleEntity.SetHealth(0f, false);
 		BattleFlowTests.Until("VictoryDialogState");
-		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 0));
+		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.GetTimesStageBeaten(0, 0));
 	}
 
 	[Fact]
@@ -99,7 +99,7 @@ public class TutorialTests
 		Click(TutorialGuideScreen.Instance.GetComponentInChildren<SkipTutorialButton>().gameObject);
 		Assert.Equal(1f, Time.timeScale);
 		BattleFlowTests.Until("VictoryDialogState");
-		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.IsStageBeaten(0, 0));
+		Assert.Equal(1, PlayerDataManager.Instance.LevelProgress.GetTimesStageBeaten(0, 0));
 	}
 
 	// Level1's triggers: the battle's start spawns a dialogue, whose Continue highlights the minimap until the player taps.

@@ -35,7 +35,7 @@ public class XPBar:MonoBehaviour
 
 	public void AwardXP()
 	{	float xpToAward = SingletonMonobehavior<BattleManager>.Instance.GetExperiencePayout();
-		bool alreadyBeatLevel = SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.IsStageBeaten(SingletonMonobehavior<BattleManager>.Instance.GetCurrentLevelNumber(),
+		bool alreadyBeatLevel = SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.GetTimesStageBeaten(SingletonMonobehavior<BattleManager>.Instance.GetCurrentLevelNumber(),
 		                                                                                                 								SingletonMonobehavior<BattleManager>.Instance.GetCurrentStageNumber()) > 1;
 		
 		//half the XP is the player has already beat the level

@@ -264,7 +264,7 @@ public partial class BattleManager : InitializationSingleton<BattleManager>
 
     if (SingletonMonobehavior<PlayerDataManager>.Exists)
     {
-      timesStageBeaten = SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.IsStageBeaten(persistentLevelData.LevelNumber, persistentLevelData.StageNumber);
+      timesStageBeaten = SingletonMonobehavior<PlayerDataManager>.Instance.LevelProgress.GetTimesStageBeaten(persistentLevelData.LevelNumber, persistentLevelData.StageNumber);
 
       if (timesStageBeaten <= 0)
       {

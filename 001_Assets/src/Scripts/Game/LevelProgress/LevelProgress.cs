@@ -558,7 +558,7 @@ public class LevelProgress : PlayerDataControllerBase
         return false;
     }
 
-    public int IsStageBeaten(int levelNumber, int stageNumber)
+    public int GetTimesStageBeaten(int levelNumber, int stageNumber)
     {
         StageProgressionInformation stageByOrder = this.GetStageByOrder(this.GetLevelById(levelNumber), stageNumber);
         if (stageByOrder != null)

@@ -204,7 +204,7 @@ public class EntityAttack : MonoBehaviour
         timeAttackStarted = Time.time;
     }
 
-    private void IsAimedAtTarget()
+    private void AimAtTarget()
     {
         if (myEntity.aggroTarget == null)
             return;
@@ -402,7 +402,7 @@ public class EntityAttack : MonoBehaviour
         while (myEntity.aggroTarget)
         {
             if (inRange)
-                IsAimedAtTarget();
+                AimAtTarget();
 
             yield return null;
         }
@@ -413,7 +413,7 @@ public class EntityAttack : MonoBehaviour
     {
         while (myEntity.aggroTarget)
         {
-            IsAimedAtTarget();
+            AimAtTarget();
 
             yield return null;
         }
