@@ -46,22 +46,22 @@ public class EntityAttackWeaponAim : EntityAttack
 	protected virtual bool RotateWeaponToAim(Vector3 targetDir2D)
 	{
 		Vector3 toTarget = myEntity.aggroTarget.transform.position - weaponPivotTrans.position;
-		float num = Vector3.Angle(targetDir2D, toTarget);
+		float targetAngle = Vector3.Angle(targetDir2D, toTarget);
 		if (Vector3.Dot(toTarget, Vector3.up) > 0f)
 		{
-			num = 0f - num;
+			targetAngle = 0f - targetAngle;
 		}
 		Vector3 eulerAngles = weaponTrans.rotation.eulerAngles;
-		float x = Mathf.DeltaAngle(0f, eulerAngles.x);
-		float num2 = num - x;
-		float num3 = sharedData.attackMaxTurnDegrees * Time.deltaTime;
-		float num4 = Mathf.Clamp(num2, 0f - num3, num3);
-		float num5 = x + num4;
-		currentWeaponAngle = num5;
-		weaponTrans.rotation = Quaternion.Euler(num5, eulerAngles.y, eulerAngles.z);
-		Vector3 val = weaponTrans.position - levelEditorReferenceObject.position;
-		weaponTrans.position = weaponPivotTrans.position + val;
-		return Mathf.Approximately(num5, num);
+		float currentAngle = Mathf.DeltaAngle(0f, eulerAngles.x);
+		float angleLeft = targetAngle - currentAngle;
+		float maxTurn = sharedData.attackMaxTurnDegrees * Time.deltaTime;
+		float turn = Mathf.Clamp(angleLeft, 0f - maxTurn, maxTurn);
+		float newAngle = currentAngle + turn;
+		currentWeaponAngle = newAngle;
+		weaponTrans.rotation = Quaternion.Euler(newAngle, eulerAngles.y, eulerAngles.z);
+		Vector3 offset = weaponTrans.position - levelEditorReferenceObject.position;
+		weaponTrans.position = weaponPivotTrans.position + offset;
+		return Mathf.Approximately(newAngle, targetAngle);
 	}
 	
 	protected override Vector3 GetBulletSpawnPosition()

@@ -70,22 +70,21 @@ internal class NotificationWindowUtilities
 			EventsReminder(nextEvents);
 			return;
 		}
-		long num = 2147483647L;
-		int num2 = -1;
+		long earliestEndTime = int.MaxValue;
+		int earliestIndex = -1;
 		for (int i = 0; i < items.Count; i++)
 		{
-			if (items[i].EndTime < num && !items[i].IsComplete())
+			if (items[i].EndTime < earliestEndTime && !items[i].IsComplete())
 			{
-				num = items[i].EndTime;
-				num2 = i;
+				earliestEndTime = items[i].EndTime;
+				earliestIndex = i;
 			}
 		}
-		if (num2 < 0)
+		if (earliestIndex < 0)
 		{
 			return;
 		}
-		DateTime dateTime = DateTime.Now;
-		dateTime = ConvertFromEpochToDateTime(items[num2].EndTime);
+		DateTime dateTime = ConvertFromEpochToDateTime(items[earliestIndex].EndTime);
 		TimeSpan timeSpan = dateTime - DateTime.Now;
 		if (timeSpan.Days > 1 || (timeSpan.Days < 1 && timeSpan.Hours < SingletonMonobehavior<NotificationDirector>.Instance.notificationDataController.tempPlayNotificationHourWindow))
 		{
