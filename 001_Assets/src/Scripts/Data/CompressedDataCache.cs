@@ -56,7 +56,7 @@ internal class CompressedDataCache
     public static void SetData(string domain, string value)
     {
         var length = value.Length;
-        if (length > 2097152L)
+        if (length > MaxDataSize)
             throw new IOException("Data size limit reached");
         var memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(value));
         var fileStream = new FileStream(getFile(domain), FileMode.Create);
@@ -78,7 +78,7 @@ internal class CompressedDataCache
         var buffer2 = new byte[4];
         fileStream.Read(buffer2, 0, 4);
         var num1 = BitConverter.ToUInt32(buffer2, 0);
-        if (num1 > 2097152U)
+        if (num1 > MaxDataSize)
             throw new IOException("Data size limit reached");
         var memoryStream = new MemoryStream((int)num1);
         var decoder = new SevenZip.Compression.LZMA.Decoder();
@@ -118,13 +118,13 @@ internal class CompressedDataCache
         for (var index = 0; index < files.Length; ++index)
         {
             var str = files[index];
-            if (str.EndsWith(".akd"))
+            if (str.EndsWith(CacheExt))
                 File.Delete(str);
         }
     }
 
     private static string getFile(string a)
     {
-        return Application.persistentDataPath + Path.DirectorySeparatorChar + BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(a)), 0).ToString() + ".akd";
+        return Application.persistentDataPath + Path.DirectorySeparatorChar + BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(a)), 0).ToString() + CacheExt;
     }
 }
