@@ -55,7 +55,7 @@ public static partial class UtilsParse
 		{
 			switch (field.FieldType.ToString()) {
 			case "System.Single":
-					success = TryParseStringToField<float>(obj, field, strToParse, (string s, out float v) => Single.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v), errorId);
+					success = TryParseStringToField<float>(obj, field, strToParse, FloatTryParse, errorId);
 					break;
 			case "System.Int32":
 					success = TryParseStringToField<int>(obj, field, strToParse, Int32.TryParse, errorId);
@@ -175,6 +175,12 @@ public static partial class UtilsParse
 			return false;
 		}
 		return true;
+	}
+
+	// The data files write decimals with a point, whatever the device's language.
+	public static bool FloatTryParse(string strValue, out float parseVal)
+	{
+		return Single.TryParse(strValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out parseVal);
 	}
 
 	public static bool StringTryParse(string strValue, out string parseVal)
@@ -334,7 +340,7 @@ public static partial class UtilsParse
 		}
 		else if(elementType == typeof(float))
 		{
-			outArr = UtilsParse.TryParseArray<float>(elementsToParse, (string s, out float v) => Single.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v), errorId);
+			outArr = UtilsParse.TryParseArray<float>(elementsToParse, FloatTryParse, errorId);
 		}
 		else if(elementType == typeof(int))
 		{

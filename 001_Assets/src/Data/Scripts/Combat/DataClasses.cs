@@ -145,7 +145,7 @@ public class BattleTimeTuning
         ParsedSpreadsheetData<int, string, float>.TryParseParams tryParseParams = ParsedSpreadsheetData<int, string, float>.TryParseParams.Create(
             new TryParse<int>(int.TryParse),
             new TryParse<string>(UtilsParse.StringTryParse),
-            new TryParse<float>((string s, out float v) => float.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out v)));
+            new TryParse<float>(UtilsParse.FloatTryParse));
 
         tuneData = ParsedSpreadsheetData<int, string, float>.TryParseCsvAsset(intervalFile, tryParseParams);
     }
