@@ -32,7 +32,6 @@ public class BootLoader : InitializationBehavior
     private void ForceQuit()
     {
         #if !UNITY_EDITOR && UNITY_ANDROID
-        AndroidJavaClass javaClass1 = new AndroidJavaClass("android.content.Intent");
         AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.settings.WIRELESS_SETTINGS");
 
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
