@@ -5,7 +5,7 @@ public class BulletAoeBuffLocalData : BulletBuffLocalData {
 }
 
 public class BulletAoeBuff : BulletBase {
-    protected BulletAoeBuffLocalData buffAoeLocalData;
+    protected BulletAoeBuffLocalData buffAoeLocalData = new BulletAoeBuffLocalData();
     protected BulletBuffSharedData buffAoeSharedData;
     protected EntityAggroableSharedData aggroSharedData;
     protected int collisionMask;
@@ -13,6 +13,7 @@ public class BulletAoeBuff : BulletBase {
     public override void GetUpgradeData(EntityBase ownerEntity) {
         base.GetUpgradeData(ownerEntity);
         BattleManager.Instance.GetEntitySharedData<BulletBuffSharedData>(ownerEntity, out buffAoeSharedData);
+        BattleManager.Instance.GetEntityLocalData<BulletAoeBuffLocalData>(ownerEntity, buffAoeLocalData);
         BattleManager.Instance.GetEntitySharedData<EntityAggroableSharedData>(ownerEntity, out aggroSharedData);
         collisionMask = Utils.GetAggroableCollisionMask(ownerEntity.playerId, aggroSharedData);
     }
