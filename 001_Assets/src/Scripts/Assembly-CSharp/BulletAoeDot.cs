@@ -17,6 +17,7 @@ public class BulletAoeDot : BulletAoe {
     }
 
     protected void AoeDot() {
+        this.InvokeRepeatingAsCoroutine(AoEDamage, dotLocalData.bulletEffectRate, dotLocalData.bulletEffectRate);
         this.InvokeAsCoroutine(() => {
             StopAllCoroutines();
             RecycleBullet();
@@ -24,6 +25,7 @@ public class BulletAoeDot : BulletAoe {
     }
 
     protected void AoeDotFalloff() {
+        this.InvokeRepeatingAsCoroutine(AoEDamageFalloff, dotLocalData.bulletEffectRate, dotLocalData.bulletEffectRate);
         this.InvokeAsCoroutine(() => {
             StopAllCoroutines();
             RecycleBullet();
