@@ -37,10 +37,10 @@ public class MiniMapRailSystem : MonoBehaviour {
 			EntityRail rail = newRailSystem.GetRailByIndex(i);
 			if (rail) {
 				visPoints = rail.GetMiniMapPoints(fullWorldPoints, visPoints);
-
-				//Each rail adds the end of its point bounds.
-				visPointsPerRail.Add(visPoints);
 			}
+
+			//Each rail adds the end of its point bounds.
+			visPointsPerRail.Add(visPoints);
 		}
 
 		//Encapsulate all points for given rail system.
