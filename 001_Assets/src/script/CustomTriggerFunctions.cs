@@ -49,9 +49,9 @@ public static class CustomTriggerFunctions {
     [Action(
         "Integer", "Increment",
         "Increment [0:int]")]
-    public static void IncrementInteger(int toInc)
+    public static int IncrementInteger(int toInc)
     {
-      toInc = toInc + 1;
+      return toInc + 1;
     }
 
     /// Time ///
