@@ -93,7 +93,7 @@ public class Currency {
             return;
         }
 
-        var goldEarned = SingletonMonobehavior<DataProvider>.Instance.playfabCatalog.GetGemsToGoldRate(amt);
+        var goldEarned = SingletonMonobehavior<DataProvider>.Instance.playfabCatalog.GetGoldForGemsRate(amt);
 
         if (GooglePlayGames.PlayGamesPlatform.Instance != null) {
             GooglePlayGames.PlayGamesPlatform.Instance.Events.IncrementEvent(GoldEventKey, goldEarned);
@@ -110,7 +110,7 @@ public class Currency {
             return;
         }
 
-        var goldEarned = SingletonMonobehavior<DataProvider>.Instance.playfabCatalog.GetGemsToGoldRate(amt);
+        var goldEarned = amt;
 
         if (GooglePlayGames.PlayGamesPlatform.Instance != null) {
             GooglePlayGames.PlayGamesPlatform.Instance.Events.IncrementEvent(GoldEventKey, goldEarned);
